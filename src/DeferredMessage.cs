@@ -1,0 +1,7 @@
+public class DeferredMessage : Message
+{
+    /// <summary>
+    /// Built without being sent; the caller must call Send.
+    /// </summary>
+    public DeferredMessage() : base(false) { }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Difficulty levels for the game.
+/// </summary>
+public enum GameDifficulty {
+   GUMSHOE,
+   SLEUTH,
+   DETECTIVE
+   }

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Only supplies the phrase-level web search hint type.
+/// </summary>
+public class PhraseWebSearchBehavior : HintBehavior 
+{
+
+	protected override void Start ()
+	{
+		base.Start();
+	}
+	
+	public override HintBehavior.HintType HType
+	{
+		get { return HintType.PHRASE_WEB_SEARCH; }
+	}
+}
