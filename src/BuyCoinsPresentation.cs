@@ -96,7 +96,7 @@ public class BuyCoinsPresentation : RootHintPresentation, HintImageMagnet.TapChe
 	float top    = icons.IconTop;
 	// The prompt fills the band from the icon top down to the top of phrase row 1. The top is
 	// pulled in by half the title spacing and the bottom pushed up by a full spacing.
-	float bottom = MagnetMaker.FridgePhrase.PhraseInput.Layout.RowTop(1);
+	float bottom = MagnetMaker.FridgePhrase.PhraseInput.Layout.RowTop(1, 0);
 	float offset = PlayAreaConstants.ShToWorld(MagnetMaker.FridgeHint.TwitterTitleSpacingSh);
 	top -= offset * 0.5f;
 	bottom += offset;

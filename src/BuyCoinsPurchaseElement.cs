@@ -1,6 +1,5 @@
 using UnityEngine;
-using Talnero;
-using MagnetMaker.FridgePhrase;
+using static MagnetMaker.FridgePhrase;
 
 public class BuyCoinsPurchaseElement : ResourcePurchaseElement
 {
@@ -30,7 +29,7 @@ public class BuyCoinsPurchaseElement : ResourcePurchaseElement
         }
         // The collider depends on an overlay icon named "SfxIcon"; if several match, the last one
         // wins.
-        Talnero.Asserts.Assert( sfxIcon != null );
+        Asserts.Assert( sfxIcon != null );
 		float left = sfxIcon.WorldLeft;
 		
 		Collide.size = new Vector3( left - right, clueBounds.size.y, clueBounds.size.z );

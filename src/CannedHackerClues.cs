@@ -51,7 +51,7 @@ public class CannedHackerClues : MonoBehaviour
         {
             // The can wraps the same Web_BingResults object that the next lines fill in, so
             // setting fields after construction still reaches the can.
-            rudes.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, bing);
+            rudes.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, bing, 0f);
             // Names are matched against the word being hinted, so plural forms like "rudes" match
             // only that spelling and not "rude".
             rudes.Name = "rudes";
@@ -65,7 +65,7 @@ public class CannedHackerClues : MonoBehaviour
         HackerCan frogs = new HackerCan();
         Web_BingResults frogBing = new Web_BingResults();
         {
-            frogs.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, frogBing);
+            frogs.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, frogBing, 0f);
             frogs.Name = "frogs";
             frogBing.Title = "Hacker Jargon File: frog";
             frogBing.DisplayUrl = "http://www.catb.org/jargon/html/F/frog.html";
@@ -77,7 +77,7 @@ public class CannedHackerClues : MonoBehaviour
         HackerCan snarf = new HackerCan();
         Web_BingResults snarfBing = new Web_BingResults();
         {
-            snarf.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, snarfBing);
+            snarf.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, snarfBing, 0f);
             snarf.Name = "snarf";
             snarfBing.Title = "Hacker Jargon File: snarf";
             snarfBing.DisplayUrl = "http://www.catb.org/jargon/html/S/snarf.html";
@@ -89,7 +89,7 @@ public class CannedHackerClues : MonoBehaviour
         HackerCan bogon = new HackerCan();
         Web_BingResults bonRes = new Web_BingResults();
         {
-            bogon.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, bonRes);
+            bogon.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, bonRes, 0f);
             bogon.Name = "bogon";
             bonRes.Title = "Hacker Jargon File: bogon";
             bonRes.DisplayUrl = "http://www.catb.org/jargon/html/B/bogon.html";
@@ -101,7 +101,7 @@ public class CannedHackerClues : MonoBehaviour
         HackerCan velveeta = new HackerCan();
         Web_BingResults velvetResults = new Web_BingResults();
         {
-            velveeta.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, velvetResults);
+            velveeta.Can = new CannedClueResult<Web_BingResults>(HintType.WORD_HACKER_HINT, velvetResults, 0f);
             velveeta.Name = "velveeta";
             velvetResults.Title = "Hacker Jargon File: velveeta";
             velvetResults.DisplayUrl = "http://catb.org/jargon/html/V/velveeta.html";

@@ -1,6 +1,5 @@
 using UnityEngine;
-using Talnero;
-using MagnetMaker.FridgePhrase;
+using static MagnetMaker.FridgePhrase;
 
 public class CluePowerPurchaseElement : ResourcePurchaseElement
 {

@@ -21,7 +21,7 @@ public class CommonWordHintResult : HintResult
     {
         get
         {
-            return mCwData == null ? CwHintType.NONE : mCwData.CwType;
+            return mCwData == null ? CwHintType.UNKNOWN : mCwData.CwType;
         }
     }
 

@@ -7,10 +7,10 @@ using UnityEngine;
 public class EquipmentOverride
 {
     /// <summary>
-    /// PLAYER keeps the player's own equipment; the other values replace clues, powers or both.
+    /// OVERRIDE_NONE keeps the player's own equipment; the other values replace clues, powers or both.
     /// </summary>
     public enum Usage {
-        PLAYER, OVERRIDE_CLUE, OVERRIDE_POWER, OVERRIDE_ALL
+        OVERRIDE_NONE, OVERRIDE_CLUE, OVERRIDE_POWER, OVERRIDE_ALL
     }
 
     public Usage Use;

@@ -363,7 +363,7 @@ public class FallApartHeart : MonoBehaviour
     public void EarlyCompleteIntro()
     {
         if (EnterScheme == HeartManager.HeartEntrance.HOOK_IN) OnHookInComplete();
-        else if (EnterScheme == HeartManager.HeartEntrance.SPIN) OnSpinComplete();
+        else if (EnterScheme == HeartManager.HeartEntrance.SPIN_IN) OnSpinComplete();
         else if (EnterScheme == HeartManager.HeartEntrance.FROM_CENTER) OnFromCenterComplete();
     }
 

@@ -85,7 +85,7 @@ public class FreezerBaseStoreList : FreezerScrollableList
     {
         StoreScreen screen = StoreManager.Screen;
         bool includesDoneButton = screen == StoreScreen.BANK
-            || screen == StoreScreen.FRESH_UP_FIRST
+            || screen == StoreScreen.CLUES
             || screen == StoreScreen.POWERS;
         
         this.AssembleListForView( StoreManager.Screen, includesDoneButton );

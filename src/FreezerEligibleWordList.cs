@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CommonExtensions;
 
 /// <summary>
 /// Scrolling list of candidate words for the selected PhraseWord. Holding a word judges it as a
@@ -307,7 +306,7 @@ public class FreezerEligibleWordList : FreezerScrollableList
 		// mAwaitingResults is set on activation and cleared after any tap, so only the first store
 		// tap per activation starts a transition. Repeated taps before reactivation do nothing.
 		if (mAwaitingResults) {
-			SinkDir sink = MathUtils.RandBool ? SinkDir.LEFT : SinkDir.RIGHT;
+			SinkDir sink = MathUtils.RandBool ? SinkDir.SINK_LEFT : SinkDir.SINK_RIGHT;
 
 			// The phrase layout leaves in the opposite direction from the store's sink, assuming
 			// the two enums map LEFT and RIGHT to 0 and 1.

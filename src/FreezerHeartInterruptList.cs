@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CommonExtensions;
 
 /// <summary>
 /// List shown when hearts run out. It holds a Back to Game button, the heart notice and a time

@@ -222,7 +222,7 @@ public class FreezerInstructionItem : MonoBehaviour, FreezerScrollItem, Grayable
 	
 	#region transitions
 
-	public TransitionCapacity transitCaps { get { return mSink==null ? TransitionCapacity.INSTANT : TransitionCapacity.SINK; } }
+	public TransitionCapacity transitCaps { get { return mSink==null ? TransitionCapacity.FIXED : TransitionCapacity.DYNAMIC; } }
 	public TransitionState transitState { 
 		get {
 			if(mSink==null) {

@@ -227,7 +227,7 @@ public class FreezerOrder : MonoBehaviour {
 	/// Unlike the lookups above, this matches names case-sensitively. A null array clears all
 	/// availability.
 	/// </summary>
-	public void MakeSubsetAvailable( string[] listNames ){
+	public void MakeSubsetAvailable( params string[] listNames ){
 		if( listNames == null ){
 			MakeAllUnavailable();
 			return;

@@ -359,8 +359,8 @@ public class FreezerResultsMenuList : FreezerScrollableList {
 		if (mAwaitingResults) {
 			// A left exit slides the phrase vertically and a right exit slides it horizontally;
 			// the store view is told which side was used.
-			SinkDir sink = MathUtils.RandBool ? SinkDir.RIGHT : SinkDir.LEFT;
-			MagnetMaker.FridgePhrase.PhraseInput.Layout.TransitionOut(sink == SinkDir.LEFT ? SinkAnimation.MovementMode.VERTICAL : SinkAnimation.MovementMode.HORIZONTAL);
+			SinkDir sink = MathUtils.RandBool ? SinkDir.SINK_RIGHT : SinkDir.SINK_LEFT;
+			MagnetMaker.FridgePhrase.PhraseInput.Layout.TransitionOut(sink == SinkDir.SINK_LEFT ? SinkAnimation.MovementMode.VERTICAL : SinkAnimation.MovementMode.HORIZONTAL);
 
 			StartCoroutine(DoStoreVisit(sink));
 		}

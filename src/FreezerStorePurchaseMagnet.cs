@@ -48,7 +48,7 @@ public class FreezerStorePurchaseMagnet : MonoBehaviour, Sinkable
         // Reaching this state switches the store to the back-only screen, checked each frame while
         // the list is idle.
         if (StoreManager.SelectedItem != null
-            && StoreManager.SelectedItem.Power == Power.BLACKHOLE
+            && StoreManager.SelectedItem.Power == PowerType.HEART_PURCHASE
             && HeartManager.FullPersistentHearts
             && !StoreManager.Freezer.CurList.isBusy )
         {

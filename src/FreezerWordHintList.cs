@@ -387,9 +387,9 @@ public class FreezerWordHintList : FreezerScrollableList
 	{
 		if (mAwaitingResults)
 		{
-			SinkDir exit = MathUtils.RandBool ? SinkDir.RIGHT : SinkDir.LEFT;
+			SinkDir exit = MathUtils.RandBool ? SinkDir.SINK_RIGHT : SinkDir.SINK_LEFT;
 			FridgePhraseLayout layout = MagnetMaker.FridgePhrase.PhraseInput.Layout;
-			layout.TransitionOut(exit == SinkDir.LEFT ? SinkAnimation.MovementMode.LEFT : SinkAnimation.MovementMode.RIGHT);
+			layout.TransitionOut(exit == SinkDir.SINK_LEFT ? SinkAnimation.MovementMode.LEFT : SinkAnimation.MovementMode.RIGHT);
 			StartCoroutine(DoStoreVisit(exit));
 		}
 		OnResultsReceived();

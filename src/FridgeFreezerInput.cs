@@ -5,8 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Text;
-using FridgeHintInput;
-using NorviLio.FridgePhrase;
+using static FridgeHintInput;
+using static MagnetMaker.FridgePhrase;
 
 /// <summary>
 /// Handles some static logic for the fingergestures script

@@ -483,7 +483,7 @@ public class FridgeHintListener : MonoBehaviour
 		}
 		
 		// If not initialized, do nothing...
-		if (result.Result == HintResult.ResultValue.NOT_INITIALIZED)
+		if (result.Result == HintResult.ResultValue.UNINITIALIZED)
 		{
 			ClearPendingHint();
 			return false;

@@ -172,7 +172,7 @@ public class FridgePhraseWord : GestureReceiver, FingerHoldable, GrayableItem, I
 	public virtual Vector3 interfacePos { get { return mInterfacePos; } }
 
 
-	public TransitionCapacity transitCaps { get { return mSink == null ? TransitionCapacity.NONE : TransitionCapacity.BOTH; } }
+	public TransitionCapacity transitCaps { get { return mSink == null ? TransitionCapacity.FIXED : TransitionCapacity.DYNAMIC; } }
 	
 	public virtual SinkAnimation.MovementMode moveMode 
 	{

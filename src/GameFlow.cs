@@ -783,7 +783,7 @@ public abstract class GameFlow : MonoBehaviour, HintImageMagnet.TapChecker {
 	}
 
 	public virtual void SortPermittedHints(PhraseWord pw, StoryChapterPuzzlePword pword) {
-		if (HintFactory.SortOrder == HintFactory.SECRET_SORT.NATURAL) {
+		if (HintFactory.SortOrder == HintFactory.ClueSortOrder.ORDERED) {
 			Array.Sort<ClueEquipmentType>(pw.PermittedHints, 
 				delegate(ClueEquipmentType x, ClueEquipmentType y) {
 					return x.AvailabilityIndex.CompareTo(y.AvailabilityIndex);

@@ -899,9 +899,9 @@ public class GameFlowManager : MonoBehaviour, HeartPositionListener
 
 	private IEnumerator CompleteStamp()
 	{
-		new MessageStampHit();
+		new MessageStampHit(null);
 		yield return new WaitForEndOfFrame();
-		new MessageStampRelease();
+		new MessageStampRelease(null);
 	}
 
 	private void StampResults()
@@ -934,9 +934,9 @@ public class GameFlowManager : MonoBehaviour, HeartPositionListener
         }
 		if (transitionPerformed)
 			yield return new WaitForSeconds(.2f);
-        new MessageStampHit();
+        new MessageStampHit(null);
         yield return new WaitForEndOfFrame();
-        new MessageStampRelease();
+        new MessageStampRelease(null);
     }
 
 	private IEnumerator OrderToResults()

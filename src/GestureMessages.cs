@@ -80,7 +80,7 @@ public class MessageFridgeSwiped : Message
     } 
 }
 
-public class MessageFridgeTapClear : Message
+public class MessageFridgeTapClear : MessageFridgeTap
 {
 	/// <summary>
 	/// Sent on construction.

@@ -22,6 +22,24 @@ public partial class HackerHintBehavior : HintBehavior
     }
 
     /// <summary>
+    /// Marks the slot IN_PROGRESS and serves the flow's recorded result.
+    /// </summary>
+    public override void BeginHint(PhraseWord word, int indexOfType)
+    {
+        mIndexOfType = indexOfType;
+        OwnerWord = word;
+        HintCache.HackResult result = word.Hints.HackerResult(mIndexOfType);
+        result.DisplayHType = OverrideDisplayType;
+        result.Result = HintResult.ResultValue.IN_PROGRESS;
+        ResultsCan can = GameStateManager.GameFlow.CurFlow.GetCannedResult(HType, word);
+        if (can != null)
+        {
+            StartCoroutine(ProcessCannedResults(can));
+            return;
+        }
+    }
+
+    /// <summary>
     /// Coroutine that waits for the can's delay before filling the cache. This lets a canned answer
     /// arrive with a delay, the way a live search would.
     /// </summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Talnero;
 
 /// <summary>
 /// Alternates between asking for the fridge no-hearts offer and the freezer list, at most one step

@@ -3,7 +3,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SimpleJson;
 
 /// <summary>
 /// Singleton that spawns clue behaviours for applied hints, polls in-flight requests each frame,

@@ -496,7 +496,7 @@ public class HintTextUnit
 		float	curWidth	= 0.0f;
 
 		bool		phraseWord   = curWord.isPhraseWord;
-		bool		iconWord	 = curWord.isIconWord;
+		bool		isIconWord	 = curWord.isIconWord;
 		string 		appendString;
 		if (phraseWord)
 		{
@@ -532,7 +532,7 @@ public class HintTextUnit
 
 			HintWordCount ++;
 		}
-		else if (iconWord)
+		else if (isIconWord)
 		{
 			IconWord		iconWord 	= curWord as IconWord;
 

@@ -453,11 +453,10 @@ public class HintUrl : GestureReceiver, FingerHoldable, HintPresentationElement,
 	// (From ReferentBase)
 	public TransitionCapacity transitCaps
 	{
-		// Without a sink, only callbacks and continuing transitions are reported. With a sink,
-		// full capacity is reported.
-		get{return mSink == null ? TransitionCapacity.CAPACITY_CALLBACKS | TransitionCapacity.CAPACITY_ALLOW_CONTINUING_TRANSITION
+		// Without a sink the element stays fixed; with one it transits.
+		get{return mSink == null ? TransitionCapacity.FIXED
 											
-				: TransitionCapacity.CAPACITY_FULL;}
+				: TransitionCapacity.DYNAMIC;}
 	}
 	public virtual TransitionState transitState
 	{

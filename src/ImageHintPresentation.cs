@@ -119,7 +119,7 @@ public class ImageHintPresentation : UrlDisplayPresentation
 		for( int i = 0; i < count; ++i )
 		{
 			HintType ht = OwnerWord.PermittedType( i );
-			if( !OwnerWord.Hints.HasResult( ht ) )
+			if( !OwnerWord.Hints.HasResult( ht, list.Notices[ i ].IndexOfType ) )
 			{
 				list.FirstScrollApplied = true;
 				list.ScrollTo<FreezerHintNotice>( i );
@@ -266,7 +266,7 @@ public class ImageHintPresentation : UrlDisplayPresentation
 			Asserts.Assert( isResult != null );
 			isResult.Image = null;
 			GameStateManager.GameFlow.CurFlow.UnuseCannedResult( result.HType, OwnerWord );
-			new MessageHintApplied( OwnerWord, result.HType, true, result.IndexOfType );
+			new MessageHintApplied( OwnerWord, result.HType, true, result.IndexOfType, false );
 			mAwaitingRetryDestroy = true;
 		}
 		mRetryReady = false;

@@ -41,9 +41,15 @@ public class ImdbHintBehavior : HintBehavior
 		base.Start();
 	}
 	
-	public override HintBehavior.HintType HType
+	public override HintType HType
 	{
 		get { return HintType.WORD_WIKI_SEARCH; }
+	}
+	
+	public override void BeginHint(PhraseWord word, int indexOfType)
+	{
+		mIndexOfType = indexOfType;
+		OwnerWord = word;
 	}
 	
 	public static bool IsGoodResult(string title, int targetYear, out int actualYear)

@@ -1,10 +1,12 @@
 using System;
+using System.IO;
 using System.Net;
+using System.Text.Json;
 using UnityEngine;
 
 /// <summary>
-/// Completion is flag-based: RespCallback only sets a flag, and the subclass polls CheckUpdate,
-/// which runs MarkQueryEnd and then the callback.
+/// Completion is flag-based: RespCallback only stores the response and sets a flag, and the
+/// subclass polls CheckUpdate, which runs MarkQueryEnd and then the callback.
 /// </summary>
 public abstract class JsonBingQuery<T> : JsonRequest
 {
@@ -39,6 +41,9 @@ public abstract class JsonBingQuery<T> : JsonRequest
 
 	protected float StartTime;
 
+	// The result classes use public fields, which System.Text.Json skips unless asked.
+	private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true };
+
 	public T GetResults()
 	{
 		return mResults;
@@ -55,10 +60,25 @@ public abstract class JsonBingQuery<T> : JsonRequest
 	protected abstract void MarkQueryEnd();
 
 	/// <summary>
-	/// Only sets a flag; all callback work happens later in CheckUpdate.
+	/// Only stores the parsed body (or the error) and sets a flag; all callback work happens later
+	/// in CheckUpdate.
 	/// </summary>
 	protected void RespCallback(IAsyncResult asynchronousResult)
 	{
+		BingCallbackParams p = (BingCallbackParams)asynchronousResult.AsyncState;
+		try
+		{
+			using (WebResponse response = p.Request.EndGetResponse(asynchronousResult))
+			using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+			{
+				p.Text = reader.ReadToEnd();
+			}
+			mResults = JsonSerializer.Deserialize<T>(p.Text, JsonOptions);
+		}
+		catch (Exception e)
+		{
+			mError = e.Message;
+		}
 		mResponseReceived = true;
 	}
 
@@ -96,11 +116,20 @@ public abstract class JsonBingQuery<T> : JsonRequest
 
 	/// <summary>
 	/// Clears the previous error, results and flag so they cannot leak into the next completion.
+	/// The search goes to the address in GAME_IMAGE_SEARCH_URL (default this machine, port 5071).
 	/// </summary>
 	protected void BeginQuery(string query, QueryType t, int count, int offset, string additionalParams = null)
 	{
 		mError = null;
 		mResults = default(T);
 		mResponseReceived = false;
+		mQuery = query;
+		StartTime = Time.time;
+		MarkQueryBegin();
+
+		string address = Environment.GetEnvironmentVariable("GAME_IMAGE_SEARCH_URL") ?? "http://127.0.0.1:5071/";
+		string url = string.Format("{0}/{1}?Query='{2}'&$top={3}&$skip={4}&$format=json{5}", address.TrimEnd('/'), t, Uri.EscapeDataString(query), count, offset, additionalParams);
+		BingCallbackParams p = new BingCallbackParams(WebRequest.Create(url));
+		p.Request.BeginGetResponse(RespCallback, p);
 	}
 }

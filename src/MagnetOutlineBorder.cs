@@ -571,6 +571,22 @@ public partial class MagnetOutlineBorder : MonoBehaviour {
 	}
 
     /// <summary>
+    /// Board side 0 is the top (+z), 1 the right (+x), 2 the bottom and 3 the left; clockwise travel
+    /// runs +x along the top, and counter-clockwise travel runs the other way.
+    /// </summary>
+    void SideProperties(int side, out Vector3 center, out Vector3 forward, out Vector3 initScale, out Vector3 scaleDir)
+    {
+        float halfW = WidthSideDistance() * 0.5f;
+        float halfH = HeightSideDistance() * 0.5f;
+        Vector3[] centers = { new Vector3(0f, 0f, halfH), new Vector3(halfW, 0f, 0f), new Vector3(0f, 0f, -halfH), new Vector3(-halfW, 0f, 0f) };
+        Vector3[] clockwise = { Vector3.right, Vector3.back, Vector3.left, Vector3.forward };
+        center = centers[side];
+        forward = Dir == WindingDirection.CLOCKWISE ? clockwise[side] : -clockwise[side];
+        initScale = new Vector3(mWidth, mDepth, mWidth);
+        scaleDir = side % 2 == 0 ? Vector3.right : Vector3.forward;
+    }
+
+    /// <summary>
     /// s is the fill ratio in 0..1; a value of 0 or less hides the bar.
     /// </summary>
     void UpdateBar(float s, int barIndex)

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MagnetMaker.Display;
+using static MagnetMaker.Display;
 public class MainMenuDisplayConnection : FridgeFreezerDisplayConnection
 {
 	protected override void Update()

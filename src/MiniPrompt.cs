@@ -92,7 +92,7 @@ public class MiniPrompt : RootHintPresentation {
 	public bool IsShowing { get {
 			if (PromptBackground == null) return false;
 			if (transitState == TransitionState.TRANSIT_OUT) return false;
-			if (transitState == TransitionState.NOT_TRANSIT && !PromptBackground.gameObject.activeInHierarchy)
+			if (transitState == TransitionState.IDLE && !PromptBackground.gameObject.activeInHierarchy)
 				return false;
 			return true;
 		}

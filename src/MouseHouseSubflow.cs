@@ -332,7 +332,7 @@ public class MouseHouseSubflow : MonoBehaviour
 		}
 		else
 		{
-			NextPaper.SetImage(tex);
+			NextPaper.SetImage(tex, true);
 	        NextPaper.Next.ButtonMessage = step.Index.ToString();
 	        if (step.HasTrigger)
 	        {

@@ -53,7 +53,7 @@ public class NewHintTutorialMessage : TutorialMessage
 			}
 			// Once the target word already has a result for this hint type there is nothing left
 			// to teach, so the overlay closes.
-			if(TargetWord != null && TargetWord.Hints.GetExistingTrueResult(HType) != null)
+			if(TargetWord != null && TargetWord.Hints.GetExistingTrueResult(HType, 0) != null)
 			{
 				CloseOut();
 			}

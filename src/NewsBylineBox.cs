@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Text;
-using RC.Units;
 
 /// <summary>
 /// One-row byline: the source in blue, then the relative age in black, fading with the hint.

@@ -1,10 +1,4 @@
-using RC.Service;
-using RC.ServerDM;
-using RC.Units;
-using RC.Utility.Tools;
 using UnityEngine;
-using Cheetah.ASL;
-using Cheetah.Twitter;
 
 public class NewsHintPresentation : UrlDisplayPresentation
 {
@@ -13,9 +7,9 @@ public class NewsHintPresentation : UrlDisplayPresentation
     protected NewsBylineBox BylineBox;
     protected string mUrlDescrip;
 
-    public override HintPresentation.HintType HType
+    public override HintType HType
     {
-        get { return HintPresentation.HintType.WORD_NEWS_HINT; }
+        get { return HintType.WORD_NEWS_HINT; }
     }
 
     public override bool isGameplayPresentation
@@ -57,7 +51,7 @@ public class NewsHintPresentation : UrlDisplayPresentation
     public static NewsHintPresentation CreateInstance(HintCache.NsResult result, PhraseWord ownerWord, string hiddenUrl)
     {
         GameObject go = new GameObject();
-        go.name = HintPresentation.HintType.WORD_NEWS_HINT.ToString();
+        go.name = HintType.WORD_NEWS_HINT.ToString();
         NewsHintPresentation sm = go.AddComponent<NewsHintPresentation>();
         go.transform.parent = FridgeHintInput.PresentationParent;
         sm.mUrlDescrip = result.DisplayUrl;
@@ -81,7 +75,7 @@ public class NewsHintPresentation : UrlDisplayPresentation
         sm.TitleBox = HintTextBox.CreateInstance(sm, titleWords, "TitleBox", iconRect, MagnetMaker.SerifBoldBlack,
                         PlayAreaConstants.GetFontHeights("SerifBold"), 
                         MagnetMaker.FridgeHint.TitleTextScale, MagnetMaker.FridgeHint.TitleTextScale,
-                        lineSpacing, MagnetMaker.FridgeHint.MaxTitleLines, preserveLongWords: false);
+                        lineSpacing, MagnetMaker.FridgeHint.MaxTitleLines);
 
         sm.OwnerWord = ownerWord;
 
@@ -107,7 +101,7 @@ public class NewsHintPresentation : UrlDisplayPresentation
         sm.BodyBox = HintTextBox.CreateInstance(sm, bodyWords, "BodyBox", textRect, MagnetMaker.SerifBlack,
                         PlayAreaConstants.GetFontHeights("SerifSpaced"),
                         MagnetMaker.FridgeHint.BodyTextScale, MagnetMaker.FridgeHint.BodyTextScale,
-                        lineSpacing, FridgeHintInput.MaxHintBodyLines, preserveLongWords: true);
+                        lineSpacing, FridgeHintInput.MaxHintBodyLines);
 
         sm.mElements.Add(sm.TitleBox);
         sm.mElements.Add(sm.BylineBox);

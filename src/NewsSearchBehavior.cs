@@ -21,10 +21,28 @@ public class NewsSearchBehavior : HintBehavior
 		base.Start();
 	}
 
-	public override HintBehavior.HintType HType
+	public override HintType HType
 	{
 		get { return HintType.WORD_NEWS_HINT; }
 	}
+
+    /// <summary>
+    /// Marks the slot IN_PROGRESS and serves the flow's recorded result.
+    /// </summary>
+    public override void BeginHint(PhraseWord word, int indexOfType)
+    {
+        mIndexOfType = indexOfType;
+        OwnerWord = word;
+        HintCache.NsResult result = word.Hints.NewsResult(mIndexOfType);
+        result.DisplayHType = OverrideDisplayType;
+        result.Result = HintResult.ResultValue.IN_PROGRESS;
+        ResultsCan can = GameStateManager.GameFlow.CurFlow.GetCannedResult(HType, word);
+        if (can != null)
+        {
+            StartCoroutine(ProcessCannedResults(can));
+            return;
+        }
+    }
 
     /// <summary>
     /// Fills this word's news hint from a prepared result, waiting ResultDelay seconds first. The

@@ -203,7 +203,7 @@ public class NoHeartsPresentation : RootHintPresentation, HintImageMagnet.TapChe
 		// Bottom is based on the "0" text, so the calculations are more complex
 		float top = iconRegion.IconTop;
 		// The icon area runs from the icon region top down to the top of phrase row 1.
-		float bottom = MagnetMaker.FridgePhrase.PhraseInput.Layout.RowTop(1);
+		float bottom = MagnetMaker.FridgePhrase.PhraseInput.Layout.RowTop(1, 0);
 		float spacing = PlayAreaConstants.ShToWorld(MagnetMaker.FridgeHint.TwitterTitleSpacingSh);
 		
 		// adjust down a little to give a smaller notification region at the top of the display.

@@ -56,7 +56,7 @@ public class PennyPipe : MonoBehaviour {
     AnimatedTextureArray ata = msg.Anim;
     // Reacts only to the animation whose object is named exactly "PipeArea".
     if (ata.name == "PipeArea") {
-      if (msg.PingPong == MessageArrayAnimationPingPong.MessagePingPong.PING) {
+      if (msg.PingPong == MessageArrayAnimationPingPong.PingPongState.FORWARD_COMPLETE) {
         this.StartBlowingBubbles();
       } else {
         this.StopBlowingBubbles();

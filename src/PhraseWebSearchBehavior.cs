@@ -12,8 +12,13 @@ public class PhraseWebSearchBehavior : HintBehavior
 		base.Start();
 	}
 	
-	public override HintBehavior.HintType HType
+	public override HintType HType
 	{
 		get { return HintType.PHRASE_WEB_SEARCH; }
+	}
+
+	public override void BeginHint(PhraseWord word, int indexOfType)
+	{
+		mIndexOfType = indexOfType;
 	}
 }

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
-using Fabric;
 
 /// <summary>
 /// Serialized whole by XmlSerializer in SavePersistent and LoadPersistent, and mirrored field by
@@ -207,10 +206,10 @@ public class PlayerData
 	public static void SaveReplayPuzzlesToPrefs()
 	{
 		if (ChapterManager.Viewer.UseReplayCheck) {
-			// In the editor, any setting other than AS_BUILD overrides the preference, so nothing
+			// In the editor, any setting other than USE_LOADED overrides the preference, so nothing
 			// is stored.
 			if (Application.isEditor && (GameStateManager.instance.EditorReplayPuzzle !=
-				GameStateManager.REPLAY_PUZZLE_EDITOR_STATE.AS_BUILD))
+				GameStateManager.REPLAY_PUZZLE_EDITOR_STATE.USE_LOADED))
 			{
 			}
 			else
@@ -226,7 +225,7 @@ public class PlayerData
 		if (ChapterManager.Viewer.UseReplayCheck) {
 			if (Application.isEditor && 
 				(GameStateManager.instance.EditorReplayPuzzle !=
-				GameStateManager.REPLAY_PUZZLE_EDITOR_STATE.AS_BUILD))
+				GameStateManager.REPLAY_PUZZLE_EDITOR_STATE.USE_LOADED))
 			{
 				ChapterManager.Viewer.ReplayPuzzlesSetting = 
 					GameStateManager.instance.EditorReplayPuzzle ==

@@ -93,7 +93,9 @@ public class PullMovieResults : MonoBehaviour
             // never reached.
             hint.WhenDone = (ImdbHintBehavior search) => HandleImdbResult(search);
 
-            hint.BeginHint(Movies[i].Title, Movies[i].Year);
+            hint.Title = Movies[i].Title;
+            hint.Year = Movies[i].Year;
+            hint.BeginHint(null, i);
 
             ResultReady = false;
             while (!ResultReady)

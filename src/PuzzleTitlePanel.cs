@@ -57,8 +57,8 @@ public class PuzzleTitlePanel : HintPresentationContainer {
          // Magnets[0] and Magnets[1] are read directly, so a non-empty array must hold at least
          // two magnets.
          if (Magnets==null || Magnets.Length==0) return false;
-         if (Magnets[0].transitState != TransitionState.SOLID || 
-             Magnets[1].transitState != TransitionState.SOLID) return true;
+         if (Magnets[0].transitState != TransitionState.IDLE || 
+             Magnets[1].transitState != TransitionState.IDLE) return true;
          return false;
       }
    }

@@ -224,7 +224,7 @@ public abstract class StoreIcon : HintMagnet
 				ParticleSystem ps = null;
 				// Seduction purchases use the hearts particle system; with ps left null,
 				// FireCollision gets no specific system.
-				if (msg.Equipment.Power == Equipment.EPower.Seduction) {
+				if (msg.Equipment.Power == PowerType.HEART_PURCHASE) {
 					ps = stars.Hearts;
 				}
 				Vector3 collisionPoint = Magnet.transform.position;

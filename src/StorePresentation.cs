@@ -1060,7 +1060,7 @@ public class StorePresentation : RootHintPresentation
 		PurchaseIcon icon = GetPurchaseIcon(eq);
 		if (icon != null)
 		{
-			icon.Tap ();
+			icon.Tap (null);
 			return true;
 		}
 		return false;

@@ -126,7 +126,7 @@ public class StoryPanel : MonoBehaviour, HintImageMagnet.TapChecker {
 
         // Leaving left moves by negative x; 1.1 times the play width places the panel fully off
         // screen.
-        float dirSign = (dir == SinkDir.LEFT) ? -1f : 1f;
+        float dirSign = (dir == SinkDir.SINK_LEFT) ? -1f : 1f;
         Vector3 destPos = Tx.position;
         destPos.x += PlayAreaConstants.playAreaWidth * 1.1f * dirSign;
 
@@ -155,7 +155,7 @@ public class StoryPanel : MonoBehaviour, HintImageMagnet.TapChecker {
 
         // Opposite sign to TransitOutFlat: a panel that leaves left is replaced by one coming in
         // from the right.
-        float dirSign = (dir == SinkDir.LEFT) ? 1f : -1f;
+        float dirSign = (dir == SinkDir.SINK_LEFT) ? 1f : -1f;
         GameObjectUtils.SetActiveRecursively(this.gameObject, true);
 
         Vector3 startPos = mFramePos;

@@ -1,6 +1,5 @@
 #define _DEBUG
 using System;
-using Boomlagoon.JSON;
 using UnityEngine;
 
 public class TestFlow : GameFlow

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Boomlagoon.JSON;
 
 public class TrailerFlow : GameFlow
 {
@@ -66,7 +65,7 @@ public class TrailerFlow : GameFlow
         // The two-argument form gives no delay, unlike the delays used in TestFlow.
         CannedResults = new ResultsCan[1]
         {
-            new CannedClueResult<JsonBingImageSearch>(HintType.WORD_IMAGE_SEARCH, bingImageSearch),
+            new CannedClueResult<JsonBingImageSearch>(HintType.WORD_IMAGE_SEARCH, bingImageSearch, 0f),
         };
     }
 
@@ -289,7 +288,7 @@ public class TrailerFlow : GameFlow
 		ClearFlares();
         // A Twitter hint is forced on the first word so a highlighted word exists in the tweet
         // body.
-        new MessageHintApplied(PhraseObject.ActivePhrase.Words[0], HintType.WORD_TWITTER_SEARCH, true);
+        new MessageHintApplied(PhraseObject.ActivePhrase.Words[0], HintType.WORD_TWITTER_SEARCH, true, 0, false);
 
 		// Two frames are waited so the hint presentation has time to be created before the zoom
 		// and lookup.

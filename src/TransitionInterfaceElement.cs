@@ -96,7 +96,7 @@ public abstract class TransitionInterfaceElement : GestureReceiver, FingerHoldab
 
 	public TransitionCapacity transitCaps {
 		// No sink means the element cannot transition at all.
-		get { return(mSink == null ? TransitionCapacity.NO_TRANSIT : TransitionCapacity.CAN_TRANSIT); }
+		get { return(mSink == null ? TransitionCapacity.FIXED : TransitionCapacity.DYNAMIC); }
 	}
 
 	public virtual TransitionState transitState {

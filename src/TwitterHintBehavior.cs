@@ -10,10 +10,29 @@ public class TwitterHintBehavior : HintBehavior
 		base.Start();
 	}
 	
-	public override HintBehavior.HintType HType
+	public override HintType HType
 	{
 		get { return HintType.WORD_TWITTER_SEARCH; }
 	}
+
+    /// <summary>
+    /// Marks the slot IN_PROGRESS and serves the flow's recorded result, or else reuses an earlier result.
+    /// </summary>
+    public override void BeginHint(PhraseWord word, int indexOfType)
+    {
+        mIndexOfType = indexOfType;
+        OwnerWord = word;
+        HintCache.TwtResult result = word.Hints.TwitterResult(mIndexOfType);
+        result.DisplayHType = OverrideDisplayType;
+        result.Result = HintResult.ResultValue.IN_PROGRESS;
+        ResultsCan can = GameStateManager.GameFlow.CurFlow.GetCannedResult(HType, word);
+        if (can != null)
+        {
+            StartCoroutine(ProcessCannedResults(can));
+            return;
+        }
+        CheckForExistingResults();
+    }
 
     /// <summary>
     /// Serves a prepared tweet as a single-tweet result after ResultDelay seconds, and marks the

@@ -54,7 +54,7 @@ public abstract class UrlDisplayPresentation : RootHintPresentation
         base.Update();
 
         // Sends the address out along with a presentation that is leaving, matching its move mode.
-        if(UrlDisplay != null && mBusyTime >= 0.0f && UrlDisplay.transitState == TransitionState.OFF 
+        if(UrlDisplay != null && mBusyTime >= 0.0f && UrlDisplay.transitState == TransitionState.IDLE 
            && this.transitState == TransitionState.TRANSIT_OUT)
         {
             UrlDisplay.MoveMode = MoveMode;

@@ -14,10 +14,29 @@ public class WebSearchBehavior : HintBehavior
 		base.Start();
 	}
 
-	public override HintBehavior.HintType HType
+	public override HintType HType
 	{
 		get { return HintType.WORD_WEB_SEARCH; }
 	}
+
+    /// <summary>
+    /// Marks the slot IN_PROGRESS and serves the flow's recorded result, or else reuses an earlier result.
+    /// </summary>
+    public override void BeginHint(PhraseWord word, int indexOfType)
+    {
+        mIndexOfType = indexOfType;
+        OwnerWord = word;
+        HintCache.WwwSearchResult result = word.Hints.WebResult(mIndexOfType);
+        result.DisplayHType = OverrideDisplayType;
+        result.Result = HintResult.ResultValue.IN_PROGRESS;
+        ResultsCan can = GameStateManager.GameFlow.CurFlow.GetCannedResult(HType, word);
+        if (can != null)
+        {
+            StartCoroutine(ProcessCannedResults(can));
+            return;
+        }
+        CheckForExistingResults();
+    }
 
     void OnComplete(Web_BingShell results, System.Object userParams, string query, string errorMsg, JsonRequest req)
     {

@@ -1,0 +1,12 @@
+/// <summary>
+/// A book title holding the common word.
+/// </summary>
+public class CwBookData : CommonWordData
+{
+    public string Author;
+
+    public override CwHintType CwType
+    {
+        get { return CwHintType.BOOK; }
+    }
+}
