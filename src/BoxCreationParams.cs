@@ -5,15 +5,15 @@ using UnityEngine;
 /// prefab and scale, and where the text sits.
 /// </summary>
 public class BoxCreationParams {
-	public ColoredBox Box;
-	public float TextScale;
-	public TextAnchor Anchor;
-	public Transform TextPrefab;       // prefab holding the TextMesh
+    public ColoredBox Box;
+    public float TextScale;
+    public TextAnchor Anchor;
+    public Transform TextPrefab;       // prefab holding the TextMesh
 
-	public BoxCreationParams(ColoredBox box, float textScale, TextAnchor anchor, Transform textPrefab) {
-		Box = box;
-		TextScale = textScale;
-		Anchor = anchor;
-		TextPrefab = textPrefab;
-	}
+    public BoxCreationParams(ColoredBox box, float textScale, TextAnchor anchor, Transform textPrefab) {
+        Box = box;
+        TextScale = textScale;
+        Anchor = anchor;
+        TextPrefab = textPrefab;
+    }
 }

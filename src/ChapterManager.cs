@@ -175,6 +175,8 @@ public class ChapterManager : MonoBehaviour
         }
         DontDestroyOnLoad(this);
         LoadAllChapters();
+        // The first chapter is current until one is begun.
+        mCurrent = mChapters[0];
     }
 
     void Start()
@@ -193,11 +195,6 @@ public class ChapterManager : MonoBehaviour
         for (int i = 0; i < ChapterFiles.Length; i++)
         {
             TextAsset xml = UnityEngine.Resources.Load(ChapterFolder + "/" + ChapterFiles[i], typeof(TextAsset)) as TextAsset;
-            if (xml == null)
-            {
-                Debug.LogError("Unable to load chapter " + ChapterFiles[i]);
-                continue;
-            }
             StreamReader reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(xml.text)));
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.XmlResolver = null;

@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 [System.Serializable]
 public class HintNoticeDescriptor {
-	public HintType HType;
-	public Transform Prefab;
-	public Texture Tex;
-	public bool Initialized;
+    public HintType HType;
+    public Transform Prefab;
+    public Texture Tex;
+    public bool Initialized;
 }

@@ -61,6 +61,8 @@ public abstract class ListOfWords
     /// </summary>
     public void ChooseWithoutDuplicates(string[] toChoose, int offset, int n, WordSubset subset, string[] lemmas)
     {
+        if (n <= 0)
+            return;
         double max = subset.Subset[subset.Subset.Count - 1].CumulativeFreq;
         for (int i = offset; i < offset + n; i++)
         {

@@ -11,63 +11,63 @@ using UnityEngine;
 /// </summary>
 public class MagnetController : MonoBehaviour
 {
-	public MagnetBehavior Behavior;
-	public MagnetGeometry Geometry;
-	public MagnetContents contents;
+    public MagnetBehavior Behavior;
+    public MagnetGeometry Geometry;
+    public MagnetContents contents;
 
-	void Awake()
-	{
-		// A magnet placed in the scene or built from a prefab finds its own mesh; one built by
-		// MagnetMaker already has these set.
-		if (Behavior == null)
-		{
-			Behavior = GetComponent<MagnetBehavior>();
-		}
-		if (Geometry == null)
-		{
-			Geometry = Behavior as MagnetGeometry;
-		}
-	}
+    void Awake()
+    {
+        // A magnet placed in the scene or built from a prefab finds its own mesh; one built by
+        // MagnetMaker already has these set.
+        if (Behavior == null)
+        {
+            Behavior = GetComponent<MagnetBehavior>();
+        }
+        if (Geometry == null)
+        {
+            Geometry = Behavior as MagnetGeometry;
+        }
+    }
 
-	/// <summary>
-	/// The contents as text, or null when the magnet shows something else.
-	/// </summary>
-	public MagnetTextContents textContents {
-		get {
-			return contents as MagnetTextContents;
-		}
-	}
+    /// <summary>
+    /// The contents as text, or null when the magnet shows something else.
+    /// </summary>
+    public MagnetTextContents textContents {
+        get {
+            return contents as MagnetTextContents;
+        }
+    }
 
-	public float magnetWidth { get { return Geometry.magnetWidth; } }
-	public float magnetHeight { get { return Geometry.magnetHeight; } }
-	public float magnetDepth { get { return Geometry.magnetDepth; } }
-	public Vector3 magnetSize { get { return Geometry.magnetSize; } }
+    public float magnetWidth { get { return Geometry.magnetWidth; } }
+    public float magnetHeight { get { return Geometry.magnetHeight; } }
+    public float magnetDepth { get { return Geometry.magnetDepth; } }
+    public Vector3 magnetSize { get { return Geometry.magnetSize; } }
 
-	/// <summary>
-	/// The transition state of the item wrapping this magnet. A bare magnet never transitions.
-	/// </summary>
-	public TransitionState transitState {
-		get {
-			InterfaceElement element = Geometry as InterfaceElement;
-			if (element == null)
-			{
-				return TransitionState.IDLE;
-			}
-			return element.transitState;
-		}
-	}
+    /// <summary>
+    /// The transition state of the item wrapping this magnet. A bare magnet never transitions.
+    /// </summary>
+    public TransitionState transitState {
+        get {
+            InterfaceElement element = Geometry as InterfaceElement;
+            if (element == null)
+            {
+                return TransitionState.IDLE;
+            }
+            return element.transitState;
+        }
+    }
 
-	public bool inTransition { get { return transitState != TransitionState.IDLE; } }
+    public bool inTransition { get { return transitState != TransitionState.IDLE; } }
 
-	/// <summary>
-	/// Called by the contents whenever they are attached or changed, so they take on the magnet's
-	/// gray state.
-	/// </summary>
-	public void OnContentsAssigned()
-	{
-		if (contents != null && Behavior != null)
-		{
-			contents.GrayedOut = Behavior.GrayedOut;
-		}
-	}
+    /// <summary>
+    /// Called by the contents whenever they are attached or changed, so they take on the magnet's
+    /// gray state.
+    /// </summary>
+    public void OnContentsAssigned()
+    {
+        if (contents != null && Behavior != null)
+        {
+            contents.GrayedOut = Behavior.GrayedOut;
+        }
+    }
 }

@@ -6,5 +6,5 @@ using UnityEngine;
 /// </summary>
 public class MagnetPuzzleController : MonoBehaviour
 {
-	public float TimeToOutline = 2.0f / 3.0f;   // seconds of holding before a held magnet is picked
+    public float TimeToOutline = 2.0f / 3.0f;   // seconds of holding before a held magnet is picked
 }

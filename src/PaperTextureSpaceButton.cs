@@ -54,6 +54,13 @@ public class PaperTextureSpaceButton : GestureReceiver {
 		                                  offTop - this.Collide.size.z * 0.5f);
 	}
 
+	/// <summary>
+	/// A tap on the unrolled paper's button rolls the paper out.
+	/// </summary>
+	public override void ReceiveTap(int fingerIndex, Vector2 fingerPos) {
+		this.ParentPaper.RollOut();
+	}
+
 	public virtual void EnableButton() {
 		FridgeFreezerInput.MakeOverride(this, null);
 

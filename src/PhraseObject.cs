@@ -19,8 +19,8 @@ public class PhraseObject
     public PhraseWord[] Words;
     public PhrasePrompt Prompt;
     /// <summary>
-    /// The prompt as a clue result; its Presentation is made by CreatePromptPresentation and
-    /// cleared when a game ends.
+    /// The prompt as a clue result, new for each puzzle; its Presentation is made by
+    /// CreatePromptPresentation and cleared when a game ends.
     /// </summary>
     public PromptResult PromptClue;
     /// <summary>
@@ -43,13 +43,17 @@ public class PhraseObject
     }
 
     /// <summary>
-    /// Every word is solved; a phrase without words counts as complete.
+    /// Every word is solved. A phrase without words (the mouse house) is never complete; its flow
+    /// ends the puzzle itself.
     /// </summary>
     public bool IsComplete
     {
-        get { return IsSolved(); }
+        get { return Words.Length > 0 && IsSolved(); }
     }
 
+    /// <summary>
+    /// No word is left unsolved; true for a phrase without words.
+    /// </summary>
     public bool IsSolved()
     {
         foreach (PhraseWord w in Words)
@@ -88,6 +92,7 @@ public class PhraseObject
     {
         Puzzle = puzzle;
         Prompt = PhrasePrompt.ParsePrompt(puzzle.prompt);
+        PromptClue = new PromptResult();
         Guesses.Clear();
 
         int n = puzzle.isEmpty ? 0 : puzzle.pword.Length;

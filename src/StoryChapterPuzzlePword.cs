@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// One phrase word of a puzzle: the answer, how its candidate list is built, its overrides and the
 /// clues recorded for it. The members after the XML ones are worked out by OnLoadComplete, except
-/// PuzzleFirstClue, which the running flow sets.
+/// PuzzleFirstClue, which the running flow sets, and PermittedClues, which asks the running flow.
 /// </summary>
 public class StoryChapterPuzzlePword
 {
@@ -81,15 +81,32 @@ public class StoryChapterPuzzlePword
     /// </summary>
     [XmlIgnore]
     public HintType[] CannedClueTypes;
-    /// <summary>
-    /// The clue types the flow may offer for this word: those that have recorded clues.
-    /// </summary>
-    [XmlIgnore]
-    public HintType[] PermittedClues;
     [XmlIgnore]
     public string[] AlternateSpellings;
     [XmlIgnore]
     public string[] EligibleInclusionList;
+
+    /// <summary>
+    /// The clue types the running flow may offer for this word: the types of its recorded clues
+    /// that the flow has equipped (all of them when no flow runs).
+    /// </summary>
+    [XmlIgnore]
+    public HintType[] PermittedClues
+    {
+        get
+        {
+            List<HintType> permitted = new List<HintType>();
+            if (CannedClueTypes == null)
+                return permitted.ToArray();
+            GameFlow flow = GameStateManager.instance == null ? null : GameStateManager.GameFlow.CurFlow;
+            foreach (HintType t in CannedClueTypes)
+            {
+                if (flow == null || flow.IsClueEquipped(t))
+                    permitted.Add(t);
+            }
+            return permitted.ToArray();
+        }
+    }
 
     public string SearchTerms
     {
@@ -131,7 +148,6 @@ public class StoryChapterPuzzlePword
                 AddType(types, HintType.WORD_NEWS_HINT);
         }
         CannedClueTypes = types.Count > 0 ? types.ToArray() : null;
-        PermittedClues = types.ToArray();
 
         if (string.IsNullOrEmpty(alternative_spell))
         {

@@ -7,5 +7,5 @@ using UnityEngine;
 [RequireComponent(typeof(MeshRenderer))]
 public class UpgradeStar : MonoBehaviour
 {
-	public Transform Tx { get { return transform; } }
+    public Transform Tx { get { return transform; } }
 }

@@ -62,12 +62,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The phone's screen: GAME_SCREEN_WIDTH, GAME_SCREEN_HEIGHT and GAME_SCREEN_DPI (defaults 640, 960, 326).
+    /// The phone's screen: GAME_SCREEN_WIDTH, GAME_SCREEN_HEIGHT and GAME_SCREEN_DPI (defaults 960, 640, 326: a phone held sideways).
     /// </summary>
     public static class Screen
     {
-        public static int width { get { return (int)Setting("GAME_SCREEN_WIDTH", 640f); } }
-        public static int height { get { return (int)Setting("GAME_SCREEN_HEIGHT", 960f); } }
+        public static int width { get { return (int)Setting("GAME_SCREEN_WIDTH", 960f); } }
+        public static int height { get { return (int)Setting("GAME_SCREEN_HEIGHT", 640f); } }
         public static float dpi { get { return Setting("GAME_SCREEN_DPI", 326f); } }
 
         static float Setting(string name, float fallback)

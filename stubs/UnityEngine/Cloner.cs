@@ -104,6 +104,32 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// As Unity's serializer does for a new component: serialized fields of array, List and
+        /// [Serializable] class types are never null, but empty or new.
+        /// </summary>
+        internal static void FillSerializedDefaults(object obj, Type type, Type stop, int depth)
+        {
+            for (Type t = type; t != null && t != stop && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(InstanceFields))
+                {
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.GetValue(obj) != null) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || !IsSerializable(ft)) continue;
+                    if (ft.IsArray) f.SetValue(obj, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType) f.SetValue(obj, Activator.CreateInstance(ft));
+                    else if (depth < MaxDepth && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        object value = Activator.CreateInstance(ft, true);
+                        FillSerializedDefaults(value, ft, typeof(object), depth + 1);
+                        f.SetValue(obj, value);
+                    }
+                }
+            }
+        }
+
         object CopyValue(object value, Type type, bool serialized, int depth)
         {
             if (value == null) return null;

@@ -69,6 +69,7 @@ namespace UnityEngine
                     if (t != null && GetComponent(t) == null) AddComponent(t);
             }
             Component c = (Component)Activator.CreateInstance(type, true);
+            if (c is MonoBehaviour) Cloner.FillSerializedDefaults(c, type, typeof(MonoBehaviour), 0);
             Attach(c);
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb != null && activeInHierarchy) mb.Activate();

@@ -2,7 +2,7 @@
 //
 // Text measuring (the one place the stand-in sizes text; Renderer.bounds uses it):
 //   size    = characterSize * (fontSize == 0 ? 10 : fontSize) / 10
-//   width   = (characters in the longest line) * 0.5 * size
+//   width   = (characters in the longest line, trailing spaces left out as they draw nothing) * 0.5 * size
 //   height  = size * (1 + (lines - 1) * lineSpacing)      (lines are split at '\n')
 // in local units. The anchor places this box around the transform's local origin (Upper: top
 // edge at y = 0, Middle: centred on y = 0, Lower: bottom edge at y = 0; Left: left edge at
@@ -34,7 +34,7 @@ namespace UnityEngine
             float size = characterSize * (fontSize == 0 ? 10 : fontSize) / 10f;
             string[] lines = text.Split('\n');
             int longest = 0;
-            foreach (string line in lines) if (line.Length > longest) longest = line.Length;
+            foreach (string line in lines) longest = System.Math.Max(longest, line.TrimEnd(' ').Length);
             return new Vector2(longest * 0.5f * size, size * (1f + (lines.Length - 1) * lineSpacing));
         }
 
