@@ -78,6 +78,28 @@ public static partial class StartupScene
     /// </summary>
     public static void Describe(TextWriter screen)
     {
+        RollingPaper paper = ChapterManager.instance == null ? null : ChapterManager.Viewer.MenuPaper;
+        if (paper != null && paper.gameObject.activeInHierarchy)
+        {
+            screen.WriteLine("menu paper" + (paper.isBusy ? " rolling" : " unrolled"));
+        }
+        foreach (StoryArrow arrow in Object.FindObjectsOfType(typeof(StoryArrow)))
+        {
+            Vector3 at = Camera.main.WorldToScreenPoint(arrow.transform.position);
+            screen.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0}, {1:0}) {2}", at.x, at.y, arrow.name));
+        }
+        foreach (StoryPanel panel in Object.FindObjectsOfType(typeof(StoryPanel)))
+        {
+            screen.WriteLine("story panel: " + panel.ResourceName);
+        }
+        foreach (RootHintPresentation preso in Object.FindObjectsOfType(typeof(RootHintPresentation)))
+        {
+            screen.WriteLine("presentation: " + preso.GetType().Name + (preso == FridgeHintInput.HintListener.ActiveHint ? " (active)" : ""));
+        }
+        if (FreezerInputHandler.instance != null && FreezerInputHandler.curList != null)
+        {
+            screen.WriteLine("freezer list: " + FreezerInputHandler.curList.name);
+        }
     }
 
     static void BuildCore()
@@ -110,6 +132,9 @@ public static partial class StartupScene
         import.Brands = WordList("Brands");
 
         SoundLibrary library = SceneObject("SoundLibrary").AddComponent<SoundLibrary>();
+        SoundResource tiles = new SoundResource();
+        tiles.name = "PlainTiles";
+        library.ResourceList = new SoundResource[] { tiles };
         SceneObject("AudioMixer").AddComponent<AudioMixer>().Library = library;
 
         SceneObject("BillingManager").AddComponent<BillingManager>();
@@ -187,6 +212,9 @@ public static partial class StartupScene
         button.Width = 1024;
         button.Height = 640;
         paper.Buttons = new PaperTextureSpaceButton[] { button };
+        iTweenPath rollOut = SceneObject("PaperRollOutPath", viewerGo.transform).AddComponent<iTweenPath>();
+        rollOut.pathName = "PaperRollOut";
+        rollOut.nodes = new List<Vector3> { Vector3.zero, new Vector3(-15f, 0f, 0f), new Vector3(-30f, 0f, 0f) };
 
         ChapterManager chapters = SceneObject("ChapterManager").AddComponent<ChapterManager>();
         chapters.Story = viewer;

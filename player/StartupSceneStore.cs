@@ -5,7 +5,479 @@ using UnityEngine;
 /// </summary>
 public static partial class StartupScene
 {
+    /// <summary>
+    /// The play effects the core's PlayAreaConstants and GameFlowManager point at.
+    /// </summary>
+    internal static ShootingStars sStars;
+    internal static ButterflySpawner sButterflies;
+    internal static ConfettiController sConfetti;
+    internal static FlareOrbit[] sFlares;
+    internal static CoinFlare sCoinFlare;
+
+    /// <summary>
+    /// The economy's lazy loads: hearts before a chapter begins, the store afterwards.
+    /// </summary>
+    internal static LazyLoadResource[] sStoreEarlyLoads;
+    internal static LazyLoadResource[] sStoreLateLoads;
+
+    /// <summary>
+    /// Size of a store icon's magnet (x wide, y deep, z high).
+    /// </summary>
+    static readonly Vector3 StoreIconSize = new Vector3(1f, 0.1f, 1f);
+
+    /// <summary>
+    /// One purchase level of a store item: its cost and what it does.
+    /// </summary>
+    static EquipmentType.PurchaseLevel Level(int cost, string description)
+    {
+        EquipmentType.PurchaseLevel level = new EquipmentType.PurchaseLevel();
+        level.Cost = cost;
+        level.Description = description;
+        return level;
+    }
+
+    static ClueEquipmentType Clue(HintType type, int cost, string description)
+    {
+        ClueEquipmentType clue = new ClueEquipmentType();
+        clue.ClueT = type;
+        clue.PurchaseLevels = new EquipmentType.PurchaseLevel[] { Level(cost, description) };
+        return clue;
+    }
+
+    static PowerEquipmentType Power(PowerType type, params EquipmentType.PurchaseLevel[] levels)
+    {
+        PowerEquipmentType power = new PowerEquipmentType();
+        power.PowerT = type;
+        power.PurchaseLevels = levels;
+        return power;
+    }
+
+    static BankEquipmentType BankItem(BankPurchaseType type, params EquipmentType.PurchaseLevel[] levels)
+    {
+        BankEquipmentType item = new BankEquipmentType();
+        item.BankT = type;
+        item.PurchaseLevels = levels;
+        return item;
+    }
+
+    /// <summary>
+    /// A blank drawn object of the given size: a mesh whose bounds are that size, and its renderer
+    /// with a plain material.
+    /// </summary>
+    static GameObject StoreMesh(GameObject go, Vector3 size)
+    {
+        Mesh mesh = new Mesh();
+        mesh.vertices = new Vector3[] { size * -0.5f, size * 0.5f };
+        go.AddComponent<MeshFilter>().sharedMesh = mesh;
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        return go;
+    }
+
+    /// <summary>
+    /// A tap area child: a box collider and the element that owns it.
+    /// </summary>
+    static T StoreTapArea<T>(string name, Transform parent) where T : ResourcePurchaseElement
+    {
+        GameObject go = SceneObject(name, parent);
+        go.AddComponent<BoxCollider>();
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// A plain store box prefab of the given size (x wide, y deep, z high).
+    /// </summary>
+    static ColoredBox StoreBox(string name, Vector3 size)
+    {
+        ColoredBox box = StoreMesh(Prefab(name), size).AddComponent<ColoredBox>();
+        box.ScaleProperty = size;
+        box.ColorProperty = Color.white;
+        return box;
+    }
+
+    /// <summary>
+    /// A store icon prefab: the icon behaviour over a box magnet that redirects its gestures to the
+    /// icon and holds the item's image.
+    /// </summary>
+    static T StoreIconPrefab<T>(string name) where T : StoreIcon
+    {
+        GameObject icon = Prefab(name);
+        Vector3 size = StoreIconSize;
+        ColoredBox box = StoreMesh(SceneObject("Magnet", icon.transform), size).AddComponent<ColoredBox>();
+        box.ScaleProperty = size;
+        box.ColorProperty = Color.white;
+        BoxCollider collider = box.gameObject.AddComponent<BoxCollider>();
+        collider.size = size;
+        box.gameObject.AddComponent<RedirectGestureReceiver>();
+        MagnetController controller = box.gameObject.AddComponent<MagnetController>();
+        GameObject image = StoreMesh(SceneObject("Image", box.transform), new Vector3(size.x, 0f, size.z));
+        MagnetImageContents contents = image.AddComponent<MagnetImageContents>();
+        contents.ImageObj = image;
+        contents.ParentMagnet = controller;
+        T t = icon.AddComponent<T>();
+        t.Magnet = box;
+        PurchaseIcon purchase = t as PurchaseIcon;
+        if (purchase != null)
+        {
+            purchase.PurchaseCollider = collider;
+        }
+        return t;
+    }
+
+    /// <summary>
+    /// A particle system child, emitting nothing until used.
+    /// </summary>
+    static ParticleSystem StoreParticles(string name, Transform parent)
+    {
+        return SceneObject(name, parent).AddComponent<ParticleSystem>();
+    }
+
+    /// <summary>
+    /// An equipment inventory with its framed slot background.
+    /// </summary>
+    static EquipmentInventory Inventory(string label, int slots, Transform parent)
+    {
+        EquipmentInventory inv = SceneObject(label + "Inventory", parent).AddComponent<EquipmentInventory>();
+        inv.Label = label;
+        inv.StartingSlotCount = slots;
+        GameObject back = StoreMesh(SceneObject("Background", inv.transform), Vector3.zero);
+        back.AddComponent<ScaleAppearDisappear>();
+        inv.Background = back.AddComponent<StoreInventoryBackground>();
+        return inv;
+    }
+
+    /// <summary>
+    /// A store front's presentation on the fridge.
+    /// </summary>
+    static StorePresentation StoreFrontPresentation(StoreFront front, int rows, int perRow, EquipmentInventory inv, Transform parent)
+    {
+        StorePresentation preso = SceneObject(StoreManager.FrontName(front) + "Presentation", parent).AddComponent<StorePresentation>();
+        preso.Front = front;
+        preso.IconRows = rows;
+        preso.IconsPerRow = perRow;
+        preso.Inventory = inv;
+        return preso;
+    }
+
     static void BuildStore()
     {
+        // Hearts, with their regeneration, sound icons and tap area.
+        GameObject heartsGo = SceneObject("HeartManager");
+        HeartManager hearts = heartsGo.AddComponent<HeartManager>();
+        hearts.UseCluePower = true;
+        hearts.HeartSpacingSh = 0.5f;
+        hearts.HeartInFrontSpacing = 0.2f;
+        hearts.HRegen = SceneObject("HeartRegen", heartsGo.transform).AddComponent<HeartRegen>();
+        hearts.PurchaseCollider = StoreTapArea<HeartPurchaseElement>("HeartPurchase", heartsGo.transform);
+        SoundIcons sounds = SceneObject("SoundIcons", heartsGo.transform).AddComponent<SoundIcons>();
+        sounds.SfxIcon = StoreMesh(SceneObject("SfxIcon", sounds.transform), Vector3.one).transform;
+        sounds.MusicIcon = StoreMesh(SceneObject("MusicIcon", sounds.transform), Vector3.one).transform;
+        hearts.SndIcons = sounds;
+        hearts.BreakerHeartPrefab = BreakerHeart();
+
+        // Clue power, shown beside the hearts.
+        GameObject cluesGo = SceneObject("CluePowerManager");
+        CluePowerManager clues = cluesGo.AddComponent<CluePowerManager>();
+        clues.Hearts = hearts;
+        clues.CluePowerIcon = StoreMesh(SceneObject("CluePowerIcon", cluesGo.transform), Vector3.one).transform;
+        clues.PurchaseCollider = StoreTapArea<CluePowerPurchaseElement>("CluePowerPurchase", cluesGo.transform);
+        clues.CoinsPurchase = StoreTapArea<BuyCoinsPurchaseElement>("CoinsPurchase", cluesGo.transform);
+        hearts.CpMgr = clues;
+
+        // The bank and its items.
+        GameObject bankGo = SceneObject("BankManager");
+        BankManager bank = bankGo.AddComponent<BankManager>();
+        bank.StartingMoney = 20;
+        bank.CoinNormalizedRadius = 1f;
+        bank.DollarDropper = StoreParticles("DollarDropper", bankGo.transform);
+        bank.CoinPrefabTx = StoreMesh(Prefab("Coin"), new Vector3(1f, 0.1f, 1f)).transform;
+        bank.BankEquipment = new BankEquipmentType[] {
+            BankItem(BankPurchaseType.EXPAND_CLUE_STORE, Level(50, "One more clue slot")),
+            BankItem(BankPurchaseType.EXPAND_POWER_STORE, Level(50, "One more power slot"), Level(100, "Another power slot")),
+            BankItem(BankPurchaseType.EXPAND_BANK_STORE, Level(75, "More bank items")),
+        };
+        bank.AvailabilityOrder = new BankPurchaseType[] {
+            BankPurchaseType.EXPAND_CLUE_STORE, BankPurchaseType.EXPAND_POWER_STORE, BankPurchaseType.EXPAND_BANK_STORE
+        };
+        bank.StartingAvailabilityCount = 3;
+        bank.Purchases = new BankManager.BankPurchaseDescriptor[bank.AvailabilityOrder.Length];
+        for (int i = 0; i < bank.Purchases.Length; ++i)
+        {
+            bank.Purchases[i] = new BankManager.BankPurchaseDescriptor();
+            bank.Purchases[i].BType = bank.AvailabilityOrder[i];
+            bank.Purchases[i].Tex = new Texture2D(2, 2);
+        }
+
+        // The store, its two inventories and its presentations.
+        GameObject storeGo = SceneObject("StoreManager");
+        StoreManager store = storeGo.AddComponent<StoreManager>();
+        EquipmentInventory clueInv = Inventory("Clues", 3, storeGo.transform);
+        EquipmentInventory powerInv = Inventory("Powers", 2, storeGo.transform);
+        store.EquipProperties.CluesInventory = clueInv;
+        store.EquipProperties.PowersInventory = powerInv;
+        store.EquipProperties.BoundaryHeightSh = 1f;
+        store.EquipProperties.IconZoomTime = 0.3f;
+        store.EquipProperties.SelectedIcon_ZoomHeight = 0.5f;
+        store.FreezerRepository = SceneObject("FreezerStoreRepository", storeGo.transform).AddComponent<FreezerStoreRepository>();
+        // Only the power front is laid out (by the store repository's load); the clue and bank
+        // fronts wait unshown.
+        store.CluePresentation = StoreFrontPresentation(StoreFront.CLUES, 2, 4, clueInv, storeGo.transform);
+        store.CluePresentation.gameObject.SetActive(false);
+        store.PowerPresentation = StoreFrontPresentation(StoreFront.POWERS, 2, 3, powerInv, storeGo.transform);
+        store.BankPresentation = StoreFrontPresentation(StoreFront.BANK, 1, 3, null, storeGo.transform);
+        store.BankPresentation.gameObject.SetActive(false);
+        store.MAX_UPGRADE_LEVEL = 3;
+        StoreManager.PresentationProperties props = store.PresentationProps;
+        props.UseDescription = SceneObject("UseDescription", storeGo.transform).AddComponent<StoreItemDescription>();
+        props.UpgradeDescription = SceneObject("UpgradeDescription", storeGo.transform).AddComponent<StoreItemDescription>();
+        props.CostStarScale = 1f;
+        props.Description_RegionSpacingSh = 1f;
+        props.Bank_RegionSpacingSh = 1f;
+        props.Equipment_RegionSpacingSh = 1f;
+        props.DescriptionTransitTime = 0.5f;
+        props.SecondDescriptionDelay = 1f;
+        props.FridgeTransitInTime = 0.5f;
+        props.FridgeTransitOutTime = 0.5f;
+        props.FridgeAverageSinkVelocity = 10f;
+        StoreManager.StorePrefabs prefabs = store.Store_Prefabs;
+        prefabs.EquipBox = StoreBox("EquipBox", StoreIconSize);
+        prefabs.PurchaseBox = StoreBox("PurchaseBox", StoreIconSize);
+        prefabs.EquipIcon = StoreIconPrefab<EquipmentIcon>("EquipIcon");
+        GameObject slot = SceneObject("EquipCollider", prefabs.EquipIcon.transform);
+        slot.AddComponent<BoxCollider>().isTrigger = true;
+        prefabs.EquipIcon.EquipCollider = slot.AddComponent<EquipmentCollider>();
+        prefabs.PIcon = StoreIconPrefab<PurchaseIcon>("PurchaseIcon");
+        prefabs.HeartIcon = StoreIconPrefab<HeartPurchaseIcon>("HeartPurchaseIcon");
+        prefabs.Star = StoreMesh(Prefab("UpgradeStar"), new Vector3(1f, 0.05f, 1f)).AddComponent<UpgradeStar>();
+        prefabs.UpgradeHeart = StoreMesh(Prefab("UpgradeHeart"), HeartManager.HEART_SIZE).transform;
+        prefabs.EmptyTexture = new Texture2D(2, 2);
+        prefabs.StarTexture = new Texture2D(2, 2);
+        prefabs.StarEmptyTexture = new Texture2D(2, 2);
+        prefabs.UnimplementedTexture = new Texture2D(2, 2);
+        prefabs.ShopImage = new Texture2D(2, 2);
+        prefabs.NoHeartsImage = new Texture2D(2, 2);
+        prefabs.HasHeartsImage = new Texture2D(2, 2);
+        prefabs.CluePowerInvestigateImage = new Texture2D(2, 2);
+        prefabs.BuyCoinsImage = new Texture2D(2, 2);
+        prefabs.MainMenuImage = new Texture2D(2, 2);
+        prefabs.MuteSfx = new Texture2D(2, 2);
+        prefabs.UnmuteSfx = new Texture2D(2, 2);
+        prefabs.MuteMusic = new Texture2D(2, 2);
+        prefabs.UnmuteMusic = new Texture2D(2, 2);
+
+        store.DragAttribs = StoreDrag(storeGo.transform);
+
+        // Powers: one entry per power type; the heart is bought again and again at level 1's cost.
+        GameObject powersGo = SceneObject("PowerManager");
+        PowerManager powers = powersGo.AddComponent<PowerManager>();
+        powers.Inventory = powerInv;
+        powers.PowerEquipment = new PowerEquipmentType[] {
+            Power(PowerType.HEART_PURCHASE, Level(10, "One more heart for this puzzle")),
+            Power(PowerType.PART_OF_SPEECH, Level(20, "Shows the part of speech of the first word"),
+                  Level(40, "Shows the part of speech of two words"), Level(80, "Shows the part of speech of three words")),
+            Power(PowerType.EXTRA_CLUE_POWER, Level(25, "One more clue power at the start of a puzzle"),
+                  Level(50, "One more clue power for every solved word"), Level(100, "Two more clue power at the start of a puzzle")),
+            Power(PowerType.BUTTERFLIES, Level(15, "Butterflies gather"), Level(30, "More butterflies gather"),
+                  Level(60, "Butterflies fly out after a solve")),
+            Power(PowerType.SHOOTING_STARS, Level(15, "A shooting star on a solved word"), Level(30, "Two shooting stars"),
+                  Level(60, "Three shooting stars")),
+            Power(PowerType.CONFETTI, Level(10, "Two kinds of confetti"), Level(20, "Three kinds of confetti"),
+                  Level(40, "Four kinds of confetti")),
+        };
+        powers.AvailabilityOrder = new PowerType[powers.PowerEquipment.Length];
+        powers.Powers = new PowerManager.PowerDescriptor[powers.PowerEquipment.Length];
+        for (int i = 0; i < powers.PowerEquipment.Length; ++i)
+        {
+            powers.AvailabilityOrder[i] = powers.PowerEquipment[i].PowerT;
+            powers.Powers[i] = new PowerManager.PowerDescriptor();
+            powers.Powers[i].PType = powers.PowerEquipment[i].PowerT;
+            powers.Powers[i].Tex = new Texture2D(2, 2);
+        }
+        powers.StartingAvailabilityCount = powers.AvailabilityOrder.Length;
+
+        // Clues: one entry per word clue type the puzzles offer.
+        GameObject hintsGo = SceneObject("HintFactory");
+        HintFactory hints = hintsGo.AddComponent<HintFactory>();
+        hints.Inventory = clueInv;
+        hints.HintEquipment = new ClueEquipmentType[] {
+            Clue(HintType.WORD_TWITTER_SEARCH, 0, "Tweets that use the word"),
+            Clue(HintType.WORD_WEB_SEARCH, 10, "A web page about the word"),
+            Clue(HintType.WORD_IMAGE_SEARCH, 15, "A picture of the word"),
+            Clue(HintType.WORD_NEWS_HINT, 15, "A news story with the word"),
+            Clue(HintType.WORD_WIKI_SEARCH, 20, "An encyclopedia entry for the word"),
+            Clue(HintType.WORD_COMMON_HINT, 20, "A song title with the word"),
+            Clue(HintType.WORD_HACKER_HINT, 25, "Hacker jargon for the word"),
+        };
+        hints.AvailabilityOrder = new HintType[hints.HintEquipment.Length];
+        for (int i = 0; i < hints.HintEquipment.Length; ++i)
+        {
+            hints.AvailabilityOrder[i] = hints.HintEquipment[i].ClueT;
+        }
+        hints.StartingAvailabilityCount = hints.AvailabilityOrder.Length;
+        hints.HackerClueCan = hintsGo.AddComponent<CannedHackerClues>();
+        hints.ImageDownloadErrorTex = new Texture2D(2, 2);
+
+        BuildStoreEffects();
+
+        sStoreEarlyLoads = new LazyLoadResource[] { hearts };
+        sStoreLateLoads = new LazyLoadResource[] { store, store.FreezerRepository };
+        foreach (GameObject go in sAwakeOrder)
+        {
+            LazyLoadManager lazy = go.GetComponent<LazyLoadManager>();
+            if (lazy != null)
+            {
+                lazy.EarlyResources = StoreLoads(lazy.EarlyResources, sStoreEarlyLoads);
+                lazy.LateResources = StoreLoads(lazy.LateResources, sStoreLateLoads);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The core's lazy loads followed by the economy's.
+    /// </summary>
+    static LazyLoadResource[] StoreLoads(LazyLoadResource[] core, LazyLoadResource[] mine)
+    {
+        LazyLoadResource[] all = new LazyLoadResource[core.Length + mine.Length];
+        core.CopyTo(all, 0);
+        mine.CopyTo(all, core.Length);
+        return all;
+    }
+
+    /// <summary>
+    /// Dragging an owned item onto an inventory slot: the drag collider and the item's display,
+    /// both shown only during a drag.
+    /// </summary>
+    static StoreManager.DragAttributes StoreDrag(Transform parent)
+    {
+        StoreManager.DragAttributes drag = new StoreManager.DragAttributes();
+        drag.DisplayAlpha = 0.6f;
+        drag.DisplayHeight = 1f;
+        drag.DisplayAboveFingerSh = 5f;
+        drag.EquipActivationColor = Color.green;
+
+        GameObject colliderGo = SceneObject("EquipDragCollider", parent);
+        colliderGo.AddComponent<BoxCollider>().isTrigger = true;
+        colliderGo.AddComponent<Rigidbody>().useGravity = false;
+        EquipDragCollider collider = drag.DragCollider = colliderGo.AddComponent<EquipDragCollider>();
+        collider.Tx = colliderGo.transform;
+
+        GameObject displayGo = StoreMesh(SceneObject("EquipDragDisplay", parent), StoreIconSize);
+        EquipDragDisplay display = drag.DragDisplay = displayGo.AddComponent<EquipDragDisplay>();
+        display.Tx = displayGo.transform;
+        ColoredBox box = displayGo.AddComponent<ColoredBox>();
+        box.ScaleProperty = StoreIconSize;
+        box.ColorProperty = Color.white;
+        display.Magnet = displayGo.AddComponent<MagnetController>();
+        GameObject image = StoreMesh(SceneObject("Image", displayGo.transform), new Vector3(StoreIconSize.x, 0f, StoreIconSize.z));
+        display.Img = image.AddComponent<MagnetImageContents>();
+        display.Img.ImageObj = image;
+        display.Img.ParentMagnet = display.Magnet;
+        display.DragCo = collider;
+        collider.DragDisplay = display;
+
+        colliderGo.SetActive(false);
+        displayGo.SetActive(false);
+        return drag;
+    }
+
+    /// <summary>
+    /// The heart that breaks apart: a whole heart that is swapped for its pieces on a wrong guess.
+    /// </summary>
+    static Transform BreakerHeart()
+    {
+        Vector3 size = HeartManager.HEART_SIZE;
+        Transform whole = StoreMesh(Prefab("WholeHeart"), size).transform;
+
+        GameObject broken = Prefab("BrokenHeart");
+        HeartBreakupOrder order = broken.AddComponent<HeartBreakupOrder>();
+        for (int i = 0; i < 4; ++i)
+        {
+            GameObject piece = StoreMesh(SceneObject("Piece" + i, broken.transform), size * 0.5f);
+            piece.transform.localPosition = new Vector3((i % 2 - 0.5f) * size.x * 0.5f, 0f, (i / 2 - 0.5f) * size.z * 0.5f);
+            piece.AddComponent<Rigidbody>();
+        }
+        order.CalculateOrder(Vector3.back);
+
+        GameObject breaker = Prefab("BreakerHeart");
+        FallApartHeart fah = breaker.AddComponent<FallApartHeart>();
+        Transform heartTx = StoreMesh(SceneObject("Heart", breaker.transform), size).transform;
+        fah.HeartTx = heartTx;
+        fah.WholeHeartPrefab = whole;
+        fah.BreakupHeartPrefab = broken.transform;
+        return breaker.transform;
+    }
+
+    /// <summary>
+    /// Confetti, shooting stars, butterflies and flares, set on the core's PlayAreaConstants and
+    /// GameFlowManager.
+    /// </summary>
+    static void BuildStoreEffects()
+    {
+        GameObject confettiGo = SceneObject("Confetti");
+        ConfettiController confetti = sConfetti = confettiGo.AddComponent<ConfettiController>();
+        confetti.ConfettiSystems = new ParticleSystem[4];
+        for (int i = 0; i < confetti.ConfettiSystems.Length; ++i)
+        {
+            confetti.ConfettiSystems[i] = StoreParticles("Confetti" + i, confettiGo.transform);
+        }
+
+        GameObject starsGo = SceneObject("ShootingStars");
+        ShootingStars stars = sStars = starsGo.AddComponent<ShootingStars>();
+        stars.AllStars = new ParticleSystem[4];
+        for (int i = 0; i < stars.AllStars.Length; ++i)
+        {
+            stars.AllStars[i] = StoreParticles("Stars" + i, starsGo.transform);
+        }
+        stars.Hearts = StoreParticles("Hearts", starsGo.transform);
+        stars.InvisoHearts = StoreParticles("InvisoHearts", starsGo.transform);
+        stars.CollisionPlane = SceneObject("CollisionPlane", starsGo.transform).transform;
+
+        GameObject butterfliesGo = SceneObject("ButterflySpawner");
+        ButterflySpawner butterflies = sButterflies = butterfliesGo.AddComponent<ButterflySpawner>();
+        GameObject butterfly = Prefab("Butterfly");
+        ButterflyPath path = butterfly.AddComponent<ButterflyPath>();
+        path.Butterfly = StoreMesh(SceneObject("Wings", butterfly.transform), new Vector3(0.5f, 0f, 0.5f)).transform;
+        path.Brend = path.Butterfly.GetComponent<Renderer>();
+        path.Scale = Vector3.one;
+        butterflies.ButterflyPrefab = path;
+        butterflies.Species = new ButterflySpecies[3];
+        for (int i = 0; i < butterflies.Species.Length; ++i)
+        {
+            ButterflySpecies species = butterflies.Species[i] = new ButterflySpecies();
+            species.ButterflyName = "Butterfly" + (i + 1);
+            species.DiffuseTex = new Texture2D(2, 2);
+            species.NormalTex = new Texture2D(2, 2);
+            species.Size = new Vector3(0.5f, 0.5f, 0.5f);
+            species.SpawnInterval = 1f;
+        }
+        butterflies.MoveUnitsPerSecond = 2f;
+        butterflies.CenterSpawnInTime = 1f;
+        butterflies.SpawnInterval = 1f;
+        butterflies.SpecialSpawnInterval = 0.5f;
+        butterflies.LookTime = 0.2f;
+        butterflies.KillTime = 1f;
+
+        GameObject flaresGo = SceneObject("Flares");
+        sFlares = new FlareOrbit[2];
+        for (int i = 0; i < sFlares.Length; ++i)
+        {
+            GameObject flare = SceneObject("Flare" + i, flaresGo.transform);
+            sFlares[i] = flare.AddComponent<FlareOrbit>();
+            sFlares[i].Flare = flare.AddComponent<LensFlare>();
+        }
+        GameObject coinFlare = SceneObject("CoinFlare", flaresGo.transform);
+        sCoinFlare = coinFlare.AddComponent<CoinFlare>();
+        sCoinFlare.Flare = coinFlare.AddComponent<LensFlare>();
+        sCoinFlare.OrbitRadius = 0.5f;
+        sCoinFlare.NumOrbits = 2f;
+        sCoinFlare.ShowTime = 2f;
+        sCoinFlare.MaxBrightness = 1f;
+        sCoinFlare.FlareInTime = 0.25f;
+        sCoinFlare.FlareOutTime = 0.25f;
+
+        sArea.FlareSettings.Flares = sFlares;
+        sArea.FlareSettings.Coin = sCoinFlare;
+        sArea.StarsObject = stars;
+        sArea.ButterflySpawnerObject = butterflies;
+        sFlowManager.PuzzleSolvedConfetti = confetti;
     }
 }

@@ -574,8 +574,7 @@ public class HintCache
         {
             foreach ( HintResult hr in Results )
             {
-                if ( ( hr.HType == hType ) && ( hr.IndexOfType == indexOfType ) &&
-                    ( hr.Result == HintResult.ResultValue.SUCCESS ) )
+                if ( ( hr.HType == hType ) && ( hr.IndexOfType == indexOfType )  )
                 {
                     hr.isActiveHint = true;
                     break;

@@ -48,6 +48,7 @@ public class HintImageMagnet : HintMagnet
         img.Magnet = mc.Behavior;
         img.Tex = tex;
         mc.GetComponentInChildren<MagnetImageContents>().SetImage(tex);
+        img.SetupSink();
         img.mSetupComplete = true;
         FridgeFreezerInput.MakeInteractive(img, FridgeFreezerInput.INTERACTIVE_LAYER.TAP_GESTURE);
         return img;
