@@ -315,6 +315,9 @@ public static partial class StartupScene
         hints.StartingAvailabilityCount = hints.AvailabilityOrder.Length;
         hints.HackerClueCan = hintsGo.AddComponent<CannedHackerClues>();
         hints.ImageDownloadErrorTex = new Texture2D(2, 2);
+        hints.WebSearchP.SolutionPoolSize = 5;
+        hints.WebSearchP.RelevanceThreshold = 1f;
+        hints.WebSearchP.SelectionRelevanceMinimum = 1f;
 
         BuildStoreEffects();
 

@@ -574,7 +574,8 @@ public class HintCache
         {
             foreach ( HintResult hr in Results )
             {
-                if ( ( hr.HType == hType ) && ( hr.IndexOfType == indexOfType )  )
+                if ( ( hr.HType == hType ) && ( hr.IndexOfType == indexOfType ) &&
+                    ( hr.Result == HintResult.ResultValue.SUCCESS ) )
                 {
                     hr.isActiveHint = true;
                     break;

@@ -105,6 +105,7 @@ public class PhraseObject
             w.Parent = this;
             w.PhraseIndex = i;
             w.StoryWord = pw;
+            w.AssembleCannedResults();
             w.PartOfSpeech = pw.pos;
             Words[i] = w;
             w.Text = pw.solution;

@@ -158,6 +158,11 @@ public abstract class RootHintPresentation : HintPresentationContainer
     public override void OnPresentationActivated()
     {
         mIsActivePreso = true;
+        // The word's clue shown on the fridge is its active clue, so paging to another one keeps it.
+        if (OwnerWord != null && SetToActiveHint)
+        {
+            OwnerWord.Hints.ActivateHintResult(this);
+        }
         base.OnPresentationActivated();
     }
 

@@ -140,12 +140,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A GameObject with a MeshFilter, a MeshRenderer and the matching collider.</summary>
+        /// <summary>A GameObject with a MeshFilter, a MeshRenderer with the default material and the matching collider.</summary>
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             GameObject go = new GameObject(type.ToString());
             go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Default-Diffuse"));
             if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>().radius = 0.5f;
             else go.AddComponent<BoxCollider>();
             return go;
