@@ -6,21 +6,6 @@ using UnityEngine;
 public static partial class StartupScene
 {
     /// <summary>
-    /// The play effects the core's PlayAreaConstants and GameFlowManager point at.
-    /// </summary>
-    internal static ShootingStars sStars;
-    internal static ButterflySpawner sButterflies;
-    internal static ConfettiController sConfetti;
-    internal static FlareOrbit[] sFlares;
-    internal static CoinFlare sCoinFlare;
-
-    /// <summary>
-    /// The economy's lazy loads: hearts before a chapter begins, the store afterwards.
-    /// </summary>
-    internal static LazyLoadResource[] sStoreEarlyLoads;
-    internal static LazyLoadResource[] sStoreLateLoads;
-
-    /// <summary>
     /// Size of a store icon's magnet (x wide, y deep, z high).
     /// </summary>
     static readonly Vector3 StoreIconSize = new Vector3(1f, 0.1f, 1f);
@@ -28,7 +13,7 @@ public static partial class StartupScene
     /// <summary>
     /// One purchase level of a store item: its cost and what it does.
     /// </summary>
-    static EquipmentType.PurchaseLevel Level(int cost, string description)
+    static EquipmentType.PurchaseLevel StoreLevel(int cost, string description)
     {
         EquipmentType.PurchaseLevel level = new EquipmentType.PurchaseLevel();
         level.Cost = cost;
@@ -36,15 +21,15 @@ public static partial class StartupScene
         return level;
     }
 
-    static ClueEquipmentType Clue(HintType type, int cost, string description)
+    static ClueEquipmentType StoreClue(HintType type, int cost, string description)
     {
         ClueEquipmentType clue = new ClueEquipmentType();
         clue.ClueT = type;
-        clue.PurchaseLevels = new EquipmentType.PurchaseLevel[] { Level(cost, description) };
+        clue.PurchaseLevels = new EquipmentType.PurchaseLevel[] { StoreLevel(cost, description) };
         return clue;
     }
 
-    static PowerEquipmentType Power(PowerType type, params EquipmentType.PurchaseLevel[] levels)
+    static PowerEquipmentType StorePower(PowerType type, params EquipmentType.PurchaseLevel[] levels)
     {
         PowerEquipmentType power = new PowerEquipmentType();
         power.PowerT = type;
@@ -52,7 +37,7 @@ public static partial class StartupScene
         return power;
     }
 
-    static BankEquipmentType BankItem(BankPurchaseType type, params EquipmentType.PurchaseLevel[] levels)
+    static BankEquipmentType StoreBankItem(BankPurchaseType type, params EquipmentType.PurchaseLevel[] levels)
     {
         BankEquipmentType item = new BankEquipmentType();
         item.BankT = type;
@@ -84,13 +69,15 @@ public static partial class StartupScene
     }
 
     /// <summary>
-    /// A plain store box prefab of the given size (x wide, y deep, z high).
+    /// A plain store box of the given size (x wide, y deep, z high) on a blank mesh.
     /// </summary>
-    static ColoredBox StoreBox(string name, Vector3 size)
+    static ColoredBox StoreBox(GameObject go, Vector3 size)
     {
-        ColoredBox box = StoreMesh(Prefab(name), size).AddComponent<ColoredBox>();
+        ColoredBox box = StoreMesh(go, size).AddComponent<ColoredBox>();
         box.ScaleProperty = size;
         box.ColorProperty = Color.white;
+        box.MFilter = go.GetComponent<MeshFilter>();
+        box.ColorMeshAsset = box.GrayscaleMeshAsset = box.MFilter.sharedMesh;
         return box;
     }
 
@@ -102,9 +89,7 @@ public static partial class StartupScene
     {
         GameObject icon = Prefab(name);
         Vector3 size = StoreIconSize;
-        ColoredBox box = StoreMesh(SceneObject("Magnet", icon.transform), size).AddComponent<ColoredBox>();
-        box.ScaleProperty = size;
-        box.ColorProperty = Color.white;
+        ColoredBox box = StoreBox(SceneObject("Magnet", icon.transform), size);
         BoxCollider collider = box.gameObject.AddComponent<BoxCollider>();
         collider.size = size;
         box.gameObject.AddComponent<RedirectGestureReceiver>();
@@ -134,7 +119,7 @@ public static partial class StartupScene
     /// <summary>
     /// An equipment inventory with its framed slot background.
     /// </summary>
-    static EquipmentInventory Inventory(string label, int slots, Transform parent)
+    static EquipmentInventory StoreInventory(string label, int slots, Transform parent)
     {
         EquipmentInventory inv = SceneObject(label + "Inventory", parent).AddComponent<EquipmentInventory>();
         inv.Label = label;
@@ -191,27 +176,20 @@ public static partial class StartupScene
         bank.DollarDropper = StoreParticles("DollarDropper", bankGo.transform);
         bank.CoinPrefabTx = StoreMesh(Prefab("Coin"), new Vector3(1f, 0.1f, 1f)).transform;
         bank.BankEquipment = new BankEquipmentType[] {
-            BankItem(BankPurchaseType.EXPAND_CLUE_STORE, Level(50, "One more clue slot")),
-            BankItem(BankPurchaseType.EXPAND_POWER_STORE, Level(50, "One more power slot"), Level(100, "Another power slot")),
-            BankItem(BankPurchaseType.EXPAND_BANK_STORE, Level(75, "More bank items")),
+            StoreBankItem(BankPurchaseType.EXPAND_CLUE_STORE, StoreLevel(50, "One more clue slot")),
+            StoreBankItem(BankPurchaseType.EXPAND_POWER_STORE, StoreLevel(50, "One more power slot"), StoreLevel(100, "Another power slot")),
+            StoreBankItem(BankPurchaseType.EXPAND_BANK_STORE, StoreLevel(75, "More bank items")),
         };
         bank.AvailabilityOrder = new BankPurchaseType[] {
             BankPurchaseType.EXPAND_CLUE_STORE, BankPurchaseType.EXPAND_POWER_STORE, BankPurchaseType.EXPAND_BANK_STORE
         };
         bank.StartingAvailabilityCount = 3;
-        bank.Purchases = new BankManager.BankPurchaseDescriptor[bank.AvailabilityOrder.Length];
-        for (int i = 0; i < bank.Purchases.Length; ++i)
-        {
-            bank.Purchases[i] = new BankManager.BankPurchaseDescriptor();
-            bank.Purchases[i].BType = bank.AvailabilityOrder[i];
-            bank.Purchases[i].Tex = new Texture2D(2, 2);
-        }
 
         // The store, its two inventories and its presentations.
         GameObject storeGo = SceneObject("StoreManager");
         StoreManager store = storeGo.AddComponent<StoreManager>();
-        EquipmentInventory clueInv = Inventory("Clues", 3, storeGo.transform);
-        EquipmentInventory powerInv = Inventory("Powers", 2, storeGo.transform);
+        EquipmentInventory clueInv = StoreInventory("Clues", 3, storeGo.transform);
+        EquipmentInventory powerInv = StoreInventory("Powers", 2, storeGo.transform);
         store.EquipProperties.CluesInventory = clueInv;
         store.EquipProperties.PowersInventory = powerInv;
         store.EquipProperties.BoundaryHeightSh = 1f;
@@ -239,8 +217,8 @@ public static partial class StartupScene
         props.FridgeTransitOutTime = 0.5f;
         props.FridgeAverageSinkVelocity = 10f;
         StoreManager.StorePrefabs prefabs = store.Store_Prefabs;
-        prefabs.EquipBox = StoreBox("EquipBox", StoreIconSize);
-        prefabs.PurchaseBox = StoreBox("PurchaseBox", StoreIconSize);
+        prefabs.EquipBox = StoreBox(Prefab("EquipBox"), StoreIconSize);
+        prefabs.PurchaseBox = StoreBox(Prefab("PurchaseBox"), StoreIconSize);
         prefabs.EquipIcon = StoreIconPrefab<EquipmentIcon>("EquipIcon");
         GameObject slot = SceneObject("EquipCollider", prefabs.EquipIcon.transform);
         slot.AddComponent<BoxCollider>().isTrigger = true;
@@ -264,33 +242,34 @@ public static partial class StartupScene
         prefabs.MuteMusic = new Texture2D(2, 2);
         prefabs.UnmuteMusic = new Texture2D(2, 2);
 
-        store.DragAttribs = StoreDrag(storeGo.transform);
+        StoreDrag(store.DragAttribs, storeGo.transform);
 
         // Powers: one entry per power type; the heart is bought again and again at level 1's cost.
+        // The saved game and its prefs copy keep one level per entry but the one NONE entry
+        // (StoreManager.CollectPlayerData, PlayerData.LoadSettingsFromPlayerPrefs), which is never
+        // offered.
         GameObject powersGo = SceneObject("PowerManager");
         PowerManager powers = powersGo.AddComponent<PowerManager>();
         powers.Inventory = powerInv;
         powers.PowerEquipment = new PowerEquipmentType[] {
-            Power(PowerType.HEART_PURCHASE, Level(10, "One more heart for this puzzle")),
-            Power(PowerType.PART_OF_SPEECH, Level(20, "Shows the part of speech of the first word"),
-                  Level(40, "Shows the part of speech of two words"), Level(80, "Shows the part of speech of three words")),
-            Power(PowerType.EXTRA_CLUE_POWER, Level(25, "One more clue power at the start of a puzzle"),
-                  Level(50, "One more clue power for every solved word"), Level(100, "Two more clue power at the start of a puzzle")),
-            Power(PowerType.BUTTERFLIES, Level(15, "Butterflies gather"), Level(30, "More butterflies gather"),
-                  Level(60, "Butterflies fly out after a solve")),
-            Power(PowerType.SHOOTING_STARS, Level(15, "A shooting star on a solved word"), Level(30, "Two shooting stars"),
-                  Level(60, "Three shooting stars")),
-            Power(PowerType.CONFETTI, Level(10, "Two kinds of confetti"), Level(20, "Three kinds of confetti"),
-                  Level(40, "Four kinds of confetti")),
+            StorePower(PowerType.HEART_PURCHASE, StoreLevel(10, "One more heart for this puzzle")),
+            StorePower(PowerType.PART_OF_SPEECH, StoreLevel(20, "Shows the part of speech of the first word"),
+                  StoreLevel(40, "Shows the part of speech of two words"), StoreLevel(80, "Shows the part of speech of three words")),
+            StorePower(PowerType.EXTRA_CLUE_POWER, StoreLevel(25, "One more clue power at the start of a puzzle"),
+                  StoreLevel(50, "One more clue power for every solved word"), StoreLevel(100, "Two more clue power at the start of a puzzle")),
+            StorePower(PowerType.BUTTERFLIES, StoreLevel(15, "Butterflies"), StoreLevel(30, "More butterflies"),
+                  StoreLevel(60, "Butterflies after every solved puzzle")),
+            StorePower(PowerType.SHOOTING_STARS, StoreLevel(15, "A shooting star on a solved word"), StoreLevel(30, "Two shooting stars"),
+                  StoreLevel(60, "Three shooting stars")),
+            StorePower(PowerType.CONFETTI, StoreLevel(10, "Two kinds of confetti"), StoreLevel(20, "Three kinds of confetti"),
+                  StoreLevel(40, "Four kinds of confetti")),
+            StorePower(PowerType.NONE),
         };
-        powers.AvailabilityOrder = new PowerType[powers.PowerEquipment.Length];
-        powers.Powers = new PowerManager.PowerDescriptor[powers.PowerEquipment.Length];
-        for (int i = 0; i < powers.PowerEquipment.Length; ++i)
+        int offered = powers.PowerEquipment.Length - 1;
+        powers.AvailabilityOrder = new PowerType[offered];
+        for (int i = 0; i < offered; ++i)
         {
             powers.AvailabilityOrder[i] = powers.PowerEquipment[i].PowerT;
-            powers.Powers[i] = new PowerManager.PowerDescriptor();
-            powers.Powers[i].PType = powers.PowerEquipment[i].PowerT;
-            powers.Powers[i].Tex = new Texture2D(2, 2);
         }
         powers.StartingAvailabilityCount = powers.AvailabilityOrder.Length;
 
@@ -299,13 +278,13 @@ public static partial class StartupScene
         HintFactory hints = hintsGo.AddComponent<HintFactory>();
         hints.Inventory = clueInv;
         hints.HintEquipment = new ClueEquipmentType[] {
-            Clue(HintType.WORD_TWITTER_SEARCH, 0, "Tweets that use the word"),
-            Clue(HintType.WORD_WEB_SEARCH, 10, "A web page about the word"),
-            Clue(HintType.WORD_IMAGE_SEARCH, 15, "A picture of the word"),
-            Clue(HintType.WORD_NEWS_HINT, 15, "A news story with the word"),
-            Clue(HintType.WORD_WIKI_SEARCH, 20, "An encyclopedia entry for the word"),
-            Clue(HintType.WORD_COMMON_HINT, 20, "A song title with the word"),
-            Clue(HintType.WORD_HACKER_HINT, 25, "Hacker jargon for the word"),
+            StoreClue(HintType.WORD_TWITTER_SEARCH, 0, "Tweets that use the word"),
+            StoreClue(HintType.WORD_WEB_SEARCH, 10, "A web page about the word"),
+            StoreClue(HintType.WORD_IMAGE_SEARCH, 15, "A picture of the word"),
+            StoreClue(HintType.WORD_NEWS_HINT, 15, "A news story with the word"),
+            StoreClue(HintType.WORD_WIKI_SEARCH, 20, "An encyclopedia entry for the word"),
+            StoreClue(HintType.WORD_COMMON_HINT, 20, "A song title with the word"),
+            StoreClue(HintType.WORD_HACKER_HINT, 25, "Hacker jargon for the word"),
         };
         hints.AvailabilityOrder = new HintType[hints.HintEquipment.Length];
         for (int i = 0; i < hints.HintEquipment.Length; ++i)
@@ -321,15 +300,14 @@ public static partial class StartupScene
 
         BuildStoreEffects();
 
-        sStoreEarlyLoads = new LazyLoadResource[] { hearts };
-        sStoreLateLoads = new LazyLoadResource[] { store, store.FreezerRepository };
+        // The core's LazyLoadManager loads the hearts before a chapter begins and the store after.
         foreach (GameObject go in sAwakeOrder)
         {
             LazyLoadManager lazy = go.GetComponent<LazyLoadManager>();
             if (lazy != null)
             {
-                lazy.EarlyResources = StoreLoads(lazy.EarlyResources, sStoreEarlyLoads);
-                lazy.LateResources = StoreLoads(lazy.LateResources, sStoreLateLoads);
+                lazy.EarlyResources = StoreLoads(lazy.EarlyResources, hearts);
+                lazy.LateResources = StoreLoads(lazy.LateResources, store, store.FreezerRepository);
             }
         }
     }
@@ -337,7 +315,7 @@ public static partial class StartupScene
     /// <summary>
     /// The core's lazy loads followed by the economy's.
     /// </summary>
-    static LazyLoadResource[] StoreLoads(LazyLoadResource[] core, LazyLoadResource[] mine)
+    static LazyLoadResource[] StoreLoads(LazyLoadResource[] core, params LazyLoadResource[] mine)
     {
         LazyLoadResource[] all = new LazyLoadResource[core.Length + mine.Length];
         core.CopyTo(all, 0);
@@ -349,9 +327,8 @@ public static partial class StartupScene
     /// Dragging an owned item onto an inventory slot: the drag collider and the item's display,
     /// both shown only during a drag.
     /// </summary>
-    static StoreManager.DragAttributes StoreDrag(Transform parent)
+    static void StoreDrag(StoreManager.DragAttributes drag, Transform parent)
     {
-        StoreManager.DragAttributes drag = new StoreManager.DragAttributes();
         drag.DisplayAlpha = 0.6f;
         drag.DisplayHeight = 1f;
         drag.DisplayAboveFingerSh = 5f;
@@ -363,12 +340,9 @@ public static partial class StartupScene
         EquipDragCollider collider = drag.DragCollider = colliderGo.AddComponent<EquipDragCollider>();
         collider.Tx = colliderGo.transform;
 
-        GameObject displayGo = StoreMesh(SceneObject("EquipDragDisplay", parent), StoreIconSize);
+        GameObject displayGo = StoreBox(SceneObject("EquipDragDisplay", parent), StoreIconSize).gameObject;
         EquipDragDisplay display = drag.DragDisplay = displayGo.AddComponent<EquipDragDisplay>();
         display.Tx = displayGo.transform;
-        ColoredBox box = displayGo.AddComponent<ColoredBox>();
-        box.ScaleProperty = StoreIconSize;
-        box.ColorProperty = Color.white;
         display.Magnet = displayGo.AddComponent<MagnetController>();
         GameObject image = StoreMesh(SceneObject("Image", displayGo.transform), new Vector3(StoreIconSize.x, 0f, StoreIconSize.z));
         display.Img = image.AddComponent<MagnetImageContents>();
@@ -379,7 +353,16 @@ public static partial class StartupScene
 
         colliderGo.SetActive(false);
         displayGo.SetActive(false);
-        return drag;
+    }
+
+    /// <summary>
+    /// A butterfly flight path, its nodes relative to the point under the camera.
+    /// </summary>
+    static void StoreButterflyPath(string name, Transform parent, params Vector3[] nodes)
+    {
+        iTweenPath path = SceneObject(name, parent).AddComponent<iTweenPath>();
+        path.pathName = name;
+        path.nodes.AddRange(nodes);
     }
 
     /// <summary>
@@ -416,7 +399,7 @@ public static partial class StartupScene
     static void BuildStoreEffects()
     {
         GameObject confettiGo = SceneObject("Confetti");
-        ConfettiController confetti = sConfetti = confettiGo.AddComponent<ConfettiController>();
+        ConfettiController confetti = confettiGo.AddComponent<ConfettiController>();
         confetti.ConfettiSystems = new ParticleSystem[4];
         for (int i = 0; i < confetti.ConfettiSystems.Length; ++i)
         {
@@ -424,7 +407,7 @@ public static partial class StartupScene
         }
 
         GameObject starsGo = SceneObject("ShootingStars");
-        ShootingStars stars = sStars = starsGo.AddComponent<ShootingStars>();
+        ShootingStars stars = starsGo.AddComponent<ShootingStars>();
         stars.AllStars = new ParticleSystem[4];
         for (int i = 0; i < stars.AllStars.Length; ++i)
         {
@@ -435,50 +418,52 @@ public static partial class StartupScene
         stars.CollisionPlane = SceneObject("CollisionPlane", starsGo.transform).transform;
 
         GameObject butterfliesGo = SceneObject("ButterflySpawner");
-        ButterflySpawner butterflies = sButterflies = butterfliesGo.AddComponent<ButterflySpawner>();
+        ButterflySpawner butterflies = butterfliesGo.AddComponent<ButterflySpawner>();
         GameObject butterfly = Prefab("Butterfly");
+        butterfly.AddComponent<Animation>();
         ButterflyPath path = butterfly.AddComponent<ButterflyPath>();
         path.Butterfly = StoreMesh(SceneObject("Wings", butterfly.transform), new Vector3(0.5f, 0f, 0.5f)).transform;
         path.Brend = path.Butterfly.GetComponent<Renderer>();
-        path.Scale = Vector3.one;
         butterflies.ButterflyPrefab = path;
         butterflies.Species = new ButterflySpecies[3];
         for (int i = 0; i < butterflies.Species.Length; ++i)
         {
             ButterflySpecies species = butterflies.Species[i] = new ButterflySpecies();
-            species.ButterflyName = "Butterfly" + (i + 1);
             species.DiffuseTex = new Texture2D(2, 2);
             species.NormalTex = new Texture2D(2, 2);
             species.Size = new Vector3(0.5f, 0.5f, 0.5f);
             species.SpawnInterval = 1f;
         }
         butterflies.MoveUnitsPerSecond = 2f;
-        butterflies.CenterSpawnInTime = 1f;
         butterflies.SpawnInterval = 1f;
         butterflies.SpecialSpawnInterval = 0.5f;
         butterflies.LookTime = 0.2f;
         butterflies.KillTime = 1f;
+        // Flight paths around the screen centre: into the centre, across, and top to bottom.
+        StoreButterflyPath("center1", butterfliesGo.transform, new Vector3(-10f, 1f, -4f), new Vector3(-4f, 1f, -1f), new Vector3(0f, 1f, 0f));
+        StoreButterflyPath("left1", butterfliesGo.transform, new Vector3(-10f, 1f, -2f), new Vector3(0f, 1f, 1f), new Vector3(10f, 1f, 2f));
+        StoreButterflyPath("top1", butterfliesGo.transform, new Vector3(-2f, 1f, 7f), new Vector3(1f, 1f, 0f), new Vector3(2f, 1f, -7f));
 
         GameObject flaresGo = SceneObject("Flares");
-        sFlares = new FlareOrbit[2];
-        for (int i = 0; i < sFlares.Length; ++i)
+        FlareOrbit[] flares = new FlareOrbit[2];
+        for (int i = 0; i < flares.Length; ++i)
         {
             GameObject flare = SceneObject("Flare" + i, flaresGo.transform);
-            sFlares[i] = flare.AddComponent<FlareOrbit>();
-            sFlares[i].Flare = flare.AddComponent<LensFlare>();
+            flares[i] = flare.AddComponent<FlareOrbit>();
+            flares[i].Flare = flare.AddComponent<LensFlare>();
         }
-        GameObject coinFlare = SceneObject("CoinFlare", flaresGo.transform);
-        sCoinFlare = coinFlare.AddComponent<CoinFlare>();
-        sCoinFlare.Flare = coinFlare.AddComponent<LensFlare>();
-        sCoinFlare.OrbitRadius = 0.5f;
-        sCoinFlare.NumOrbits = 2f;
-        sCoinFlare.ShowTime = 2f;
-        sCoinFlare.MaxBrightness = 1f;
-        sCoinFlare.FlareInTime = 0.25f;
-        sCoinFlare.FlareOutTime = 0.25f;
+        GameObject coinFlareGo = SceneObject("CoinFlare", flaresGo.transform);
+        CoinFlare coinFlare = coinFlareGo.AddComponent<CoinFlare>();
+        coinFlare.Flare = coinFlareGo.AddComponent<LensFlare>();
+        coinFlare.OrbitRadius = 0.5f;
+        coinFlare.NumOrbits = 2f;
+        coinFlare.ShowTime = 2f;
+        coinFlare.MaxBrightness = 1f;
+        coinFlare.FlareInTime = 0.25f;
+        coinFlare.FlareOutTime = 0.25f;
 
-        sArea.FlareSettings.Flares = sFlares;
-        sArea.FlareSettings.Coin = sCoinFlare;
+        sArea.FlareSettings.Flares = flares;
+        sArea.FlareSettings.Coin = coinFlare;
         sArea.StarsObject = stars;
         sArea.ButterflySpawnerObject = butterflies;
         sFlowManager.PuzzleSolvedConfetti = confetti;

@@ -285,7 +285,7 @@ public static partial class StartupScene
         next.IllustrationMaterial.mainTexture = new Texture2D(2, 2);
         next.NormalizedHeight = 0.2f;
         next.NormalizedYOffset = 0.7f;
-        next.XOffset = 0.2f;
+        next.XOffset = 3.5f;
         next.YSizeCoeff = 1f;
         next.ScreenWidthCoeff = 0.15f;
         next.Collide = button.AddComponent<BoxCollider>();

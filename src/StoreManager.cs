@@ -951,7 +951,7 @@ public class StoreManager : LazyLoadResource
         int dest = 0;
         for (int src = 0; src < pwrs.Length; ++src) {
             // CHOMP is left out of the save because its upgrade level is not stored.
-            if (pwrs[src].Power == PowerType.HEART_PURCHASE) {
+            if (pwrs[src].Power == PowerType.NONE) {
                 continue;       // Chomp power always at 0.
             }
             
