@@ -129,4 +129,60 @@ public class ChapterTests
         Assert.Null(mChapters.LoadChapter("Chapter 9"));
         Assert.Equal(2, ChapterManager.CurChapterIndex);
     }
+    [Theory]
+    [InlineData(1, 1, 2, 1, 3)]
+    [InlineData(0, 1, 3, 1, 3)]
+    [InlineData(3, 1, 4, 2, 1)]
+    public void FurthestMarkMovesPastTheSolvedFurthestPuzzle(int puzzle, int furthestChapter, int furthestPuzzle, int savedChapter, int savedPuzzle)
+    {
+        World.Make<PhraseLoader>();
+        BankManager.instance = World.Asleep<BankManager>();
+        GameFlowManager flows = World.Asleep<GameFlowManager>();
+        GameStateManager.instance = World.Asleep<GameStateManager>();
+        GameStateManager.instance.GameFlowMgr = flows;
+        flows.CurChapterIndex = 1;
+        flows.FurthestChapter = furthestChapter;
+        flows.FurthestPuzzle = furthestPuzzle;
+        mRes.JumpToPuzzle(puzzle);
+        PhraseObject.ActivePhrase = new PhraseObject();
+        PhraseObject.ActivePhrase.SetPuzzle(mChapters.AllChapters[0].Chapter.puzzle[puzzle]);
+        foreach (PhraseWord w in PhraseObject.ActivePhrase.Words)
+        {
+            w.IsSolved = true;
+        }
+        PlayerData d = new PlayerData();
+
+        flows.CollectPlayerData(d);
+
+        Assert.Equal(new int[] { savedChapter, savedPuzzle, 1, mRes.CurIndex + 1 },
+            new int[] { d.PProgress.FurthestChapterReached, d.PProgress.FurthestPuzzleReached, d.PProgress.CurrentChapter, d.PProgress.CurrentChapterResource });
+    }
+    [Fact]
+    public void UntickedReplayIsSavedAndSkipsPuzzlesBeforeTheFurthestChapterViewed()
+    {
+        StoryViewer viewer = World.Asleep<StoryViewer>();
+        viewer.UseReplayCheck = true;
+        viewer.ReplayCheck = World.Asleep<Checkbox>();
+        mChapters.Story = viewer;
+        GameFlowManager flows = World.Asleep<GameFlowManager>();
+        GameStateManager.instance = World.Asleep<GameStateManager>();
+        GameStateManager.instance.GameFlowMgr = flows;
+        flows.CurChapterIndex = 1;
+        flows.FurthestChapterViewed = 2;
+        mRes.JumpToStory(1);
+
+        PlayerData.LoadReplayPuzzlesFromPrefs();
+        Assert.True(viewer.ReplayPuzzlesSetting);
+        Assert.True(ChapterManager.isNextPuzzle);
+
+        viewer.ReplayPuzzlesSetting = false;
+        PlayerData.SaveReplayPuzzlesToPrefs();
+        viewer.ReplayPuzzlesSetting = true;
+        PlayerData.LoadReplayPuzzlesFromPrefs();
+        Assert.False(viewer.ReplayPuzzlesSetting);
+        Assert.True(ChapterManager.isNextStory);
+
+        flows.CurChapterIndex = 2;
+        Assert.False(viewer.SkipPuzzles);
+    }
 }

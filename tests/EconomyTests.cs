@@ -91,7 +91,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void PurchaseWaitingForCoinsExpiresAfterItsTime()
+    public void PurchaseWaitingForCoinsExpiresAndWaitsForEnoughCoins()
     {
         DelayedPurchaseRequest request = new DelayedPurchaseRequest(DelayedPurchaseRequest.PurchaseType.HEART, 60, null);
         World.Run(9f, 0.5f);
@@ -99,6 +99,50 @@ public class EconomyTests
         World.Run(2f, 0.5f);
         Assert.False(request.TimeValid);
         request.Apply();
+    }
+
+    [Theory]
+    [InlineData(false, 4, 30)]
+    [InlineData(true, 1, 10)]
+    public void PuzzleThatCannotResumeRestoresItsStartingHeartsAndCoins(bool resumable, int hearts, int coins)
+    {
+        PlayerData d = new PlayerData();
+        d.PProgress.HeartsLeft = 1;
+        d.PProgress.BankBalance = 10;
+        d.ZProgress.RemainingCluePower = 0;
+        d.ZProgress.PuzzlePermitsBeginFromLoad = resumable;
+        d.ZProgress.PuzzleStartHearts = 4;
+        d.ZProgress.PuzzleStartBankBalance = 30;
+
+        mBank.ApplyPlayerData(d);
+        mHearts.ApplyPlayerData(d);
+
+        Assert.Equal(new int[] { hearts, coins }, new int[] { HeartManager.PersistentHeartCount, BankManager.MoneyBalance });
+    }
+
+    [Fact]
+    public void EquippedItemsStayPackedAtTheFrontOfTheSlots()
+    {
+        PowerManager powers = World.Powers();
+        EquipmentInventory inv = World.Asleep<EquipmentInventory>();
+        inv.StartingSlotCount = 3;
+        inv.gameObject.SetActive(true);
+        powers.Inventory = inv;
+        PowerEquipmentType a = World.Power(PowerType.CONFETTI), b = World.Power(PowerType.BUTTERFLIES), c = World.Power(PowerType.SHOOTING_STARS), d = World.Power(PowerType.PART_OF_SPEECH);
+
+        inv.Equip(a, false);
+        inv.Equip(b, false);
+        inv.Equip(c, 0);
+        Assert.Equal(new PowerEquipmentType[] { c, b }, powers.PlayerEquippedPowers);
+        inv.Unequip(c);
+        inv.Equip(a, 2);
+        Assert.Equal(new PowerEquipmentType[] { b, a }, powers.PlayerEquippedPowers);
+        inv.Equip(c, false);
+        inv.Equip(d, false);
+        Assert.Equal(new EquipmentType[] { b, a, c }, System.Array.ConvertAll(inv.Slots, s => s.E));
+        inv.Equip(d, true);
+        inv.Equip(b, 1);
+        Assert.Equal(new EquipmentType[] { a, b, null }, System.Array.ConvertAll(inv.Slots, s => s.E));
     }
 
     /// <summary>

@@ -14,6 +14,14 @@ public class SavedGameTests
     public SavedGameTests()
     {
         World.Fresh();
+        Build();
+    }
+
+    /// <summary>
+    /// What loading and validating the saved game needs.
+    /// </summary>
+    void Build()
+    {
         World.Make<Messenger>();
         World.Powers();
         HeartManager.instance = World.Asleep<HeartManager>();
@@ -83,9 +91,11 @@ public class SavedGameTests
     }
 
     [Fact]
-    public void PrefsCopyAloneRestoresProgressAndUpgrades()
+    public void PrefsCopyAloneRestoresProgressAndUpgradesAfterARestart()
     {
         Saved(42, Now(0)).SaveSettingsToPlayerPrefs();
+        Engine.Reset();
+        Build();
 
         PlayerData d = Boot();
 

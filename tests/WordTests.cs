@@ -146,7 +146,7 @@ public class WordTests
     }
 
     [Fact]
-    public void ResumedPuzzleReusesItsSavedChoicesOnlyWhenTheCountMatches()
+    public void ResumedPuzzleReusesTheSavedChoicesOfThatWordOnlyWhenTheCountMatches()
     {
         PhraseWord w = Word(Pword("Bird", "noun", null));
         PlayerData saved = new PlayerData();
@@ -160,7 +160,11 @@ public class WordTests
             pw.Choices[i].W = texts[i];
         }
         pw.Choices[0].State = EligibleWordList.PlayState.GUESSED_WRONG;
-        saved.ZProgress.Words = new PlayerData.PuzzleWord[] { pw };
+        PlayerData.PuzzleWord first = new PlayerData.PuzzleWord();
+        first.Text = "Bird";
+        first.Choices = new PlayerData.WordChoice[] { pw.Choices[2], pw.Choices[1], pw.Choices[0] };
+        saved.ZProgress.Words = new PlayerData.PuzzleWord[] { first, pw };
+        w.PhraseIndex = 1;
         GameFlow flow = World.Asleep<StandardFlow>();
         flow.PData = saved;
         mState.GameFlowMgr.CurFlow = flow;
@@ -169,8 +173,10 @@ public class WordTests
         Assert.Equal(texts, Choices(w));
         Assert.Equal(EligibleWordList.PlayState.GUESSED_WRONG, w.Eligible.Eligible[0].State);
 
+        pw.Solved = true;
         mState.MakeListForWord(w, 5);
         Assert.Equal(5, Choices(w).Length);
+        Assert.All(w.Eligible.Eligible, e => Assert.Equal(e.Word == "Bird" ? EligibleWordList.PlayState.GUESSED_RIGHT : EligibleWordList.PlayState.CULLED, e.State));
     }
 
     [Theory]

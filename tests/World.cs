@@ -12,14 +12,22 @@ using Xunit;
 /// </summary>
 static class World
 {
+    static string sDataDir;
+
     /// <summary>
-    /// Drops every object, and points the saved data at a new empty folder.
+    /// Drops every object, and points the saved data at a new empty folder in place of the last
+    /// test's.
     /// </summary>
     public static void Fresh()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
+        if (sDataDir != null && Directory.Exists(sDataDir))
+        {
+            Directory.Delete(sDataDir, true);
+        }
+        sDataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", sDataDir);
         Engine.Reset();
+        PhraseObject.ActivePhrase = null;
     }
 
     /// <summary>
@@ -104,6 +112,5 @@ public class Heard : MonoBehaviour
     void _RmtPurchaseFailed(MessageRmtPurchaseFailed m) { Got(m); }
     void _RmtPurchaseComplete(MessageRmtPurchaseComplete m) { Got(m); }
     void _RmtNotReady(MessageRmtNotReady m) { Got(m); }
-    void _HeartRegenerated(MessageHeartRegenerated m) { Got(m); }
     void _StorePurchase(MessageStorePurchase m) { Got(m); }
 }
