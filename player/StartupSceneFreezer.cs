@@ -104,9 +104,8 @@ public static partial class StartupScene
     /// </summary>
     static void BuildFreezerInputHandler()
     {
+        // Its Start makes it interactive on the all-gestures layer.
         GameObject go = SceneObject("FreezerInputHandler");
-        go.layer = AllGesturesLayer;
-        go.tag = "AllGestures";
         BoxCollider area = go.AddComponent<BoxCollider>();
         // The freezer's part of the view at the play surface (PlayAreaConstants.CalculateAreas),
         // just under the surface so the list items above it are hit first.

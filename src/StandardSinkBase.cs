@@ -93,7 +93,7 @@ public abstract class StandardSinkBase : SinkAnimation
         {
             if (SinkParams.Activate_AtTransitInStart)
             {
-                target.gameObject.SetActive(true);
+                GameObjectUtils.SetActiveRecursively(target.gameObject, true);
             }
             mTo = mInterfacePos;
             // An element already placed off the surface slides in from where it is; otherwise it
