@@ -56,7 +56,7 @@ public static partial class StartupScene
         OverrideClues(first, HintType.WORD_TWITTER_SEARCH);
 
         SecondFlow second = FlowOf<SecondFlow>();
-        // Panel 0 waits for the stamp of a solved word, panel 1 sits under the store bank.
+        // Panel 0 stays until the solved stamp, panel 1 then sits under the store bank.
         second.Tutorials = Tutorials(Tutorial<SecondTutorialInstruction>("SecondTutorial", 2));
         second.NewClueTex = new Texture2D(2, 2);
         second.NewClueShowTime = 1.5f;
@@ -74,7 +74,7 @@ public static partial class StartupScene
 
         FourthFlow fourth = FlowOf<FourthFlow>();
         // Panel 1 waits for the hint list, 2 for a clue, 3 for the clue shown.
-        fourth.Tutorials = Tutorials(Tutorial<FourthTutorialInstruction>("FourthTutorial", 4));
+        fourth.Tutorials = Tutorials(Tutorial<FourthTutorialInstruction>("FourthTutorial", 4, 1, 3));
         fourth.NewClueTex = new Texture2D(2, 2);
         OverrideClues(fourth, HintType.WORD_TWITTER_SEARCH, HintType.WORD_WEB_SEARCH, HintType.WORD_NEWS_HINT);
 
@@ -96,7 +96,8 @@ public static partial class StartupScene
         BuildMouseHouse(FlowOf<MouseHouseFlow>());
 
         TrailerFlow trailer = FlowOf<TrailerFlow>();
-        trailer.Tutorials = Tutorials(Tutorial<TrailerInstruction>("TrailerInstruction", 7));
+        // Panels 0 to 2 play by themselves; from panel 3 the player guesses and asks for clues.
+        trailer.Tutorials = Tutorials(Tutorial<TrailerInstruction>("TrailerInstruction", 7, 3, 4, 5, 6));
         trailer.CannedImage = new Texture2D(2, 2);
         trailer.Zooms = BuildZooms();
         OverrideClues(trailer, HintType.WORD_TWITTER_SEARCH, HintType.WORD_IMAGE_SEARCH);
@@ -140,9 +141,11 @@ public static partial class StartupScene
 
     /// <summary>
     /// A tutorial message prefab: T on the root, the Panel quad, a Next and an OK button, and
-    /// panelCount blank panels at the default anchors, the last one closed with OK.
+    /// panelCount blank panels at the default anchors, the last one closed with OK. The panels
+    /// listed in freePanels wait for the player to act elsewhere, so their button doesn't take
+    /// all input.
     /// </summary>
-    static T Tutorial<T>(string name, int panelCount) where T : TutorialMessage
+    static T Tutorial<T>(string name, int panelCount, params int[] freePanels) where T : TutorialMessage
     {
         GameObject root = Prefab(name);
         T message = root.AddComponent<T>();
@@ -162,6 +165,10 @@ public static partial class StartupScene
             mp.PanelTex = new Texture2D(2, 2);
             mp.ButtonText = (i == panelCount - 1) ? "OK" : "Next";
             message.Panels[i] = mp;
+        }
+        foreach (int i in freePanels)
+        {
+            message.Panels[i].NoButtonOverride = true;
         }
         return message;
     }
@@ -189,7 +196,7 @@ public static partial class StartupScene
     }
 
     /// <summary>
-    /// The trailer's named camera positions, above the parts of the play area each one shows.
+    /// The trailer's named camera positions, above the phrase words, the prompt and the clue area.
     /// </summary>
     static CameraZooms BuildZooms()
     {
@@ -197,10 +204,10 @@ public static partial class StartupScene
         zooms.AverageZoomSpeed = 4f;
         zooms.Zooms = new CameraZooms.ZoomData[]
         {
-            Zoom("ZoomToWords", new Vector3(2f, 6f, -2.5f), -1f),
-            Zoom("ZoomToPrompt", new Vector3(2f, 6f, 0f), -1f),
-            Zoom("ClueZoom", new Vector3(2f, 6f, 1.5f), -1f),
-            Zoom("PuzzleSolved", new Vector3(2f, 7f, 0f), 2f),
+            Zoom("ZoomToWords", new Vector3(-1.3f, 6f, -3.5f), -1f),
+            Zoom("ZoomToPrompt", new Vector3(-1.5f, 6f, -2.5f), -1f),
+            Zoom("ClueZoom", new Vector3(-1f, 6f, 3f), -1f),
+            Zoom("PuzzleSolved", new Vector3(-1.3f, 7f, -3.5f), 2f),
         };
         return zooms;
     }
@@ -221,10 +228,8 @@ public static partial class StartupScene
     /// </summary>
     static void BuildMouseHouse(MouseHouseFlow flow)
     {
-        TutorialMessage intro = Tutorial<MouseHouseTutorialMessage>("MouseHouseTutorial", 1);
         // The house list stays usable while "Choose a Place!" is up; picking a house closes it.
-        intro.Panels[0].NoButtonOverride = true;
-        flow.Tutorials = Tutorials(intro);
+        flow.Tutorials = Tutorials(Tutorial<MouseHouseTutorialMessage>("MouseHouseTutorial", 1, 0));
 
         flow.AllLocations = new MouseHouseLocationData[]
         {

@@ -352,6 +352,7 @@ public class TutorialMessage : MonoBehaviour
             InstructionNextHandler next = button.GetComponentInChildren<InstructionNextHandler>();
             if (next != null)
             {
+                next.GoToNext = true;
                 next.Setup(this, doOverride);
             }
             InstructionOkHandler ok = button.GetComponentInChildren<InstructionOkHandler>();
