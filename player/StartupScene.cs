@@ -96,6 +96,10 @@ public static partial class StartupScene
         {
             screen.WriteLine("presentation: " + preso.GetType().Name + (preso == FridgeHintInput.HintListener.ActiveHint ? " (active)" : ""));
         }
+        if (HeartManager.instance != null)
+        {
+            screen.WriteLine("hearts: " + HeartManager.PersistentHeartCount);
+        }
         if (FreezerInputHandler.instance != null && FreezerInputHandler.curList != null)
         {
             screen.WriteLine("freezer list: " + FreezerInputHandler.curList.name);

@@ -13,7 +13,7 @@ public class MagnetController : MonoBehaviour
 {
     public MagnetBehavior Behavior;
     public MagnetGeometry Geometry;
-    public MagnetContents contents;
+    private MagnetContents mContents;
 
     void Awake()
     {
@@ -26,6 +26,23 @@ public class MagnetController : MonoBehaviour
         if (Geometry == null)
         {
             Geometry = Behavior as MagnetGeometry;
+        }
+    }
+
+    /// <summary>
+    /// What sits on the magnet. Assigning contents makes this magnet their parent, so text that
+    /// swaps itself for scrolling text (and back) keeps its magnet.
+    /// </summary>
+    public MagnetContents contents {
+        get {
+            return mContents;
+        }
+        set {
+            mContents = value;
+            if (value != null)
+            {
+                value.SetParent(this);
+            }
         }
     }
 

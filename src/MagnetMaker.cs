@@ -387,7 +387,6 @@ public class MagnetMaker : MonoBehaviour
 
         MagnetImageContents contents = tx.GetComponentInChildren<MagnetImageContents>();
         mc.contents = contents;
-        contents.SetParent(mc);
         contents.AlignContents(mc.Behavior, TextAnchor.MiddleCenter, false);
         contents.InitializePosition(Vector3.zero);
 
@@ -541,7 +540,6 @@ public class MagnetMaker : MonoBehaviour
     static void AttachText(MagnetController mc, MagnetTextContents contents, TextAnchor anchor, bool overrideAlignment)
     {
         mc.contents = contents;
-        contents.SetParent(mc);
         contents.text = contents.Text.text;
         contents.AlignContents(mc.Behavior, anchor, overrideAlignment);
     }

@@ -10,8 +10,10 @@ using System.Collections;
 public abstract class RootHintPresentation : HintPresentationContainer
 {
     /// <summary>
-    /// The phrase word this presentation is a clue for; null for prompts and other screens.
+    /// The phrase word this presentation is a clue for; null for prompts and other screens. Not
+    /// serialized, so a new presentation starts without one.
     /// </summary>
+    [System.NonSerialized]
     public PhraseWord OwnerWord;
 
     /// <summary>

@@ -54,6 +54,8 @@ namespace UnityEngine
             RunStarts();
             CallAll("Update");
             RunCoroutines();
+            // behaviours enabled during Update or a coroutine start before LateUpdate, as in Unity
+            RunStarts();
             CallAll("LateUpdate");
             RunEndOfFrame();
             ProcessDestroys();

@@ -69,7 +69,8 @@ namespace UnityEngine
                     if (t != null && GetComponent(t) == null) AddComponent(t);
             }
             Component c = (Component)Activator.CreateInstance(type, true);
-            if (c is MonoBehaviour) Cloner.FillSerializedDefaults(c, type, typeof(MonoBehaviour), 0);
+            // An object built inactive stands for one a scene or prefab holds, whose serialized data gives these fields values.
+            if (c is MonoBehaviour && !activeInHierarchy) Cloner.FillSerializedDefaults(c, type, typeof(MonoBehaviour), 0);
             Attach(c);
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb != null && activeInHierarchy) mb.Activate();

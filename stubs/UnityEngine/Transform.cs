@@ -16,7 +16,8 @@ namespace UnityEngine
         internal readonly List<Transform> mChildren = new List<Transform>();
 
         public Vector3 localPosition { get { return mLocalPosition; } set { mLocalPosition = value; } }
-        public Quaternion localRotation { get { return mLocalRotation; } set { mLocalRotation = value; } }
+        /// <summary>As in Unity, a rotation set is normalized, so default(Quaternion) sets identity.</summary>
+        public Quaternion localRotation { get { return mLocalRotation; } set { mLocalRotation = Quaternion.Normalize(value); } }
         public Vector3 localScale { get { return mLocalScale; } set { mLocalScale = value; } }
 
         public Vector3 localEulerAngles
@@ -34,7 +35,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return mParent == null ? mLocalRotation : mParent.rotation * mLocalRotation; }
-            set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
+            set { mLocalRotation = Quaternion.Normalize(mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value); }
         }
 
         public Vector3 eulerAngles
