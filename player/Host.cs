@@ -166,10 +166,18 @@ public class Host
         }
     }
 
+    /// <summary>
+    /// The text's centre; scrolling text is longer than the magnet it scrolls on, so the magnet's.
+    /// </summary>
     private static Vector3 ScreenPoint(TextMesh mesh)
     {
         Renderer renderer = mesh.GetComponent<Renderer>();
         Vector3 world = renderer != null ? renderer.bounds.center : mesh.transform.position;
+        MagnetFadeTextContents scrolling = mesh.GetComponent<MagnetFadeTextContents>();
+        if (scrolling != null && scrolling.ParentMagnet != null)
+        {
+            world = scrolling.ParentMagnet.transform.position;
+        }
         return Camera.main.WorldToScreenPoint(world);
     }
 
