@@ -1,5 +1,6 @@
 // Stand-in for the image search service the game queries: the Bing Search API (Azure DataMarket v1,
-// Image) that JsonBingQuery.BeginQuery calls, and the image hosts its results point at.
+// Image) that JsonBingQuery.BeginQuery calls, the image hosts its results point at, and the host
+// of the chapters' recorded image clues (http://localhost:5071/images/...).
 // A local HTTP server on 127.0.0.1 that answers the search from a folder of images and serves
 // those images, so the download that follows the search works.
 //
@@ -34,6 +35,7 @@ namespace ImageSearch
 
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
+            listener.Prefixes.Add(string.Format("http://localhost:{0}/", port));
             listener.Start();
             Console.WriteLine("Image search stand-in on http://127.0.0.1:{0}/ serving {1}", port, Path.GetFullPath(sFolder));
 
