@@ -1,0 +1,391 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// One test a job, played through the program's start: scene 0 built by StartupScene, frames and
+/// touches through the host, and what the player then sees or the game keeps.
+/// </summary>
+public class StartJobTests : PlayTests
+{
+    [Fact]
+    public void MenuPaperRollsOutIntoTheFirstStoryPanel()
+    {
+        Play play = new Play();
+        play.Wait(6);
+        Assert.Contains("menu paper unrolled", play.Screen());
+        play.Do("tap 480 320");
+        play.Wait(4);
+        Assert.Contains("story panel: 1_1", play.Screen());
+    }
+
+    [Fact]
+    public void StoryArrowsTurnThePanels()
+    {
+        Play play = new Play();
+        play.Start();
+        play.Do("tap 927 320");
+        play.Wait(3);
+        Assert.Contains("story panel: 1_2", play.Screen());
+        play.Do("tap 33 320");
+        play.Wait(3);
+        Assert.Contains("story panel: 1_1", play.Screen());
+    }
+
+    [Fact]
+    public void SavedGameOpensAtItsPuzzleWithItsCoins()
+    {
+        Play play = Play.AtBuriedGold(37);
+        Assert.Contains("Puzzle 4 of 4", play.Texts());
+        Assert.Equal(37, play.Coins);
+    }
+
+    [Fact]
+    public void SaveFromAnOlderVersionOffersTheNewChapter()
+    {
+        PlayerData saved = Play.Saved(1, 1);
+        saved.GameVersion = "0.9.0";
+        saved.PProgress.FurthestChapterReached = 2;
+        Play play = new Play(saved);
+        play.Start();
+        Assert.Contains("The latest update includes a new chapter. Would you like to begin there?", play.Texts());
+        play.Tap("Yes");
+        play.Wait(3);
+        Assert.Contains("story panel: 2_1", play.Screen());
+    }
+
+    [Fact]
+    public void QuitSavesThePuzzleAndTheNextStartResumesIt()
+    {
+        Play play = Play.AtBuriedGold();
+        play.Guess("Hidden");
+        play.Do("quit");
+        play = new Play(play.SavedGame());
+        play.Start();
+        Assert.Contains("Hidden", play.Texts());
+        Assert.Single(play.Texts().FindAll(t => t == "?"));
+    }
+
+    [Fact]
+    public void OwnedExtraCluePowerRaisesTheStartingCluePower()
+    {
+        PlayerData saved = Play.Saved(1, 9);
+        PlayerData.StoreUpgrade extra = new PlayerData.StoreUpgrade();
+        extra.Power = PowerType.EXTRA_CLUE_POWER;
+        extra.UpgradeLevel = 2;
+        saved.PProgress.Upgrades = new PlayerData.StoreUpgrade[] { extra };
+        Play play = new Play(saved);
+        play.Start();
+        Assert.Contains("x7", play.Texts());
+    }
+
+    [Fact]
+    public void HeartsComeBackForTimeAwayAtTheNextStart()
+    {
+        PlayerData saved = Play.Saved(1, 9);
+        saved.PProgress.HeartsLeft = 0;
+        saved.PProgress.HeartRegenTime = DateTime.UtcNow.AddMinutes(-25);
+        Play play = new Play(saved);
+        play.Start();
+        Assert.Equal(1, play.Hearts);
+        Assert.Contains("freezer list: EligibleWords", play.Screen());
+    }
+}
+
+public class PuzzleJobTests : PlayTests
+{
+    Play mPlay = Play.AtBuriedGold();
+
+    [Fact]
+    public void PuzzleShowsPromptBlanksHeartsAndCandidates()
+    {
+        List<string> texts = mPlay.Texts();
+        Assert.Contains("Pirates bury it:", texts);
+        Assert.Equal(2, texts.FindAll(t => t == "?").Count);
+        Assert.Contains("x5", texts);
+        Assert.Contains("x6", texts);
+        Assert.Contains("freezer list: EligibleWords", mPlay.Screen());
+    }
+
+    [Fact]
+    public void CandidatesAreTwelveAdjectivesWithTheAnswer()
+    {
+        List<string> words = mPlay.Candidates();
+        Assert.Equal(12, words.Count);
+        Assert.Contains("Hidden", words);
+        Assert.Equal(12, new HashSet<string>(words).Count);
+    }
+
+    [Fact]
+    public void TappingTheOtherBlankListsItsCandidates()
+    {
+        Assert.DoesNotContain("Treasure", mPlay.Texts());
+        mPlay.Do("tap 426 100");
+        mPlay.Wait(3);
+        Assert.Contains("Treasure", mPlay.Candidates());
+    }
+
+    [Fact]
+    public void DraggingScrollsTheListAndSwipingSwitchesIt()
+    {
+        string word = mPlay.WrongCandidate("");
+        float y = mPlay.Height(word);
+        mPlay.Do("drag 300 200 300 300");
+        Assert.NotEqual(y, mPlay.Height(word));
+        mPlay.Wait(2);
+        mPlay.Do("swipe left 300 300");
+        mPlay.Wait(2);
+        Assert.Contains("freezer list: WordHints", mPlay.Screen());
+    }
+
+    [Fact]
+    public void RightGuessFillsTheBlankAndWrongGuessCostsAHeart()
+    {
+        mPlay.Guess(mPlay.WrongCandidate("Hidden"));
+        Assert.Equal(4, mPlay.Hearts);
+        Assert.Equal(2, mPlay.Texts().FindAll(t => t == "?").Count);
+        mPlay.Guess("Hidden");
+        Assert.Single(mPlay.Texts().FindAll(t => t == "?"));
+        Assert.Contains("Hidden", mPlay.Texts());
+        Assert.Equal(4, mPlay.Hearts);
+    }
+
+    [Fact]
+    public void BoughtClueCostsCluePowerAndShowsOnTheFridge()
+    {
+        string type = mPlay.BuyClue("News", "Twitter", "Image", "Wikipedia");
+        Assert.Equal(5, mPlay.CluePower);
+        Assert.Contains("presentation: " + (type == "Wikipedia" ? "Web" : type) + "HintPresentation (active)", mPlay.Screen());
+    }
+
+    [Fact]
+    public void SwipingTheFridgePagesThroughTheBoughtClues()
+    {
+        string type = mPlay.BuyClue("News", "Twitter");
+        string first = mPlay.ActivePresentation();
+        mPlay.BuyClue(type == "News" ? "Twitter" : "News", "Image");
+        string second = mPlay.ActivePresentation();
+        Assert.NotEqual(first, second);
+        mPlay.Do("swipe right 650 400");
+        mPlay.Wait(2);
+        Assert.Equal(first, mPlay.ActivePresentation());
+    }
+
+    [Fact]
+    public void SolvedPhraseShowsTheResultsAndBanksTheHearts()
+    {
+        Solve();
+        List<string> texts = mPlay.Texts();
+        Assert.Contains("Puzzle Solved!", texts);
+        Assert.Contains("Continue Story", texts);
+        Assert.Contains("Chapter Select", texts);
+        Assert.Contains("freezer list: ResultsMenu", mPlay.Screen());
+        Assert.Equal(30, mPlay.Coins);
+    }
+
+    [Fact]
+    public void ContinueStoryGoesToTheNextPanel()
+    {
+        Solve();
+        mPlay.Tap("Continue Story");
+        Assert.Contains("story panel: 1_6", mPlay.Screen());
+    }
+
+    [Fact]
+    public void ChapterSelectListsTheChaptersAndAChaptersPagesAndPuzzles()
+    {
+        Solve();
+        mPlay.Tap("Chapter Select");
+        Assert.Contains("freezer list: PuzzleCategories", mPlay.Screen());
+        Assert.Contains("Chapter 3", mPlay.Texts());
+        mPlay.Tap("Chapter 1");
+        Assert.Contains("freezer list: ChapterPuzzles", mPlay.Screen());
+        Assert.Contains("2: Morning Start", mPlay.Texts());
+        Assert.Contains("Page 6", mPlay.Texts());
+    }
+
+    [Fact]
+    public void StoreOpensAndItsItemScreenReturns()
+    {
+        mPlay.Tap("Store");
+        mPlay.Wait(5);
+        Assert.Contains("presentation: StorePresentation (active)", mPlay.Screen());
+        Assert.Contains("freezer list: StoreList0", mPlay.Screen());
+        mPlay.Tap("20", 500);
+        Assert.Contains("freezer list: StoreList1", mPlay.Screen());
+        mPlay.Tap("Done");
+        Assert.Contains("freezer list: StoreList0", mPlay.Screen());
+        mPlay.Tap("Exit Shop");
+        Assert.Contains("Pirates bury it:", mPlay.Texts());
+        Assert.DoesNotContain("StorePresentation", mPlay.Screen());
+    }
+
+    [Fact]
+    public void StoreItemIsBoughtWithCoinsAndOffersItsNextLevel()
+    {
+        mPlay.Tap("Store");
+        mPlay.Wait(5);
+        mPlay.Tap("20", 500);
+        mPlay.Do("tap 300 " + mPlay.At("Buy").Split(' ')[1]);
+        mPlay.Wait(3);
+        Assert.Equal(0, mPlay.Coins);
+        Assert.Contains("40", mPlay.Texts());
+    }
+
+    [Fact]
+    public void OutOfHeartsHaltsAndACoinBoughtHeartResumes()
+    {
+        LoseAllHearts();
+        Assert.Contains("presentation: NoHeartsPresentation (active)", mPlay.Screen());
+        Assert.Contains("freezer list: HeartInterrupt", mPlay.Screen());
+        mPlay.Do("tap 300 300");
+        mPlay.Wait(3);
+        Assert.Equal(1, mPlay.Hearts);
+        Assert.Equal(10, mPlay.Coins);
+    }
+
+    void LoseAllHearts()
+    {
+        for (int i = 0; i < 5; i++)
+        {
+            mPlay.Guess(mPlay.WrongCandidate("Hidden"));
+        }
+        mPlay.Wait(3);
+    }
+
+    void Solve()
+    {
+        mPlay.Guess("Hidden");
+        mPlay.Tap("Solve");
+        mPlay.Guess("Treasure");
+        mPlay.Wait(15);
+    }
+}
+
+/// <summary>
+/// Each kind of recorded clue, bought on the word that records it and shown on the fridge. The
+/// clue list offers three of a word's kinds at random, so a puzzle is started again until it
+/// offers the kind.
+/// </summary>
+public class ClueJobTests : PlayTests
+{
+    [Theory]
+    [InlineData(1, 9, null, "Twitter", "TwitterHintPresentation", "Hiker Jo")]
+    [InlineData(1, 9, null, "Wikipedia", "WebHintPresentation", "object game - Wikipedia")]
+    [InlineData(1, 9, null, "News", "NewsHintPresentation", "Room Found in Old Library")]
+    [InlineData(1, 9, "426 100", "Web", "WebHintPresentation", "Maps Through History")]
+    [InlineData(1, 9, null, "Image", "ImageHintPresentation", null)]
+    [InlineData(2, 6, "426 100", "Hacker", "WebHintPresentation", "The Jargon File: cracker")]
+    [InlineData(2, 4, "411 100", "Common Word", "CommonWordPresentation", null)]
+    public void RecordedClueShowsOnTheFridge(int chapter, int resource, string word, string type, string presentation, string text)
+    {
+        for (int i = 0; i < 20; i++)
+        {
+            Play play = new Play(Play.Saved(chapter, resource));
+            play.Start();
+            if (word != null)
+            {
+                play.Do("tap " + word);
+                play.Wait(3);
+            }
+            if (play.BuyClue(type) == null)
+            {
+                continue;
+            }
+            play.Wait(8);
+            Assert.Equal(presentation, play.ActivePresentation());
+            Assert.True(text == null || play.Texts().Exists(t => t.Contains(text)), play.Screen());
+            return;
+        }
+        Assert.Fail(type + " never offered");
+    }
+}
+
+public class EconomyJobTests : PlayTests
+{
+    [Fact]
+    public void CluePowerIsBoughtWithCoinsWhenNoneIsLeft()
+    {
+        Play play = Play.AtBuriedGold();
+        play.Guess("Hidden");
+        play.Do("quit");
+        PlayerData saved = play.SavedGame();
+        saved.ZProgress.RemainingCluePower = 0;
+        play = new Play(saved);
+        play.Start();
+        play.BuyClue("Twitter", "Web", "News", "Image");
+        Assert.Contains("freezer list: CluePower", play.Screen());
+        play.Do("tap 300 300");
+        play.Wait(3);
+        Assert.Equal(3, play.CluePower);
+        Assert.Equal(17, play.Coins);
+    }
+
+    [Fact]
+    public void ShortOfCoinsOpensBuyCoinsWhereAnUnpaidPackAddsNothing()
+    {
+        Play play = Play.AtBuriedGold(5);
+        for (int i = 0; i < 5; i++)
+        {
+            play.Guess(play.WrongCandidate("Hidden"));
+        }
+        play.Wait(3);
+        play.Do("tap 300 300");
+        play.Wait(3);
+        Assert.Contains("presentation: BuyCoinsPresentation (active)", play.Screen());
+        Assert.Contains("freezer list: BuyCoins", play.Screen());
+        Heard heard = Heard.Listen(typeof(MessageRmtPurchaseRequest), typeof(MessageRmtPurchaseFailed), typeof(MessageRmtPurchaseComplete));
+        play.Do("tap 300 335");
+        play.Wait(3);
+        Assert.Equal("RmtPurchaseRequest", heard.Names[0]);
+        Assert.Contains("RmtPurchaseFailed", heard.Names);
+        Assert.DoesNotContain("RmtPurchaseComplete", heard.Names);
+        Assert.Equal(5, play.Coins);
+        Assert.Equal(0, play.Hearts);
+    }
+}
+
+public class FlowJobTests : PlayTests
+{
+    [Fact]
+    public void MouseHouseOffersPlacesAndShowsTheChosenOne()
+    {
+        Play play = new Play(Play.Saved(2, 8));
+        play.Start();
+        Assert.Contains("Choose a Place!", play.Texts());
+        Assert.Contains("freezer list: MouseHouse", play.Screen());
+        play.Tap("OK");
+        play.Tap("Library");
+        Assert.Contains("presentation: MouseHousePresentation (active)", play.Screen());
+        Assert.Contains("Choose Library!", play.Texts());
+    }
+
+    [Fact]
+    public void SecondTutorialsFirstPanelClosesOntoTheFirstClue()
+    {
+        Play play = new Play(Play.Saved(1, 5));
+        play.Start();
+        Assert.NotEqual("TwitterHintPresentation", play.ActivePresentation());
+        play.Tap("Next");
+        Assert.Equal("TwitterHintPresentation", play.ActivePresentation());
+        Assert.True(play.Texts().Contains("Sun Riser") || play.Texts().Contains("Train Fan"), play.Screen());
+    }
+
+    [Fact]
+    public void TrailerOpensOnItsForcedTweetAndTakesTheFirstWord()
+    {
+        Play play = new Play(Play.Saved(3, 2));
+        play.Start();
+        play.Tap("Next");
+        Assert.Equal("TwitterHintPresentation", play.ActivePresentation());
+        Assert.Contains("Music Fan", play.Texts());
+        play.Wait(5);
+        play.Tap("Next");
+        play.Guess("Come");
+        Assert.Contains("Come", play.Texts());
+        Assert.Single(play.Texts().FindAll(t => t == "?"));
+    }
+}
