@@ -131,6 +131,9 @@ public class FingerGestures : MonoBehaviour
 
         Touch[] touches = sQueue.ToArray();
         sQueue.Clear();
+        // Objects destroyed without OnDisable (the engine's reset between games) no longer listen.
+        sRecognizers.RemoveAll(r => r == null);
+        sDetectors.RemoveAll(d => d == null);
         foreach (Touch t in touches)
         {
             Finger finger = GetFinger(t.Index);

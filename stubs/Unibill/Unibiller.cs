@@ -43,7 +43,7 @@ public static class Unibiller
         if (inventory == null)
         {
             sErrors = new UnibillError[] { UnibillError.INVENTORY_MISSING };
-            UnibillAnswers.Queue(delegate { if (onBillerReady != null) onBillerReady(UnibillState.CRITICAL_ERROR); });
+            UnibillAnswers.Queue(delegate { Raise(onBillerReady, UnibillState.CRITICAL_ERROR); });
             return;
         }
 
@@ -55,7 +55,7 @@ public static class Unibiller
             string[] parts = line.Split('|');
             sItems.Add(new PurchasableItem(parts[0].Trim(), parts[1].Trim(), parts[2].Trim()));
         }
-        UnibillAnswers.Queue(delegate { if (onBillerReady != null) onBillerReady(UnibillState.SUCCESS); });
+        UnibillAnswers.Queue(delegate { Raise(onBillerReady, UnibillState.SUCCESS); });
     }
 
     public static void initiatePurchase(string productId)
@@ -72,12 +72,27 @@ public static class Unibiller
             int count;
             sPurchaseCounts.TryGetValue(productId, out count);
             sPurchaseCounts[productId] = count + 1;
-            UnibillAnswers.Queue(delegate { if (onPurchaseComplete != null) onPurchaseComplete(item); });
+            UnibillAnswers.Queue(delegate { Raise(onPurchaseComplete, item); });
             return;
         }
 
         sErrors = new UnibillError[] { UnibillError.BILLING_UNAVAILABLE };
-        UnibillAnswers.Queue(delegate { if (onPurchaseFailed != null) onPurchaseFailed(item); });
+        UnibillAnswers.Queue(delegate { Raise(onPurchaseFailed, item); });
+    }
+
+    /// <summary>
+    /// Answers the listeners that are still alive: one whose object the engine has destroyed no
+    /// longer hears.
+    /// </summary>
+    private static void Raise<T>(Action<T> listeners, T value)
+    {
+        if (listeners == null) return;
+        foreach (Action<T> listener in listeners.GetInvocationList())
+        {
+            UnityEngine.Object owner = listener.Target as UnityEngine.Object;
+            if (listener.Target is UnityEngine.Object && owner == null) continue;
+            listener(value);
+        }
     }
 
     /// <summary>
