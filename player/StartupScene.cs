@@ -88,6 +88,16 @@ public static partial class StartupScene
             Vector3 at = Camera.main.WorldToScreenPoint(arrow.transform.position);
             screen.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0}, {1:0}) {2}", at.x, at.y, arrow.name));
         }
+        foreach (Checkbox box in Object.FindObjectsOfType(typeof(Checkbox)))
+        {
+            Vector3 at = Camera.main.WorldToScreenPoint(box.transform.position);
+            screen.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0}, {1:0}) {2} {3}", at.x, at.y, box.name, box.Tapped ? "[x]" : "[ ]"));
+        }
+        foreach (RippedNextButton next in Object.FindObjectsOfType(typeof(RippedNextButton)))
+        {
+            Vector3 at = Camera.main.WorldToScreenPoint(next.transform.TransformPoint(next.Collide.center));
+            screen.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0}, {1:0}) {2}", at.x, at.y, next.name));
+        }
         foreach (StoryPanel panel in Object.FindObjectsOfType(typeof(StoryPanel)))
         {
             screen.WriteLine("story panel: " + panel.ResourceName);
@@ -191,11 +201,13 @@ public static partial class StartupScene
         viewer.PrevArrow = Arrow("PrevArrow", viewerGo.transform);
         viewer.NextArrow = Arrow("NextArrow", viewerGo.transform);
 
+        viewer.UseReplayCheck = true;
         viewer.CheckboxTx = SceneObject("ReplayCheckHolder", viewerGo.transform).transform;
         viewer.CheckboxGo = SceneObject("ReplayCheck", viewer.CheckboxTx);
         viewer.CheckboxGo.AddComponent<BoxCollider>();
         viewer.ReplayCheck = viewer.CheckboxGo.AddComponent<Checkbox>();
         viewer.ReplayCheck.CheckGo = SceneObject("Check", viewer.CheckboxGo.transform);
+        viewer.CheckboxGo.SetActive(false);
 
         GameObject paperGo = SceneObject("MenuPaper", viewerGo.transform);
         MainMenuPaper paper = viewer.MenuPaper = paperGo.AddComponent<MainMenuPaper>();

@@ -100,12 +100,24 @@ public static partial class StartupScene
         contents.ParentMagnet = controller;
         T t = icon.AddComponent<T>();
         t.Magnet = box;
+        t.MagnetTx = box.transform;
         PurchaseIcon purchase = t as PurchaseIcon;
         if (purchase != null)
         {
             purchase.PurchaseCollider = collider;
         }
         return t;
+    }
+
+    /// <summary>
+    /// An item description panel over its blank background, which SetupBackground sizes.
+    /// </summary>
+    static StoreItemDescription StoreDescription(string name, Transform parent)
+    {
+        GameObject go = SceneObject(name, parent);
+        StoreItemDescription description = go.AddComponent<StoreItemDescription>();
+        description.Background = StoreMesh(SceneObject("Background", go.transform), Vector3.one).transform;
+        return description;
     }
 
     /// <summary>
@@ -205,8 +217,8 @@ public static partial class StartupScene
         store.BankPresentation.gameObject.SetActive(false);
         store.MAX_UPGRADE_LEVEL = 3;
         StoreManager.PresentationProperties props = store.PresentationProps;
-        props.UseDescription = SceneObject("UseDescription", storeGo.transform).AddComponent<StoreItemDescription>();
-        props.UpgradeDescription = SceneObject("UpgradeDescription", storeGo.transform).AddComponent<StoreItemDescription>();
+        props.UseDescription = StoreDescription("UseDescription", storeGo.transform);
+        props.UpgradeDescription = StoreDescription("UpgradeDescription", storeGo.transform);
         props.CostStarScale = 1f;
         props.Description_RegionSpacingSh = 1f;
         props.Bank_RegionSpacingSh = 1f;

@@ -283,7 +283,7 @@ public static partial class StartupScene
         paper.UnrollParams = Roll(RollDirection.UNROLL_IN);
         paper.RollParams = Roll(RollDirection.ROLL_OUT);
 
-        GameObject button = SceneObject("Next", go.transform);
+        GameObject button = SceneObject("PaperNext", go.transform);
         RippedNextButton next = button.AddComponent<RippedNextButton>();
         next.Parent = paper;
         next.IllustrationMaterial = BlankMaterial();

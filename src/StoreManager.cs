@@ -433,13 +433,13 @@ public class StoreManager : LazyLoadResource
             ClearSubscreen();
         } else {
             mSelected = selection;
-            // Both branches end the same way: an item with an upgrade goes to PURCHASE, otherwise
-            // to BACK_ALONE, whether or not it is owned.
+            // An owned item offers Equip or Unequip (with Upgrade while it has one); an unowned
+            // item with an upgrade goes to PURCHASE, otherwise to BACK_ALONE.
             if (selection.IsPurchased) {
                 if (selection.HasUpgrade) {
-                    Screen = StoreScreen.PURCHASE;
+                    Screen = selection.Equipped ? StoreScreen.UPGRADE_UNEQUIP : StoreScreen.UPGRADE_EQUIP;
                 } else {
-                    Screen = StoreScreen.BACK_ALONE;
+                    Screen = selection.Equipped ? StoreScreen.UNEQUIP : StoreScreen.EQUIP;
                 }
             } else {
                 if (selection.HasUpgrade) {

@@ -36,6 +36,22 @@ public class StartJobTests : PlayTests
     }
 
     [Fact]
+    public void UntickedReplayBoxSkipsTheSeenChaptersPuzzles()
+    {
+        PlayerData saved = Play.Saved(1, 2);
+        saved.PProgress.FurthestChapterReached = saved.PProgress.FurthestChapterViewed = 2;
+        Play play = new Play(saved);
+        play.Start();
+        play.Do("tap " + play.At("ReplayCheck [x]"));
+        play.Wait(2);
+        Assert.Contains("ReplayCheck [ ]", play.Screen());
+        play.Do("tap 927 320");
+        play.Wait(4);
+        Assert.Contains("story panel: 1_3", play.Screen());
+        Assert.DoesNotContain("?", play.Texts());
+    }
+
+    [Fact]
     public void SavedGameOpensAtItsPuzzleWithItsCoins()
     {
         Play play = Play.AtBuriedGold(37);
@@ -205,6 +221,23 @@ public class PuzzleJobTests : PlayTests
         Assert.Contains("freezer list: ChapterPuzzles", mPlay.Screen());
         Assert.Contains("2: Morning Start", mPlay.Texts());
         Assert.Contains("Page 6", mPlay.Texts());
+        mPlay.Tap("Page 3");
+        Assert.Contains("story panel: 1_3", mPlay.Screen());
+        Assert.DoesNotContain("freezer list:", mPlay.Screen());
+    }
+
+    [Fact]
+    public void ChapterSelectHoldOnAPuzzleStartsIt()
+    {
+        Solve();
+        mPlay.Tap("Chapter Select");
+        mPlay.Tap("Chapter 1");
+        mPlay.Do("hold " + mPlay.At("3: Spy Games"));
+        mPlay.Wait(5);
+        mPlay.Tap("OK");
+        mPlay.Wait(3);
+        Assert.Contains("Puzzle 3 of 4", mPlay.Texts());
+        Assert.Contains("A spy who knows:", mPlay.Texts());
     }
 
     [Fact]
@@ -216,6 +249,7 @@ public class PuzzleJobTests : PlayTests
         Assert.Contains("freezer list: StoreList0", mPlay.Screen());
         mPlay.Tap("20", 500);
         Assert.Contains("freezer list: StoreList1", mPlay.Screen());
+        Assert.Contains("Shows the part of speech of the first word", mPlay.Texts());
         mPlay.Tap("Done");
         Assert.Contains("freezer list: StoreList0", mPlay.Screen());
         mPlay.Tap("Exit Shop");
@@ -233,6 +267,21 @@ public class PuzzleJobTests : PlayTests
         mPlay.Wait(3);
         Assert.Equal(0, mPlay.Coins);
         Assert.Contains("40", mPlay.Texts());
+    }
+
+    [Fact]
+    public void BoughtPowerIsEquippedAndUnequipped()
+    {
+        mPlay.Tap("Store");
+        mPlay.Wait(5);
+        mPlay.Tap("20", 500);
+        mPlay.Do("tap 300 " + mPlay.At("Buy").Split(' ')[1]);
+        mPlay.Wait(3);
+        mPlay.Tap("Equip");
+        Assert.Equal(PowerType.PART_OF_SPEECH, Assert.Single(PowerManager.instance.PlayerEquippedPowers).Power);
+        mPlay.Tap("Unequip");
+        Assert.Empty(PowerManager.instance.PlayerEquippedPowers);
+        Assert.Contains("Equip", mPlay.Texts());
     }
 
     [Fact]
@@ -351,7 +400,7 @@ public class EconomyJobTests : PlayTests
 public class FlowJobTests : PlayTests
 {
     [Fact]
-    public void MouseHouseOffersPlacesAndShowsTheChosenOne()
+    public void MouseHouseStepsThroughTheChosenPlaceToTheSolvedPuzzle()
     {
         Play play = new Play(Play.Saved(2, 8));
         play.Start();
@@ -361,6 +410,22 @@ public class FlowJobTests : PlayTests
         play.Tap("Library");
         Assert.Contains("presentation: MouseHousePresentation (active)", play.Screen());
         Assert.Contains("Choose Library!", play.Texts());
+        play.Tap("Choose Library!");
+        play.Wait(2);
+        play.Tap("PaperNext");
+        play.Do("tap 300 " + play.At("A news story").Split(' ')[1]);
+        play.Wait(1);
+        Assert.Contains("Rare Book Missing From Library", play.Texts());
+        play.Wait(3);
+        play.Tap("PaperNext");
+        play.Do("tap 300 " + play.At("A tweet").Split(' ')[1]);
+        play.Wait(1);
+        Assert.Contains("Shelf Mouse", play.Texts());
+        play.Wait(3);
+        play.Tap("PaperNext");
+        play.Wait(3);
+        Assert.Contains("Puzzle Solved!", play.Texts());
+        Assert.Contains("freezer list: ResultsMenu", play.Screen());
     }
 
     [Fact]
