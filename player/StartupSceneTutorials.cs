@@ -50,9 +50,10 @@ public static partial class StartupScene
         mgr.LookForCluesPrefab = Tutorial<LookForCluesTutorialInstruction>("LookForCluesInstruction", 1);
 
         FirstFlow first = FlowOf<FirstFlow>();
-        // Panel 0 shows the phrase words, 1 the prompt, 2 waits for a right guess, 6 lifts the
-        // no-defeat rule again.
-        first.Tutorials = Tutorials(Tutorial<FirstTutorialInstruction>("FirstTutorial", 7));
+        // Panel 0 shows the phrase words, 1 the prompt, 2 waits for a right guess. The first
+        // puzzle has no hearts (ThirdFlow brings them in), so there is no panel 6 to lift the
+        // no-defeat rule again: defeat stays off for this puzzle, as SecondFlow keeps it off.
+        first.Tutorials = Tutorials(Tutorial<FirstTutorialInstruction>("FirstTutorial", 6));
         OverrideClues(first, HintType.WORD_TWITTER_SEARCH);
 
         SecondFlow second = FlowOf<SecondFlow>();

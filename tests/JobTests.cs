@@ -429,6 +429,28 @@ public class FlowJobTests : PlayTests
     }
 
     [Fact]
+    public void FirstPuzzlesWrongGuessAfterItsTutorialCostsNoHeartAndDoesNotHalt()
+    {
+        Play play = new Play(Play.Saved(1, 3));
+        play.Start();
+        play.Tap("Next");
+        play.Tap("Next");
+        play.Tap("Hello");
+        play.Tap("Hello");
+        play.Wait(3);
+        for (int i = 0; i < 6 && play.Texts().Contains("Next"); i++)
+        {
+            play.Tap("Next");
+        }
+        play.Tap("OK");
+        play.Do("hold \"Wild\"");
+        play.Wait(4);
+        Assert.Equal(5, play.Hearts);
+        Assert.DoesNotContain("freezer list: HeartInterrupt", play.Screen());
+        Assert.Contains("freezer list: EligibleWords", play.Screen());
+    }
+
+    [Fact]
     public void SecondTutorialsFirstPanelClosesOntoTheFirstClue()
     {
         Play play = new Play(Play.Saved(1, 5));
