@@ -1016,6 +1016,7 @@ public class GameFlowManager : MonoBehaviour, HeartPositionListener
 	}
 	public void ApplyPlayerData(PlayerData data)
 	{
+		data.ApplyData();
 		PlayerData.PlayerProgress pp = data.PProgress;
 
         // Apply player data with respect to story
