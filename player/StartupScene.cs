@@ -157,10 +157,11 @@ public static partial class StartupScene
         state.PlayerDataFileName = "PlayerData.xml";
         state.GameVersion = GameVersion;
         state.DataVersion = 1;
-        GameStateManager.VersionChapterCount chapters = new GameStateManager.VersionChapterCount();
-        chapters.MajorVersion = 1;
-        chapters.ChapterCount = 1;
-        state.VersionChapters = new GameStateManager.VersionChapterCount[] { chapters };
+        state.VersionChapters = new GameStateManager.VersionChapterCount[]
+        {
+            new GameStateManager.VersionChapterCount { MajorVersion = 1, MinorVersion = 0, ChapterCount = 3 },
+            new GameStateManager.VersionChapterCount { MajorVersion = 0, MinorVersion = 9, ChapterCount = 1 },
+        };
 
         LazyLoadManager lazy = SceneObject("LazyLoadManager").AddComponent<LazyLoadManager>();
         lazy.EarlyResources = new LazyLoadResource[] { import };
