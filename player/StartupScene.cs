@@ -182,6 +182,7 @@ public static partial class StartupScene
         sAwakeLast.Add(state.gameObject);
 
         BuildStory();
+        BuildStoryTyping();
     }
 
     /// <summary>
@@ -239,6 +240,26 @@ public static partial class StartupScene
         panel.AddComponent<MeshFilter>();
         panel.AddComponent<MeshRenderer>().materials = new Material[] { BlankMaterial(), BlankMaterial() };
         chapters.StoryPanelPrefab = panel.transform;
+    }
+
+    /// <summary>
+    /// StoryTypingManager: the first story panel types the chapter's title as its caption and
+    /// moves on to the next panel by itself.
+    /// </summary>
+    static void BuildStoryTyping()
+    {
+        StoryTypingManager manager = SceneObject("StoryTypingManager").AddComponent<StoryTypingManager>();
+        StoryTyping caption = PhraseMessage<StoryTyping>("Caption", manager.transform);
+        caption.Text = caption.GetComponent<TextMesh>();
+        caption.Message = "The Missing Words";
+        caption.CharactersPerSecond = 10f;
+        caption.Left = 0.4f;
+        caption.Top = 0.2f;
+        TypingResource first = new TypingResource();
+        first.PanelName = "1_1";
+        first.Typing = caption;
+        first.PanelShowTime = 10f;
+        manager.Typings = new TypingResource[] { first };
     }
 
     /// <summary>
