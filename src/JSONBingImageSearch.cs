@@ -294,9 +294,15 @@ public class JsonBingImageSearch : JsonBingQuery<Image_BingShell>
 		}
 
 		ResultCount = results.d.results.Length;
-		// No results ends the search with no image callback and no error.
+		// No results ends the search as a failed download does: the error image, HadInternetError
+		// and ErrorString, with no error passed to the image callback.
 		if (ResultCount <= 0)
 		{
+			SourceImage = new DownloadedImage();
+			SourceImage.Image = GetErrorImage();
+			HadInternetError = true;
+			ErrorString = "No results";
+			Debug.LogWarning(ErrorString);
 			mState = WorkingState.DONE;
 			return;
 		}

@@ -44,6 +44,11 @@ public class ImageSearchTests : PlayTests
         new MessageHintApplied(other, HintType.WORD_IMAGE_SEARCH, true, 1, false);
         WaitFor(play, () => other.Hints.ImageSearchResult(1).Result != HintResult.ResultValue.IN_PROGRESS);
         Assert.Equal(HintResult.ResultValue.FAILURE, other.Hints.ImageSearchResult(1).Result);
+        server = StartServer(Application.persistentDataPath);
+        new MessageHintApplied(word, HintType.WORD_IMAGE_SEARCH, true, 2, false);
+        WaitFor(play, () => word.Hints.ImageSearchResult(2).Result != HintResult.ResultValue.IN_PROGRESS);
+        server.Kill(true);
+        Assert.Equal("Unable to download image", word.Hints.ImageSearchResult(2).DisplayUrl);
     }
 
     static void WaitFor(Play play, Func<bool> done)
@@ -56,12 +61,12 @@ public class ImageSearchTests : PlayTests
     }
 
     /// <summary>
-    /// The stand-in, serving its own images, once it answers.
+    /// The stand-in, serving its own images or those of the given folder, once it answers.
     /// </summary>
-    static Process StartServer([CallerFilePath] string here = "")
+    static Process StartServer(string folder = "stubs/ImageSearch/images", [CallerFilePath] string here = "")
     {
         string root = Path.GetDirectoryName(Path.GetDirectoryName(here));
-        ProcessStartInfo start = new ProcessStartInfo("dotnet", "run --project stubs/ImageSearch -- stubs/ImageSearch/images " + Port);
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", "run --project stubs/ImageSearch -- \"" + folder + "\" " + Port);
         start.WorkingDirectory = root;
         start.RedirectStandardOutput = true;
         Process server = Process.Start(start);
@@ -71,7 +76,7 @@ public class ImageSearchTests : PlayTests
             {
                 try
                 {
-                    client.GetAsync("http://127.0.0.1:" + Port + "/images/cat.png").Result.EnsureSuccessStatusCode();
+                    client.GetAsync("http://127.0.0.1:" + Port + "/Image").Result.EnsureSuccessStatusCode();
                     return server;
                 }
                 catch (AggregateException)
