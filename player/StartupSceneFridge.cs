@@ -196,6 +196,7 @@ public static partial class StartupScene
             descriptors[i] = new HintNoticeDescriptor();
             descriptors[i].HType = types[i];
             descriptors[i].Prefab = go.transform;
+            descriptors[i].Tex = icon.renderer.sharedMaterial.mainTexture;
         }
         maker.HintPrefabs.Prefabs = descriptors;
     }
