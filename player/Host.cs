@@ -107,6 +107,12 @@ public class Host
             case "drag":
                 Touch(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), 0.6f);
                 break;
+            case "pause":
+                Engine.Pause(true);
+                break;
+            case "resume":
+                Engine.Pause(false);
+                break;
             case "quit":
                 Engine.Quit();
                 return false;
