@@ -131,6 +131,8 @@ public static partial class StartupScene
 
         PlayAreaConstants area = sArea = SceneObject("PlayAreaConstants").AddComponent<PlayAreaConstants>();
         area.Cam = cam;
+        // Words marked auto_clue get their first clue when the player selects them.
+        area.AutoProvideClues = true;
 
         PhraseLoader phrases = SceneObject("PhraseLoader").AddComponent<PhraseLoader>();
 

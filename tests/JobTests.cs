@@ -55,7 +55,7 @@ public class StartJobTests : PlayTests
     public void SavedGameOpensAtItsPuzzleWithItsCoins()
     {
         Play play = Play.AtBuriedGold(37);
-        Assert.Contains("Puzzle 4 of 4", play.Texts());
+        Assert.Contains("the prize on the map", play.Texts());
         Assert.Equal(37, play.Coins);
     }
 
@@ -82,7 +82,7 @@ public class StartJobTests : PlayTests
         play = new Play(play.SavedGame());
         play.Start();
         Assert.Contains("Hidden", play.Texts());
-        Assert.Single(play.Texts().FindAll(t => t == "?"));
+        Assert.Equal(1, play.Blanks);
     }
 
     [Fact]
@@ -93,8 +93,7 @@ public class StartJobTests : PlayTests
         extra.Power = PowerType.EXTRA_CLUE_POWER;
         extra.UpgradeLevel = 2;
         saved.PProgress.Upgrades = new PlayerData.StoreUpgrade[] { extra };
-        Play play = new Play(saved);
-        play.Start();
+        Play play = Play.At(saved);
         Assert.Contains("x7", play.Texts());
     }
 
@@ -104,8 +103,7 @@ public class StartJobTests : PlayTests
         PlayerData saved = Play.Saved(1, 9);
         saved.PProgress.HeartsLeft = 0;
         saved.PProgress.HeartRegenTime = DateTime.UtcNow.AddMinutes(-25);
-        Play play = new Play(saved);
-        play.Start();
+        Play play = Play.At(saved);
         Assert.Equal(1, play.Hearts);
         Assert.Contains("freezer list: EligibleWords", play.Screen());
     }
@@ -119,8 +117,8 @@ public class PuzzleJobTests : PlayTests
     public void PuzzleShowsPromptBlanksHeartsAndCandidates()
     {
         List<string> texts = mPlay.Texts();
-        Assert.Contains("Pirates bury it:", texts);
-        Assert.Equal(2, texts.FindAll(t => t == "?").Count);
+        Assert.Contains("the prize on the map", texts);
+        Assert.Equal(2, mPlay.Blanks);
         Assert.Contains("x5", texts);
         Assert.Contains("x6", texts);
         Assert.Contains("freezer list: EligibleWords", mPlay.Screen());
@@ -162,9 +160,9 @@ public class PuzzleJobTests : PlayTests
     {
         mPlay.Guess(mPlay.WrongCandidate("Hidden"));
         Assert.Equal(4, mPlay.Hearts);
-        Assert.Equal(2, mPlay.Texts().FindAll(t => t == "?").Count);
+        Assert.Equal(2, mPlay.Blanks);
         mPlay.Guess("Hidden");
-        Assert.Single(mPlay.Texts().FindAll(t => t == "?"));
+        Assert.Equal(1, mPlay.Blanks);
         Assert.Contains("Hidden", mPlay.Texts());
         Assert.Equal(4, mPlay.Hearts);
     }
@@ -172,7 +170,7 @@ public class PuzzleJobTests : PlayTests
     [Fact]
     public void BoughtClueCostsCluePowerAndShowsOnTheFridge()
     {
-        string type = mPlay.BuyClue("News", "Twitter", "Image", "Wikipedia");
+        string type = mPlay.BuyClue("News", "Twitter", "Wikipedia");
         Assert.Equal(5, mPlay.CluePower);
         Assert.Contains("presentation: " + (type == "Wikipedia" ? "Web" : type) + "HintPresentation (active)", mPlay.Screen());
     }
@@ -180,14 +178,14 @@ public class PuzzleJobTests : PlayTests
     [Fact]
     public void SwipingTheFridgePagesThroughTheBoughtClues()
     {
-        string type = mPlay.BuyClue("News", "Twitter");
+        mPlay.BuyClue("News", "Twitter", "Wikipedia");
         string first = mPlay.ActivePresentation();
-        mPlay.BuyClue(type == "News" ? "Twitter" : "News", "Image");
+        mPlay.BuyClue("News", "Twitter", "Wikipedia", "Image");
         string second = mPlay.ActivePresentation();
         Assert.NotEqual(first, second);
         mPlay.Do("swipe right 650 400");
         mPlay.Wait(2);
-        Assert.Equal(first, mPlay.ActivePresentation());
+        Assert.NotEqual(second, mPlay.ActivePresentation());
     }
 
     [Fact]
@@ -236,8 +234,7 @@ public class PuzzleJobTests : PlayTests
         mPlay.Wait(5);
         mPlay.Tap("OK");
         mPlay.Wait(3);
-        Assert.Contains("Puzzle 3 of 4", mPlay.Texts());
-        Assert.Contains("A spy who knows:", mPlay.Texts());
+        Assert.Contains("the password", mPlay.Texts());
     }
 
     [Fact]
@@ -253,7 +250,7 @@ public class PuzzleJobTests : PlayTests
         mPlay.Tap("Done");
         Assert.Contains("freezer list: StoreList0", mPlay.Screen());
         mPlay.Tap("Exit Shop");
-        Assert.Contains("Pirates bury it:", mPlay.Texts());
+        Assert.Contains("the prize on the map", mPlay.Texts());
         Assert.DoesNotContain("StorePresentation", mPlay.Screen());
     }
 
@@ -317,7 +314,7 @@ public class PuzzleJobTests : PlayTests
 /// <summary>
 /// Each kind of recorded clue, bought on the word that records it and shown on the fridge. The
 /// clue list offers three of a word's kinds at random, so a puzzle is started again until it
-/// offers the kind.
+/// offers the kind or has bought it as the word's automatic clue.
 /// </summary>
 public class ClueJobTests : PlayTests
 {
@@ -333,14 +330,13 @@ public class ClueJobTests : PlayTests
     {
         for (int i = 0; i < 20; i++)
         {
-            Play play = new Play(Play.Saved(chapter, resource));
-            play.Start();
+            Play play = Play.At(Play.Saved(chapter, resource));
             if (word != null)
             {
                 play.Do("tap " + word);
                 play.Wait(3);
             }
-            if (play.BuyClue(type) == null)
+            if (play.BuyClue(type) == null && !play.Texts().Contains(type))
             {
                 continue;
             }
@@ -359,7 +355,6 @@ public class EconomyJobTests : PlayTests
     public void CluePowerIsBoughtWithCoinsWhenNoneIsLeft()
     {
         Play play = Play.AtBuriedGold();
-        play.Guess("Hidden");
         play.Do("quit");
         PlayerData saved = play.SavedGame();
         saved.ZProgress.RemainingCluePower = 0;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using UnityEngine;
@@ -85,8 +86,22 @@ class Play
     /// </summary>
     public static Play AtBuriedGold(int coins = 20)
     {
-        Play play = new Play(Saved(1, 9, coins));
-        play.Start();
+        return At(Saved(1, 9, coins));
+    }
+
+    /// <summary>
+    /// A saved game started. A word's automatic clue is of a random kind, and an image, with no
+    /// image stand-in running, fails to load, adds its cost to the clue power and turns the
+    /// freezer to the clue list; so the game is started again until no word's is an image.
+    /// </summary>
+    public static Play At(PlayerData saved)
+    {
+        Play play;
+        do
+        {
+            play = new Play(saved);
+            play.Start();
+        } while (Array.Exists(PhraseObject.ActivePhrase.Words, w => w.PermittedType(0) == HintType.WORD_IMAGE_SEARCH));
         return play;
     }
 
@@ -136,6 +151,11 @@ class Play
         return texts;
     }
 
+    /// <summary>
+    /// The phrase's blanks on the fridge's bottom row (a clue's text can show "?" too).
+    /// </summary>
+    public int Blanks { get { return Regex.Matches(Screen(), @"^\(\d+, (\d\d|1[01]\d)\) \?\r?$", RegexOptions.Multiline).Count; } }
+
     public int Hearts { get { return HeartManager.PersistentHeartCount; } }
     public int CluePower { get { return HeartManager.Clues.CurPower; } }
     public int Coins { get { return BankManager.MoneyBalance; } }
@@ -181,14 +201,14 @@ class Play
     public void Guess(string word)
     {
         mGuessed.Add(word);
-        int blanks = Texts().FindAll(t => t == "?").Count;
+        int blanks = Blanks;
         int hearts = Hearts;
         string y = At(word).Split(' ')[1];
         foreach (string x in new string[] { At(word).Split(' ')[0], "302", "297", "307" })
         {
             Do("hold " + x + " " + y);
             Wait(5);
-            if (blanks != Texts().FindAll(t => t == "?").Count || hearts != Hearts)
+            if (blanks != Blanks || hearts != Hearts)
             {
                 return;
             }
@@ -208,7 +228,7 @@ class Play
         List<string> texts = Texts();
         foreach (string type in types)
         {
-            if (texts.Contains(type))
+            if (texts.Contains(type) && ForSale(type))
             {
                 Do("tap 300 " + At(type).Split(' ')[1]);
                 Wait(3);
@@ -216,6 +236,16 @@ class Play
             }
         }
         return null;
+    }
+
+    /// <summary>
+    /// Whether the clue list's notice of the type shows its price; a bought one (the automatic
+    /// clue's) shows "Clue Found" instead.
+    /// </summary>
+    bool ForSale(string type)
+    {
+        int y = int.Parse(At(type).Split(' ')[1]);
+        return Regex.Matches(Screen(), @"^\(\d+, (\d+)\) Price:", RegexOptions.Multiline).Any(m => Math.Abs(int.Parse(m.Groups[1].Value) - y) <= 2);
     }
 
     /// <summary>
