@@ -148,9 +148,18 @@ public static partial class StartupScene
         import.Brands = WordList("Brands");
 
         SoundLibrary library = SceneObject("SoundLibrary").AddComponent<SoundLibrary>();
-        SoundResource tiles = new SoundResource();
-        tiles.name = "PlainTiles";
-        library.ResourceList = new SoundResource[] { tiles };
+        // Every sound the game plays, each a silent placeholder clip, Resources/Audio/<name>.wav.
+        string[] sounds = { "PlainTiles", "Achoo", "ActionDenied", "AddCash", "BankRing", "BlackHatLaugh", "BubblesBlow",
+            "ButtonClick", "CluePurchase", "CrowdCheer", "DialogAppear", "Drums", "Flick", "HeartAddEnd", "HeartTile",
+            "JazzyLoop", "NewPuzzle", "NewPuzzleTyping", "OutOfHearts", "PageTurn", "PaperRollIn", "PaperRollOut",
+            "PromptArrive", "PromptDepart", "PurchaseChime", "QuickType", "Stamp", "TileFlip", "TilePlanarIn",
+            "TilePlanarOut", "Type", "WordSolved", "WrongAnswer", "ZoomIn", "ZoomOut" };
+        library.ResourceList = new SoundResource[sounds.Length];
+        for (int i = 0; i < sounds.Length; ++i)
+        {
+            library.ResourceList[i] = new SoundResource();
+            library.ResourceList[i].name = sounds[i];
+        }
         SceneObject("AudioMixer").AddComponent<AudioMixer>().Library = library;
 
         SceneObject("BillingManager").AddComponent<BillingManager>();
