@@ -69,7 +69,8 @@ public static partial class StartupScene
             Tutorial<IntroHeartsInstruction>("IntroHeartsInstruction", 1),
             Tutorial<MultiClueInstruction>("MultiClueInstruction", 1),
             Tutorial<NextWordTutorialInstruction>("NextWordInstruction", 1));
-        third.ScrollInstruction = Tutorial<ScrollListTutorialInstruction>("ScrollListInstruction", 1);
+        // The scroll tip closes once the player drags the list, so its OK leaves the list free.
+        third.ScrollInstruction = Tutorial<ScrollListTutorialInstruction>("ScrollListInstruction", 1, 0);
         third.NewClueTex = new Texture2D(2, 2);
         OverrideClues(third, HintType.WORD_TWITTER_SEARCH, HintType.WORD_WEB_SEARCH);
 
