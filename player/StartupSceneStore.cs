@@ -208,13 +208,10 @@ public static partial class StartupScene
         store.EquipProperties.IconZoomTime = 0.3f;
         store.EquipProperties.SelectedIcon_ZoomHeight = 0.5f;
         store.FreezerRepository = SceneObject("FreezerStoreRepository", storeGo.transform).AddComponent<FreezerStoreRepository>();
-        // Only the power front is laid out (by the store repository's load); the clue and bank
-        // fronts wait unshown.
+        // The store repository's load lays the three fronts out.
         store.CluePresentation = StoreFrontPresentation(StoreFront.CLUES, 2, 4, clueInv, storeGo.transform);
-        store.CluePresentation.gameObject.SetActive(false);
         store.PowerPresentation = StoreFrontPresentation(StoreFront.POWERS, 2, 3, powerInv, storeGo.transform);
-        store.BankPresentation = StoreFrontPresentation(StoreFront.BANK, 1, 3, null, storeGo.transform);
-        store.BankPresentation.gameObject.SetActive(false);
+        store.BankPresentation = StoreFrontPresentation(StoreFront.BANK, 2, 3, null, storeGo.transform);
         store.MAX_UPGRADE_LEVEL = 3;
         StoreManager.PresentationProperties props = store.PresentationProps;
         props.UseDescription = StoreDescription("UseDescription", storeGo.transform);

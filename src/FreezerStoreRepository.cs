@@ -267,6 +267,8 @@ public class FreezerStoreRepository : LazyLoadResource
 			yield return new WaitForEndOfFrame();
 		}
 		StoreManager.PowerPreso.CreateResources(false);
+		StoreManager.CluePreso.CreateResources(false);
+		StoreManager.BankPreso.CreateResources(false);
 		if (!Urgent)
 		{
 			yield return new WaitForEndOfFrame();

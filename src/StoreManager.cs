@@ -433,9 +433,10 @@ public class StoreManager : LazyLoadResource
             ClearSubscreen();
         } else {
             mSelected = selection;
-            // An owned item offers Equip or Unequip (with Upgrade while it has one); an unowned
-            // item with an upgrade goes to PURCHASE, otherwise to BACK_ALONE.
-            if (selection.IsPurchased) {
+            // An owned item of a front with an inventory offers Equip or Unequip (with Upgrade
+            // while it has one); any other item with an upgrade goes to PURCHASE, otherwise to
+            // BACK_ALONE.
+            if (selection.IsPurchased && GetInventory(selection.Front) != null) {
                 if (selection.HasUpgrade) {
                     Screen = selection.Equipped ? StoreScreen.UPGRADE_UNEQUIP : StoreScreen.UPGRADE_EQUIP;
                 } else {
@@ -509,8 +510,8 @@ public class StoreManager : LazyLoadResource
     public static StoreFront 
     NextFront()
     {
-        // Both branches return the current front, so this never moves to another front. It only
-        // clears a subscreen.
+        // The fronts come in StoreFront order, BANK wrapping to CLUES; StoreScreen begins with
+        // the same three.
         if (!isViewing || Front == StoreFront.NONE) {
             return StoreFront.NONE;
         }
@@ -519,7 +520,9 @@ public class StoreManager : LazyLoadResource
             ClearSubscreen();
             return Front;
         } else {
-            return Front;
+            StoreFront next = (StoreFront)(((int)Front + 1) % 3);
+            Screen = (StoreScreen)next;
+            return next;
         }
     }
     
@@ -529,7 +532,7 @@ public class StoreManager : LazyLoadResource
     public static StoreFront 
     PrevFront()
     {
-        // Same as NextFront: returns the current front and only clears a subscreen.
+        // As NextFront, the other way: CLUES wraps to BANK.
         if (!isViewing || Front == StoreFront.NONE) {
             return StoreFront.NONE;
         }
@@ -538,7 +541,9 @@ public class StoreManager : LazyLoadResource
             ClearSubscreen();
             return Front;
         } else {
-            return Front;
+            StoreFront prev = (StoreFront)(((int)Front + 2) % 3);
+            Screen = (StoreScreen)prev;
+            return prev;
         }
     }
     

@@ -587,9 +587,11 @@ public class StorePresentation : RootHintPresentation
 			}   
 		}
 
-		// Slot 0 is always created as a heart icon, and only slots 1 onward come from the generic
-		// factory. This needs at least one store item, because index 0 is read with no check.
-		HeartPurchaseIcon he = HeartPurchaseIcon.CreateHeartInstance(circumstantialTex[0], storeEquip[0], this, memberPositions[0]);
+		// Slot 0 is created on its own, as a heart icon when it holds the heart purchase. This needs
+		// at least one store item, because index 0 is read with no check.
+		PurchaseIcon he = storeEquip[0].Power == PowerType.HEART_PURCHASE
+			? HeartPurchaseIcon.CreateHeartInstance(circumstantialTex[0], storeEquip[0], this, memberPositions[0])
+			: PurchaseIcon.CreateInstance(circumstantialTex[0], storeEquip[0], this, memberPositions[0]);
 		PurchaseIcon[] newSpawned = PurchaseIcon.CreateInstances(
 			ArraySegment(circumstantialTex, 1, indicateRoomForMoreIcons - 1),
 			ArraySegment(storeEquip, 1, indicateRoomForMoreIcons - 1),

@@ -249,6 +249,9 @@ public class PuzzleJobTests : PlayTests
         Assert.Contains("Shows the part of speech of the first word", mPlay.Texts());
         mPlay.Tap("Done");
         Assert.Contains("freezer list: StoreList0", mPlay.Screen());
+        mPlay.Do("swipe left 650 250");
+        mPlay.Wait(4);
+        Assert.Contains("Equipped Clues", mPlay.Texts());
         mPlay.Tap("Exit Shop");
         Assert.Contains("the prize on the map", mPlay.Texts());
         Assert.DoesNotContain("StorePresentation", mPlay.Screen());
