@@ -98,6 +98,11 @@ public static partial class StartupScene
             Vector3 at = Camera.main.WorldToScreenPoint(next.transform.TransformPoint(next.Collide.center));
             screen.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0}, {1:0}) {2}", at.x, at.y, next.name));
         }
+        foreach (EquipmentIcon slot in Object.FindObjectsOfType(typeof(EquipmentIcon)))
+        {
+            Vector3 at = Camera.main.WorldToScreenPoint(slot.transform.position);
+            screen.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0}, {1:0}) EquipSlot {2}", at.x, at.y, slot.EquipType == null ? "[ ]" : "[x]"));
+        }
         foreach (StoryPanel panel in Object.FindObjectsOfType(typeof(StoryPanel)))
         {
             screen.WriteLine("story panel: " + panel.ResourceName);

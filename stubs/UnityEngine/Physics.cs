@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Raycasts against the active colliders, and the fixed-step integration of rigidbodies and spring joints
-    /// (run by Engine.Frame after each FixedUpdate).
+    /// (run by Engine.Frame after each FixedUpdate), then the trigger messages.
     /// </summary>
     public static class Physics
     {
@@ -46,6 +46,41 @@ namespace UnityEngine
                 if (s.mGameObject != null && s.mGameObject.activeInHierarchy) s.Apply(dt);
             foreach (Rigidbody b in Bodies.ToArray())
                 if (b.mGameObject != null && b.mGameObject.activeInHierarchy) b.Integrate(dt);
+            Triggers();
+        }
+
+        static HashSet<(Collider, Collider)> sTouching = new HashSet<(Collider, Collider)>();
+
+        static bool Live(Collider c) { return c != null && c.enabled && c.mGameObject.activeInHierarchy; }
+
+        /// <summary>OnTriggerEnter / OnTriggerExit to both objects as a body's collider and another collider, one of
+        /// them a trigger, come to overlap or part (by world bounds); a pair that goes inactive parts silently.</summary>
+        static void Triggers()
+        {
+            HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+            foreach (Rigidbody b in Bodies)
+            {
+                Collider a = b.GetComponent<Collider>();
+                if (!Live(a)) continue;
+                Bounds ab = a.WorldBounds();
+                foreach (Collider c in Colliders)
+                {
+                    if (c == a || !Live(c) || !(a.isTrigger || c.isTrigger)) continue;
+                    if (!ab.Intersects(c.WorldBounds())) continue;
+                    now.Add(a.GetHashCode() < c.GetHashCode() ? (a, c) : (c, a));
+                }
+            }
+            foreach ((Collider, Collider) p in now)
+                if (!sTouching.Contains(p)) Touch("OnTriggerEnter", p);
+            foreach ((Collider, Collider) p in sTouching)
+                if (!now.Contains(p) && Live(p.Item1) && Live(p.Item2)) Touch("OnTriggerExit", p);
+            sTouching = now;
+        }
+
+        static void Touch(string message, (Collider, Collider) p)
+        {
+            p.Item1.gameObject.SendMessage(message, p.Item2, SendMessageOptions.DontRequireReceiver);
+            p.Item2.gameObject.SendMessage(message, p.Item1, SendMessageOptions.DontRequireReceiver);
         }
 
         /// <summary>Where a ray enters the box [min, max] (slab test); false when it misses or starts inside.</summary>
