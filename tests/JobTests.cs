@@ -227,6 +227,7 @@ public class PuzzleJobTests : PlayTests
     [Fact]
     public void ChapterSelectHoldOnAPuzzleStartsIt()
     {
+        mPlay.Guess(mPlay.WrongCandidate("Hidden"));
         Solve();
         mPlay.Tap("Chapter Select");
         mPlay.Tap("Chapter 1");

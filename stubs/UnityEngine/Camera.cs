@@ -67,6 +67,20 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
+        /// <summary>Whether part of a world box lies in the view between the clip planes: no side of the view has all its corners beyond it.</summary>
+        internal bool Sees(Bounds b)
+        {
+            Vector3 lo = b.min, hi = b.max;
+            int beyond = 63;
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 p = Quaternion.Inverse(transform.rotation) * (new Vector3((i & 1) != 0 ? hi.x : lo.x, (i & 2) != 0 ? hi.y : lo.y, (i & 4) != 0 ? hi.z : lo.z) - transform.position);
+                float h = HalfHeight(p.z), w = h * aspect;
+                beyond &= (p.x < -w ? 1 : 0) | (p.x > w ? 2 : 0) | (p.y < -h ? 4 : 0) | (p.y > h ? 8 : 0) | (p.z < nearClipPlane ? 16 : 0) | (p.z > farClipPlane ? 32 : 0);
+            }
+            return beyond == 0;
+        }
+
         /// <summary>The screen point of a world position; z is its distance in front of the camera.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {

@@ -12,8 +12,20 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
 
-        /// <summary>Headless there is no camera culling: a renderer is visible while enabled on an active object.</summary>
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+        /// <summary>As in Unity: enabled on an active object, with its bounds in the view of an enabled camera.</summary>
+        public bool isVisible
+        {
+            get
+            {
+                if (!enabled || !gameObject.activeInHierarchy) return false;
+                foreach (GameObject go in Engine.Objects)
+                {
+                    Camera cam = go.activeInHierarchy ? go.GetComponent<Camera>() : null;
+                    if (cam != null && cam.enabled && cam.Sees(bounds)) return true;
+                }
+                return false;
+            }
+        }
 
         public Material sharedMaterial
         {
