@@ -163,6 +163,18 @@ public abstract class StandardSinkBase : SinkAnimation
     }
 
     /// <summary>
+    /// A move cut off by deactivation ends at once, as Update no longer runs to end it; a transit
+    /// still in its start delay waits for the sink to be enabled again.
+    /// </summary>
+    protected virtual void OnDisable()
+    {
+        if (mTransitState != TransitionState.IDLE && mStarted)
+        {
+            CompleteTransit();
+        }
+    }
+
+    /// <summary>
     /// Ends the transit: the state is IDLE before the complete callback runs, so the callback may
     /// start the next transit.
     /// </summary>

@@ -297,6 +297,14 @@ public class PuzzleJobTests : PlayTests
         Assert.Equal(10, mPlay.Coins);
     }
 
+    [Fact]
+    public void HeartListOpenedAtFullHeartsGoesBackToTheGame()
+    {
+        mPlay.Tap("x5");
+        mPlay.Tap("Back to Game");
+        Assert.Contains("freezer list: EligibleWords", mPlay.Screen());
+    }
+
     void LoseAllHearts()
     {
         for (int i = 0; i < 5; i++)
