@@ -178,7 +178,8 @@ public abstract class GameFlow : MonoBehaviour, HintImageMagnet.TapChecker {
 		// must be before SetupPuzzle due to existing hints having heart costs
 		HeartManager.instance.GuessingAllowed = true;
 
-		FridgeHintInput.instance.HintIcon.MiniPromptEnabled = true;
+		// A puzzle without words has no prompt, so the mini prompt left from an earlier puzzle stays off.
+		FridgeHintInput.instance.HintIcon.MiniPromptEnabled = !puzzle.isEmpty;
 		MagnetMaker.FridgePhrase.PhraseInput.DisableInput();
 
 		Messenger.Register(typeof(MessageEndCurrentGame), gameObject);

@@ -436,6 +436,29 @@ public class FlowJobTests : PlayTests
     }
 
     [Fact]
+    public void MouseHouseReachedThroughChapterSelectShowsNoEarlierPrompt()
+    {
+        PlayerData saved = Play.Saved(1, 9);
+        saved.PProgress.FurthestChapterReached = saved.PProgress.FurthestChapterViewed = 2;
+        Play play = new Play(saved);
+        play.Start();
+        play.Guess("Hidden");
+        play.Tap("Solve");
+        play.Guess("Treasure");
+        play.Wait(15);
+        play.Tap("Chapter Select");
+        play.Tap("Chapter 2");
+        play.Tap("Page 4");
+        play.Wait(5);
+        play.Do("tap 927 320");
+        play.Wait(8);
+        play.Tap("OK");
+        play.Tap("Library");
+        Assert.Contains("Choose Library!", play.Texts());
+        Assert.DoesNotContain("The Missing Words", play.Texts());
+    }
+
+    [Fact]
     public void FirstPuzzlesWrongGuessAfterItsTutorialCostsNoHeartAndDoesNotHalt()
     {
         Play play = new Play(Play.Saved(1, 3));
