@@ -521,6 +521,9 @@ public class MagnetFadeTextContents : MagnetTextContents
 		
 		ParentMagnet.contents = mtc;
 		mtc.AlignContents(ParentMagnet.Behavior, TextAnchor.LowerRight, true);
+		// Disabled until destroyed at frame end, so an activation before then does not move the
+		// plain text to the scroll start.
+		enabled = false;
 		Destroy(this);
 	}
 	

@@ -143,6 +143,26 @@ public class PuzzleJobTests : PlayTests
     }
 
     [Fact]
+    public void CandidatesListedAgainFromTheClueListAreTappedAtTheirText()
+    {
+        foreach (string blank in new string[] { "426 100", "395 103", "426 100", "395 103" })
+        {
+            mPlay.Do("swipe left 300 300");
+            mPlay.Wait(2);
+            mPlay.Do("tap " + blank);
+            mPlay.Wait(2);
+            mPlay.Do("swipe right 300 300");
+            mPlay.Wait(3);
+            foreach (string word in mPlay.Candidates())
+            {
+                mPlay.Do("tap " + mPlay.At(word));
+                mPlay.Wait(1);
+                Assert.InRange(mPlay.Height("Hold to choose"), mPlay.Height(word) - 30, mPlay.Height(word));
+            }
+        }
+    }
+
+    [Fact]
     public void DraggingScrollsTheListAndSwipingSwitchesIt()
     {
         string word = mPlay.WrongCandidate("");

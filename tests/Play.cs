@@ -194,25 +194,13 @@ class Play
     }
 
     /// <summary>
-    /// Holds a freezer candidate until the guess is taken: a blank filled or a heart lost. The
-    /// magnets' colliders can be narrower than their texts, so a hold that misses is tried again
-    /// nearer the freezer column's middle.
+    /// Holds a freezer candidate until the guess is taken: a blank filled or a heart lost.
     /// </summary>
     public void Guess(string word)
     {
         mGuessed.Add(word);
-        int blanks = Blanks;
-        int hearts = Hearts;
-        string y = At(word).Split(' ')[1];
-        foreach (string x in new string[] { At(word).Split(' ')[0], "302", "297", "307" })
-        {
-            Do("hold " + x + " " + y);
-            Wait(5);
-            if (blanks != Blanks || hearts != Hearts)
-            {
-                return;
-            }
-        }
+        Do("hold " + At(word));
+        Wait(5);
     }
 
     /// <summary>
