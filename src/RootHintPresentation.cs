@@ -160,10 +160,12 @@ public abstract class RootHintPresentation : HintPresentationContainer
     public override void OnPresentationActivated()
     {
         mIsActivePreso = true;
-        // The word's clue shown on the fridge is its active clue, so paging to another one keeps it.
-        if (OwnerWord != null && SetToActiveHint)
+        // The word's clue shown on the fridge is its active clue, so paging to another one keeps it;
+        // the prompt has no owner and is the selected word's when paged to.
+        PhraseWord word = this is PromptPresentation ? PhraseWord.SelectedWord : OwnerWord;
+        if (word != null && SetToActiveHint)
         {
-            OwnerWord.Hints.ActivateHintResult(this);
+            word.Hints.ActivateHintResult(this);
         }
         base.OnPresentationActivated();
     }

@@ -200,12 +200,17 @@ public class PuzzleJobTests : PlayTests
     {
         mPlay.BuyClue("News", "Twitter", "Wikipedia");
         string first = mPlay.ActivePresentation();
-        mPlay.BuyClue("News", "Twitter", "Wikipedia", "Image");
+        mPlay.BuyClue("News", "Twitter", "Wikipedia");
         string second = mPlay.ActivePresentation();
         Assert.NotEqual(first, second);
         mPlay.Do("swipe right 650 400");
         mPlay.Wait(2);
         Assert.NotEqual(second, mPlay.ActivePresentation());
+        mPlay.Do("swipe right 650 400");
+        mPlay.Wait(2);
+        mPlay.Do("swipe right 650 400");
+        mPlay.Wait(4);
+        Assert.Equal("PromptPresentation", mPlay.ActivePresentation());
     }
 
     [Fact]
