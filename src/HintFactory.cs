@@ -365,6 +365,11 @@ public class HintFactory : StoreFrontManager<HintType> {
 			Debug.LogWarning("Unknown type " + typeToCreate);
 			break;
 		}
+		// A rebuilt clue starts hidden, as if it had transited out, until it is shown.
+		HintResult made = w.Hints.GetExistingResult(typeToCreate, indexOfType);
+		if(made.Presentation != null) {
+			made.Presentation.OnTransitionEnded(TransitionState.TRANSIT_OUT);
+		}
 	}
 	/// <summary>
 	/// When the word already uses this hint at this index, no new behaviour is made and the request

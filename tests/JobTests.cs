@@ -77,12 +77,14 @@ public class StartJobTests : PlayTests
     public void QuitSavesThePuzzleAndTheNextStartResumesIt()
     {
         Play play = Play.AtBuriedGold();
+        string clue = play.BuyClue("Twitter", "News");
         play.Guess("Hidden");
         play.Do("quit");
         play = new Play(play.SavedGame());
         play.Start();
         Assert.Contains("Hidden", play.Texts());
         Assert.Equal(1, play.Blanks);
+        Assert.DoesNotContain(clue == "News" ? "Old Library" : "Hiker Jo", play.Screen());
     }
 
     [Fact]
