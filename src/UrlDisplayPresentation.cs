@@ -59,6 +59,7 @@ public abstract class UrlDisplayPresentation : RootHintPresentation
         {
             UrlDisplay.MoveMode = MoveMode;
             UrlDisplay.transitState = TransitionState.TRANSIT_OUT;
+            UrlDisplay = null;
         }
     }
 
@@ -173,6 +174,12 @@ public abstract class UrlDisplayPresentation : RootHintPresentation
             }
             else if(value == TransitionState.TRANSIT_OUT)
             {
+                // A bar still moving in cannot leave yet; it is kept, and Update sends it out
+                // once it is up.
+                if(UrlDisplay != null && UrlDisplay.transitState == TransitionState.TRANSIT_IN)
+                {
+                    return;
+                }
                 if(UrlDisplay != null)
                 {
                     UrlDisplay.MoveMode = MoveMode;
