@@ -168,6 +168,7 @@ public abstract class RootHintPresentation : HintPresentationContainer
             word.Hints.ActivateHintResult(this);
         }
         base.OnPresentationActivated();
+        new MessageHintPresentationActivated(this);
     }
 
     public override void OnPresentationDeactivated()
