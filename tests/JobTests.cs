@@ -36,6 +36,17 @@ public class StartJobTests : PlayTests
     }
 
     [Fact]
+    public void FirstStoryPanelTypesItsCaptionAndTurnsByItself()
+    {
+        Play play = new Play();
+        play.Start();
+        Assert.Contains("The Missing Words", play.Texts());
+        play.Wait(6);
+        Assert.Contains("story panel: 1_2", play.Screen());
+        Assert.DoesNotContain("The Missing Words", play.Texts());
+    }
+
+    [Fact]
     public void UntickedReplayBoxSkipsTheSeenChaptersPuzzles()
     {
         PlayerData saved = Play.Saved(1, 2);
@@ -52,11 +63,25 @@ public class StartJobTests : PlayTests
     }
 
     [Fact]
-    public void SavedGameOpensAtItsPuzzleWithItsCoins()
+    public void SavedGameOpensAtItsPuzzleWithItsCoinsAndHeartsClampedIntoRange()
     {
-        Play play = Play.AtBuriedGold(37);
+        PlayerData saved = Play.Saved(1, 9, 20000);
+        saved.PProgress.HeartsLeft = 9;
+        Play play = Play.At(saved);
         Assert.Contains("the prize on the map", play.Texts());
-        Assert.Equal(37, play.Coins);
+        Assert.Equal(9999, play.Coins);
+        Assert.Equal(5, play.Hearts);
+    }
+
+    [Fact]
+    public void PauseSavesTheGameWhereItIs()
+    {
+        Play play = new Play();
+        play.Start();
+        play.Do("tap 927 320");
+        play.Wait(3);
+        play.Do("pause");
+        Assert.Equal(2, play.SavedGame().PProgress.CurrentChapterResource);
     }
 
     [Fact]
@@ -77,14 +102,14 @@ public class StartJobTests : PlayTests
     public void QuitSavesThePuzzleAndTheNextStartResumesIt()
     {
         Play play = Play.AtBuriedGold();
-        string clue = play.BuyClue("Twitter", "News");
+        play.BuyClue("Twitter", "News", "Wikipedia");
         play.Guess("Hidden");
         play.Do("quit");
         play = new Play(play.SavedGame());
         play.Start();
         Assert.Contains("Hidden", play.Texts());
         Assert.Equal(1, play.Blanks);
-        Assert.DoesNotContain(clue == "News" ? "Old Library" : "Hiker Jo", play.Screen());
+        Assert.DoesNotMatch("Hiker Jo|Old Library|object game", play.Screen());
     }
 
     [Fact]
@@ -116,13 +141,14 @@ public class PuzzleJobTests : PlayTests
     Play mPlay = Play.AtBuriedGold();
 
     [Fact]
-    public void PuzzleShowsPromptBlanksHeartsAndCandidates()
+    public void PuzzleShowsPromptBlanksHeartsCandidatesAndAFreeFirstClue()
     {
         List<string> texts = mPlay.Texts();
         Assert.Contains("the prize on the map", texts);
         Assert.Equal(2, mPlay.Blanks);
         Assert.Contains("x5", texts);
         Assert.Contains("x6", texts);
+        Assert.Matches("(Twitter|News|Web)HintPresentation", mPlay.ActivePresentation());
         Assert.Contains("freezer list: EligibleWords", mPlay.Screen());
     }
 
@@ -200,16 +226,13 @@ public class PuzzleJobTests : PlayTests
     [Fact]
     public void SwipingTheFridgePagesThroughTheBoughtClues()
     {
-        mPlay.BuyClue("News", "Twitter", "Wikipedia");
         string first = mPlay.ActivePresentation();
         mPlay.BuyClue("News", "Twitter", "Wikipedia");
         string second = mPlay.ActivePresentation();
         Assert.NotEqual(first, second);
         mPlay.Do("swipe right 650 400");
         mPlay.Wait(2);
-        Assert.NotEqual(second, mPlay.ActivePresentation());
-        mPlay.Do("swipe right 650 400");
-        mPlay.Wait(2);
+        Assert.Equal(first, mPlay.ActivePresentation());
         mPlay.Do("swipe right 650 400");
         mPlay.Wait(4);
         Assert.Equal("PromptPresentation", mPlay.ActivePresentation());
@@ -370,6 +393,13 @@ public class ClueJobTests : PlayTests
         for (int i = 0; i < 20; i++)
         {
             Play play = Play.At(Play.Saved(chapter, resource));
+            foreach (string tutorialButton in new string[] { "Next", "OK" })
+            {
+                if (play.Texts().Contains(tutorialButton))
+                {
+                    play.Tap(tutorialButton);
+                }
+            }
             if (word != null)
             {
                 play.Do("tap " + word);
@@ -467,8 +497,7 @@ public class FlowJobTests : PlayTests
     {
         PlayerData saved = Play.Saved(1, 9);
         saved.PProgress.FurthestChapterReached = saved.PProgress.FurthestChapterViewed = 2;
-        Play play = new Play(saved);
-        play.Start();
+        Play play = Play.At(saved);
         play.Guess("Hidden");
         play.Tap("Solve");
         play.Guess("Treasure");
@@ -505,6 +534,31 @@ public class FlowJobTests : PlayTests
         Assert.Equal(5, play.Hearts);
         Assert.DoesNotContain("freezer list: HeartInterrupt", play.Screen());
         Assert.Contains("freezer list: EligibleWords", play.Screen());
+    }
+
+    [Fact]
+    public void ScrollTipStaysUntilTheListIsDragged()
+    {
+        Play play = Play.At(Play.Saved(1, 7));
+        play.Tap("OK");
+        play.Wait(2);
+        play.Guess("Secret");
+        play.Tap("OK");
+        play.Wait(35);
+        Assert.Contains("OK", play.Texts());
+        play.Do("drag 300 200 300 300");
+        play.Wait(3);
+        Assert.DoesNotContain("OK", play.Texts());
+    }
+
+    [Fact]
+    public void HackedPuzzleOpensTheBlackHatTutorialOnTheCatImage()
+    {
+        Play play = new Play(Play.Saved(2, 6));
+        play.Start();
+        play.Wait(8);
+        Assert.Equal("ImageHintPresentation", play.ActivePresentation());
+        Assert.Contains("Next", play.Texts());
     }
 
     [Fact]
