@@ -112,4 +112,10 @@ public abstract class HintBehavior : MonoBehaviour
     public HintType OverrideType = HintType.NONE;
 
     public HintRequest Request;
+
+    /// <summary>
+    /// Set when the clue was bought with clue power: a new purchase that is not an automatic
+    /// clue, as CluePowerManager charges it.
+    /// </summary>
+    public bool PaidFor;
 }

@@ -285,7 +285,7 @@ public class HintFactory : StoreFrontManager<HintType> {
 			MakeHintBehavior<PhraseWebSearchBehavior>(msg.Word, msg.Hint, msg.OverrideType, msg.IndexOfType);
 			break;
 		case HintType.WORD_IMAGE_SEARCH:
-			MakeHintBehavior<ImageHintBehavior>(msg.Word, msg.Hint, msg.OverrideType, msg.IndexOfType);
+			MakeHintBehavior<ImageHintBehavior>(msg.Word, msg.Hint, msg.OverrideType, msg.IndexOfType, msg.IsNewPurchase && !msg.IsAutoClue);
 			break;
 		case HintType.WORD_WIKI_SEARCH:
 			MakeHintBehavior<WikipediaHintBehavior>(msg.Word, msg.Hint, msg.OverrideType, msg.IndexOfType);
@@ -375,7 +375,7 @@ public class HintFactory : StoreFrontManager<HintType> {
 	/// When the word already uses this hint at this index, no new behaviour is made and the request
 	/// is only re-sent to the listener.
 	/// </summary>
-	void MakeHintBehavior<T>(PhraseWord w, HintType associatedType, HintType overrideType, int indexOfType) where T : HintBehavior {
+	void MakeHintBehavior<T>(PhraseWord w, HintType associatedType, HintType overrideType, int indexOfType, bool paidFor = false) where T : HintBehavior {
 		if(w != null && w.IsHintInUse(associatedType, indexOfType)) {
 			FridgeHintInput.HintListener.RequestTo(associatedType, indexOfType);
 			return;
@@ -389,6 +389,7 @@ public class HintFactory : StoreFrontManager<HintType> {
 		}
 		bre.DisplayType = associatedType;
 		bre.OverrideType = overrideType;
+		bre.PaidFor = paidFor;
 		bre.BeginHint(w, indexOfType);
 
 		FridgeHintInput.HintListener.RequestTo(bre.DisplayType, indexOfType);

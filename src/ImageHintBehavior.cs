@@ -302,8 +302,8 @@ public class ImageHintBehavior : HintBehavior
                 }
                 else
                 {
-                    // Only the plain download-failure case plays the error sound and sets the
-                    // clue-power activation cost.
+                    // Only the plain download-failure case plays the error sound and, for a clue
+                    // bought with clue power, refunds its cost on activation.
                     usedCatName = true;
                     result.PlayErrorSound = search.HadInternetError;
                     result.DisplayUrl = "Unable to download image";
@@ -318,7 +318,7 @@ public class ImageHintBehavior : HintBehavior
                 {
                     presentation.PreventUrl = true;
                 }
-                if (usedCatName)
+                if (usedCatName && PaidFor)
                 {
                     presentation.ActivationFunc = presentation.AddCluePowerCost;
                 }

@@ -360,7 +360,8 @@ public override TransitionState transitState
       {
       base.OnTransitionEnded(prevState);
 
-      if (prevState == TransitionState.TRANSIT_OUT)
+      // A box held through a swap never took the transit out, so it keeps its lines.
+      if (prevState == TransitionState.TRANSIT_OUT && mTransitState == TransitionState.TRANSIT_OUT)
          DeactivateLines();
       // else if incoming, typewriter takes care of that
       }
@@ -473,13 +474,14 @@ public override TransitionState transitState
       SubjectLine.PlaceLineFromBottom(SubjectClauseWords, subjectTextScale, BoxLeft, subjectLinePos);
 
       float areaTop = subjectLinePos + SubjectLine.Height;
-      mAboveSubject = areaTop + VertSpacing;
       // Lead lines are placed from the bottom up, so the last lead line sits nearest the subject.
       for (int ndx = LeadLines.Length - 1; ndx >= 0; ndx--)
       {
           areaTop += VertSpacing;
           LeadLines[ndx].PlaceLineFromBottom(LeadClauseWords, leadTextScale, BoxLeft, areaTop);
       }
+      // Above the lead lines too: clue bodies, the url and story panels end here.
+      mAboveSubject = areaTop + VertSpacing;
 
 
       // Create bar background to aid in reading

@@ -236,6 +236,7 @@ public class PuzzleJobTests : PlayTests
         mPlay.Do("swipe right 650 400");
         mPlay.Wait(4);
         Assert.Equal("PromptPresentation", mPlay.ActivePresentation());
+        Assert.Contains("Pirates bury it:", mPlay.Texts());
     }
 
     [Fact]
@@ -248,6 +249,17 @@ public class PuzzleJobTests : PlayTests
         Assert.Contains("Chapter Select", texts);
         Assert.Contains("freezer list: ResultsMenu", mPlay.Screen());
         Assert.Equal(30, mPlay.Coins);
+    }
+
+    [Fact]
+    public void SolvedWordsUrlStandsAboveThePromptsLines()
+    {
+        mPlay.Guess("Hidden");
+        mPlay.BuyClue("News", "Web", "Wikipedia");
+        mPlay.Tap("Solve");
+        mPlay.Guess("Treasure");
+        mPlay.Wait(15);
+        Assert.InRange(mPlay.Height("URL"), mPlay.Height("Pirates bury it:") + 4, 400);
     }
 
     [Fact]
@@ -420,6 +432,20 @@ public class ClueJobTests : PlayTests
 
 public class EconomyJobTests : PlayTests
 {
+    [Fact]
+    public void FreeImageClueThatFailsToLoadLeavesTheCluePower()
+    {
+        Play play;
+        do
+        {
+            play = new Play(Play.Saved(1, 9));
+            play.Start();
+        } while (PhraseObject.ActivePhrase.Words[0].PermittedType(0) != HintType.WORD_IMAGE_SEARCH);
+        play.Wait(3);
+        Assert.Contains("presentation: ImageHintPresentation (active)", play.Screen());
+        Assert.Equal(6, play.CluePower);
+    }
+
     [Fact]
     public void CluePowerIsBoughtWithCoinsWhenNoneIsLeft()
     {

@@ -91,8 +91,8 @@ class Play
 
     /// <summary>
     /// A saved game started. A word's automatic clue is of a random kind, and an image, with no
-    /// image stand-in running, fails to load, adds its cost to the clue power and turns the
-    /// freezer to the clue list; so the game is started again until no word's is an image.
+    /// image stand-in running, fails to load and turns the freezer to the clue list; so the game
+    /// is started again until no word's is an image.
     /// </summary>
     public static Play At(PlayerData saved)
     {
