@@ -203,7 +203,7 @@ public class BankDisplay : MonoBehaviour {
 		
 		if (mShowingBalance > showValue) {
 			// A drop in the balance emits one particle for each unit it went down this frame.
-			DollarDropper.Emit(mShowingBalance - showValue);
+			if (DollarDropper) { DollarDropper.Emit(mShowingBalance - showValue); }
 		} else if (showValue > mShowingBalance) {
 			PunchBank(false, 1f);
 			// The ring plays only on the frame the roll reaches the real balance; earlier frames
@@ -289,6 +289,7 @@ public class BankDisplay : MonoBehaviour {
 	#endregion
 	
 	protected void SetupDollarDropper() {
+		if (!DollarDropper) { return; }
 		Vector3 coinPosition = CoinTx.position;
 		float offset = CoinTx.localScale.x * 0.10f;
 		coinPosition.x += offset;
