@@ -272,7 +272,8 @@ public class BankManager : StoreFrontManager<BankPurchaseType>, HeartPositionLis
     private int mUpdateCount = 0;
 
     /// <summary>
-    /// Counts seconds while running; time spent paused is removed in OnApplicationPause.
+    /// Counts seconds while running; OnApplicationPause takes back the one capped frame that
+    /// spans a pause.
     /// </summary>
     public double TotalPlayTime = 0.0f;
 
@@ -456,7 +457,7 @@ public class BankManager : StoreFrontManager<BankPurchaseType>, HeartPositionLis
             // A clock moved backward would give a negative pause; the clamp keeps it from adding
             // play time.
             deltaSeconds = MathUtils.Max(deltaSeconds, 0d);
-            TotalPlayTime -= deltaSeconds;
+            TotalPlayTime -= Math.Min(deltaSeconds, (double)Time.maximumDeltaTime);
             mPauseStart = DateTime.MaxValue;
         }
     }
