@@ -169,7 +169,25 @@ public class BooleanInventory
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        // Built from the same data Equals compares: the size and the real slots of each word.
+        int hash = this.mInventorySize;
+        if ( this.mInventorySize == 0 )
+            return hash;
+
+        int numInventorySlots = this.GetNumInventorySlots();
+        unchecked
+        {
+            for ( int i = 0; i < numInventorySlots; ++i )
+            {
+                uint word = this.mInventory[i];
+                if ( i == numInventorySlots - 1 )
+                {
+                    word &= ALL_FULL_MASK >> ( 32 * numInventorySlots - this.mInventorySize );
+                }
+                hash = hash * 31 + (int)word;
+            }
+        }
+        return hash;
     }
 
     #endregion
