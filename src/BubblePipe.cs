@@ -107,7 +107,13 @@ public class BubblePipe :TransitionInterfaceElement {
 
    public void Show() {
       if (HiddenOrDepart) {
-         StartCoroutine(DoShow());
+         if (mGo.activeInHierarchy) {
+            StartCoroutine(DoShow());
+         } else {
+            // An inactive object cannot run the show coroutine, so it is activated directly.
+            mViewState=MenuComponent.ViewState.ARRIVING;
+            GameObjectUtils.SetActiveRecursively(mGo,true);
+         }
       }
    }
 
@@ -138,6 +144,9 @@ public class BubblePipe :TransitionInterfaceElement {
       // The state is checked again after the delay, so a Hide during ShowDelay cancels activation.
       if (IsShowing==false && mViewState==MenuComponent.ViewState.ARRIVING) {
          GameObjectUtils.SetActiveRecursively(mGo,true);
+      } else if (mViewState==MenuComponent.ViewState.ARRIVING) {
+         StopCoroutine("UpdatePipe");
+         OnEnable();
       }
    }
 
