@@ -278,6 +278,7 @@ public class ButterflySpawner : MonoBehaviour
 
 		if (mRunning)
 			mRunning = false;
+		mSpawn = SpawnType.NONE;
 	}
 
 	public void ResetSpeciesChoices()
