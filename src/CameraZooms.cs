@@ -28,6 +28,8 @@ public class CameraZooms : MonoBehaviour
 	
 	void StopCurrentZoom()
     {
+        // A pending timed return would otherwise pull the camera away from the new move.
+        StopAllCoroutines();
         // Only stops tweens when a zoom is running, since iTween.Stop clears every tween on the
         // camera object.
         if (isBusy)
