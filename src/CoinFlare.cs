@@ -193,9 +193,9 @@ public class CoinFlare : MonoBehaviour
 		}
 		
 		float t = TimeInterpolant;
-		// Starts fade-out from current brightness: half-bright at FlareOutTime 1 gives 0.5s
-		// elapsed. The fade measures from ShowTime though, so the result depends on ShowTime too.
-		mOrbitElapsed = FlareOutTime * t;
+		// Starts fade-out from current brightness: half-bright at FlareOutTime 1 leaves 0.5s
+		// before ShowTime, since the fade measures from ShowTime.
+		mOrbitElapsed = ShowTime - FlareOutTime * t;
 		mState = FlareState.FLARE_OUT;
 	}
 	
