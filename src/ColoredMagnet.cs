@@ -148,14 +148,14 @@ public class ColoredMagnet : MagnetBehavior, GrayableItem, InterfaceElement, Mag
 		Vector3 endFace = mesh.vertices[16 + 5];
 		
 		float lastXSize = (topFace.x - botFace.x);
-		float lastYSize = (topFace.y - sideFace.y);
+		float lastYSize = (sideFace.y - topFace.y);
 		float lastZSize = (topFace.z - endFace.z);
 		
 		float xChange = Mathf.Abs(x - lastXSize);
 		float yChange = Mathf.Abs(y - lastZSize);
 		float zChange = Mathf.Abs(z - lastYSize);
 		
-		if(xChange > float.Epsilon || yChange > float.Epsilon || zChange < float.Epsilon) {
+		if(xChange > float.Epsilon || yChange > float.Epsilon || zChange > float.Epsilon) {
 			// Both assets are rescaled so that swapping between gray and colour keeps the same
 			// size. This method uses RatioProperty, which equals ColorRatio when the ratio is set
 			// through the setters.
