@@ -37,7 +37,7 @@ public class EligibleWordList {
       }
       return false;
     }
-    if (Eligible.Length != ewl.Eligible.Length) { 
+    if (ewl.Eligible == null || Eligible.Length != ewl.Eligible.Length) { 
       return false;
     }
     for (int i=0; i < Eligible.Length; i++) { 
@@ -75,14 +75,15 @@ public class EligibleWordList {
   }
   
   /// <summary>
-  /// Words that Parent.PerfectMatch accepts are marked GUESSED_RIGHT and every other word is
-  /// CULLED.
+  /// The first word that Parent.PerfectMatch accepts is marked GUESSED_RIGHT and every other word
+  /// is CULLED.
   /// </summary>
   public void ForceToSolved() { 
     bool PerfectFound = false;
     foreach (EligibleWordList.EligibleWord e in Eligible) { 
       if (Parent.PerfectMatch(e) && !PerfectFound) { 
         e.State = PlayState.GUESSED_RIGHT;
+        PerfectFound = true;
       } else { 
         e.State = PlayState.CULLED;
       }
