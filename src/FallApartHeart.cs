@@ -314,10 +314,10 @@ public class FallApartHeart : MonoBehaviour
 
     private void PrecomputeStaggerIntervals()
     {
-        // At least one piece always staggers; each extra one is added only when a random draw
-        // exceeds StaggerContinuePct, so 0.75 gives a 25 percent chance per extra piece, up to
-        // MaxStaggerPieces.
-        mNumToStagger = 1;
+        // At least one piece, and at least MinStaggerPieces within MaxStaggerPieces, always
+        // staggers; each extra one is added only when a random draw exceeds StaggerContinuePct,
+        // so 0.75 gives a 25 percent chance per extra piece, up to MaxStaggerPieces.
+        mNumToStagger = Mathf.Max(1, Mathf.Min(MinStaggerPieces, MaxStaggerPieces));
         while (mNumToStagger < MaxStaggerPieces && Random.value > StaggerContinuePct) mNumToStagger++;
         mStaggerIntervals = new float[mNumToStagger];
         mStaggerIntervals[0] = 0f;
