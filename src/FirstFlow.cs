@@ -204,9 +204,9 @@ public class FirstFlow : GameFlow
             yield return new WaitForEndOfFrame();
         }
         yield return new WaitForSeconds(0.2f);
-        // Each flare is added only while panel 0 is still up, so a player who moves on fast gets
-        // no leftover flare.
-        if(mInstruction != null && mInstruction.CurPanelIndex == 0) {
+        // Each flare is added only before panel 1 is reached (the first one may come before
+        // panel 0 is created), so a player who moves on fast gets no leftover flare.
+        if(mInstruction == null || mInstruction.CurPanelIndex == 0) {
             Flare1 = PlayAreaConstants.Flares.NextFlare;
             Flare1.BeginOrbit(w.transform, w.magnetSize);
             Flare1.BrightnessMultiplier = 0.5f;
