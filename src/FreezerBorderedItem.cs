@@ -588,8 +588,8 @@ public abstract class FreezerBorderedItem : FreezerInterfaceItem,
                 // Pick them word.
                 PhraseWord pw = new PhraseWord();
                 pw.Text = tm.text;
-                Asserts.Assert(mHoldNotifier != null);
-                mHoldNotifier.OnHoldComplete(pw);
+                Asserts.Assert(notifier != null);
+                notifier.OnHoldComplete(pw);
                 ClearInstructions();
                 return true;
             }
