@@ -196,6 +196,7 @@ public class FreezerBorderedTextMagnet : FreezerBorderedItem
         {
             // Tap with a null notifier places the magnet the same way a confirmed tap does, before
             // the holder is told the hold completed.
+            if (RequireDoubleTap && !mInstructionsTapped) mInstructionsTapped = TapPermitted;
             Tap(null);
             mBorderFilled = true;
             mHoldNotifier.OnHoldComplete(this);
