@@ -165,7 +165,7 @@ public class FreezerChapterPuzzleList : FreezerScrollableList
 	{
 		// ChapterListed is zero based while chptr_index is one based, so chapter 0 matches
 		// chptr_index 1.
-		if (mChapterListed+1!=ChapterManager.CurChapter.chptr_index)
+		if (ChapterManager.CurChapter==null || mChapterListed+1!=ChapterManager.CurChapter.chptr_index)
 			return;
 		
 		int curPuzzlej = GameStateManager.GameFlow.CurPuzzleIndex;
