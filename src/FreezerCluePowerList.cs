@@ -100,10 +100,10 @@ public class FreezerCluePowerList : FreezerScrollableList
 	
 		ClearList();
 	 
-		// Destroy receives the component, not its GameObject, so the earlier notice object is not
+		// Destroy receives the notice's GameObject, so the earlier notice object is
 		// removed by this call.
 		if (ClueNotice != null)
-			Destroy(ClueNotice);
+			Destroy(ClueNotice.gameObject);
 		ClueNotice = Instantiate(MagnetMaker.Freezer.CluePowerNotice) as FreezerCluePowerNotice;
         ClueNotice.DoComponentGather();
         ClueNotice.name = "ClueNotice";
