@@ -187,9 +187,9 @@ public class FreezerEligibleWordList : FreezerScrollableList
 			PhraseWord pw = PhraseWord.SelectedWord;
 			SetupListWords(pw, true);
 	
-			// pw is read without a null check here. SetupListWords logs and returns on a null
-			// word, but this line would still run.
-			if (pw.EligibleWord_RestorePositionsSet) {
+			// SetupListWords logs and returns on a null word, so pw is checked for null here
+			// before it is read.
+			if (pw != null && pw.EligibleWord_RestorePositionsSet) {
 				FirstScrollApplied = true;
 				SpringRestorePosition = pw.EligibleWord_SpringRestorePosition;
 				FreezerRestorePosition = pw.EligibleWord_FreezerRestorePosition;
