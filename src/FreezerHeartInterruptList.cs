@@ -184,7 +184,7 @@ public class FreezerHeartInterruptList : FreezerScrollableList
 		ClearList();
 		
 		if (HeartNotice != null) {
-			Destroy(HeartNotice);
+			Destroy(HeartNotice.gameObject);
 		}
 		
 		HeartNotice = Instantiate(MagnetMaker.Freezer.HeartNotice) as FreezerHeartNotice;
