@@ -1007,13 +1007,19 @@ public class FreezerHintNotice : FreezerBorderedItem
 	}
 	
 	/// <summary>
-	/// Labels start retracted and any fade is cancelled on each enable, so a flip interrupted by
-	/// deactivation does not resume mid-fade.
+	/// Labels start retracted and any fade is finished at once on each enable, so a flip
+	/// interrupted by deactivation does not resume mid-fade.
 	/// </summary>
 	protected override void OnEnable() {
 		if (mRetractable)
 		{
 			mRetractable.ForceRetract();
+		}
+		if (mFadeElapsed > MagnetMaker.Freezer.HintNoticeFlipTime * 0.5f) {
+			PerformSwitchover(mTargetHintType);
+		}
+		if (mFadeElapsed > 0.0f) {
+			SetTextAlpha(1.0f);
 		}
 		mFadeElapsed = 0.0f;
 		base.OnEnable();
