@@ -144,7 +144,12 @@ public class OrderLeftOperation : FreezerListOperation
 
     public void OrderLeft(object p)
     {
-        // Unlike the clear and bounce operations, this does not check for a current order first.
+        // Like the clear and bounce operations, this checks for a current order first.
+        if (FreezerInputHandler.CurOrder == null)
+        {
+            Debug.LogWarning("No cur order");
+            return;
+        }
         FreezerInputHandler.CurOrder.OrderLeft(FreezerOrder.ItemAppearance.RESTORE);
     }
 }
@@ -158,6 +163,11 @@ public class OrderRightOperation : FreezerListOperation
 
     public void OrderRight(object p)
     {
+        if (FreezerInputHandler.CurOrder == null)
+        {
+            Debug.LogWarning("No cur order");
+            return;
+        }
         FreezerInputHandler.CurOrder.OrderRight(FreezerOrder.ItemAppearance.RESTORE);
     }
 }
