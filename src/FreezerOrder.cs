@@ -525,7 +525,7 @@ public class FreezerOrder : MonoBehaviour {
 		}
 		
 		mCurBounceDistance = bounceDistance;
-		if( MagnetMaker.Bounce.DoBounce ){
+		if( MagnetMaker.Bounce.DoBounce && curList != null ){
 			iTween.ValueTo( curList.gameObject, iTween.Hash( 
 					"from", 0,
 					"to", (float)MagnetMaker.Bounce.NumBounces,
