@@ -225,7 +225,7 @@ public class FreezerScrollableList : MonoBehaviour, FingerHoldNotifier {
 				++index;
 			}
 		}
-		SpringRestorePosition = new Vector3(0.0f, 0.0f, HalfMin + PlayAreaConstants.playAreaHeight * 0.5f);
+		SpringRestorePosition = new Vector3(0.0f, 0.0f, HalfMin);
 	}
 
 	public void SetToScrollToBottom() {
