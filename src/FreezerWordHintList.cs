@@ -135,7 +135,7 @@ public class FreezerWordHintList : FreezerScrollableList
 			if (OwnerWord != PhraseWord.SelectedWord)
 			{
 				UpdateHintLabels(PhraseWord.SelectedWord, true);
-				if (PhraseWord.SelectedWord.Hints_RestorePositionSet)
+				if (PhraseWord.SelectedWord != null && PhraseWord.SelectedWord.Hints_RestorePositionSet)
 				{
 					FirstScrollApplied = true;
 					SpringRestorePosition = PhraseWord.SelectedWord.Hints_SpringRestorePosition;
@@ -482,6 +482,11 @@ public class FreezerWordHintList : FreezerScrollableList
 
 	private void _HeartUsed(MessageHeartUsed msg)
 	{
+		if (Notices == null)
+		{
+			return;
+		}
+
 		for (int i = 0; i < Notices.Length; i++)
 		{
 			Notices[i].UpdateAffordability();
