@@ -109,7 +109,8 @@ public class FridgeFreezerDisplayConnection : MonoBehaviour {
 		if (StoreManager.isViewing){
 			FreezerInputHandler.OrderClear();
 			StoreManager.PerformStoreTransition();
-			// Returns early, so the display is left in its current state and not shut down here.
+			// Shuts the display down before returning early.
+			ShutdownDisplay();
 			return;
 		}
 		else {
