@@ -302,9 +302,9 @@ public class FridgeFreezerInput : MonoBehaviour
 	
 	private void ResetFatFingers()
 	{
-		foreach(FatFingerConnection ffc in mFatFingers)
+		for(int ndx=0; ndx<mFatFingers.Length; ndx++)
 		{
-			ffc.Reset();
+			mFatFingers[ndx].Reset();
 		}
 		
 		mFfcConnectCount = 0;
@@ -386,7 +386,7 @@ public class FridgeFreezerInput : MonoBehaviour
 						
 						mFatFingers[mFfcConnectCount].Item = fh;
 						// The distance is kept squared because it is only compared, never shown.
-						mFatFingers[mFfcConnectCount].Distance = closestToFinger.sqrMagnitude;
+						mFatFingers[mFfcConnectCount].Distance = (closestToFinger - fatFsPos).sqrMagnitude;
 						mFfcConnectCount++;
 					}
 				}
@@ -405,7 +405,7 @@ public class FridgeFreezerInput : MonoBehaviour
 
 		if(mFfcConnectCount > 0)
 		{
-			Array.Sort(mFatFingers, delegate(FatFingerConnection x, FatFingerConnection y) { return y.Distance.CompareTo(x.Distance); });
+			Array.Sort(mFatFingers, delegate(FatFingerConnection x, FatFingerConnection y) { return x.Distance.CompareTo(y.Distance); });
 			Asserts.Assert(mFatFingers[0].Item != null);
 			Asserts.Assert(mFatFingers[0].Distance < float.MaxValue);
 			
@@ -1255,9 +1255,9 @@ public class FridgeFreezerInput : MonoBehaviour
 	
 	private void OnPinchGesture(PinchGesture pinch)
 	{
-		int fingerIndex = GetSingleFingerIndex(pinch.Fingers);
+		int fingerCount = pinch.Fingers.Count;
 		
-		if(fingerIndex != 0)
+		if(fingerCount != 2)
 		{
 			return;
 		}
@@ -1324,6 +1324,8 @@ public class FridgeFreezerInput : MonoBehaviour
 			mPinchReceiver.ReceivePinchEnd(fingerPos1, fingerPos2, mPinchDelta);
 			mPinchDelta = 0;
 		}
+		
+		mPinchReceiver = null;
 	}
 	
 	#endregion EasterEggs, Hints, Tooltips
