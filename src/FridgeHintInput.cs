@@ -607,6 +607,7 @@ public class FridgeHintInput : SwipeableInputHandler, FingerHoldNotifier, HeartP
         mDragCurPos = fingerPos;
         UpdateCumulativeDrags( delta );
         QueueSample( delta );
+        mDragReceived = true;
         
         if( mFingerDownPicked && mFingerDownPicked != this )
         {
