@@ -357,8 +357,10 @@ public class FridgeInstructionBox : HintPresentationContainer
 		if (mButtons == null)
 			return;
 
-		// All buttons are assumed to share the first button's height; an empty array would fail
-		// here.
+		if (mButtons.Length == 0)
+			return;
+
+		// All buttons are assumed to share the first button's height.
 		float magHeight = mButtons[0].magnetHeight;
 		// Stacks upward from the fridge bottom: the first centre sits half a magnet plus 5 screen
 		// units above it, then each step adds spacing plus one height.
