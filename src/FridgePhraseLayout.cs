@@ -239,19 +239,19 @@ public class FridgePhraseLayout : MonoBehaviour {
 		mShowNewPuzzleMessage = msg.ShowNewPuzzleMsg;
 
 		// Determine whether this is a layout of precisely the words we already have.
-		bool sameWordset = true;
-		// Only a same-length list can match; any other list keeps sameWordset true and is rebuilt
-		// as well.
-		if (Words != null && Words.Length == msg.Words.Length) {
+		bool sameWordset = Words != null && Words.Length == msg.Words.Length;
+		// Only a same-length list can match; any other list is rebuilt.
+		if (sameWordset) {
 			for (int i = 0; i < Words.Length && sameWordset; ++i) {
 				if (Words[i].OwnerWord != msg.Words[i]) {
 					sameWordset = false;
 				}
 			}
 		}
-		// Both a matching word set and a different one end up with freshly created words here.
-		if (sameWordset) {
+		// Only a different word set ends up with freshly created words here.
+		if (!sameWordset) {
 			// Replace with a freshly-created layout
+			GameObjectUtils.DestroyChildrenOfType<FridgePhraseWord>(transform);
 			FridgePhraseWord[] newWords = FridgePhraseWord.CreateInstances(msg.Words);
 			Words = newWords;
 			Transform thisTrans = transform;
