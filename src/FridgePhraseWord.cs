@@ -230,10 +230,11 @@ public class FridgePhraseWord : GestureReceiver, FingerHoldable, GrayableItem, I
 		mLaunchDone = true;
 		if(mSink == null) mSink = gameObject.AddComponent<StandardFridgeSink>();
 
-		if(Magnet != null)
+		if(Magnet == null)
 		{
 			Magnet = GetComponentInChildren<ColoredMagnet>();
-			Tx = Magnet.transform;
+			if(Magnet != null)
+				Tx = Magnet.transform;
 		}
 		if(Tx == null)
 		{
