@@ -1455,7 +1455,7 @@ public class HeartManager : LazyLoadResource
 					CpMgr.AddPower( startingClues );
 					CpMgr.DelayedShow();
 				}
-				else if( GameStateManager.GameFlow.CurPuzzle.clue_power > 0 )
+				else if( GameStateManager.GameFlow.CurPuzzle != null && GameStateManager.GameFlow.CurPuzzle.clue_power > 0 )
 				{
 					CpMgr.AddPower( startingClues );
 					CpMgr.DelayedShow();
