@@ -133,7 +133,7 @@ public class HeartPurchaseIcon : PurchaseIcon {
 	protected override void UpdateCostArrows(int nStars)
 	{
         Asserts.Assert(null != CostTx);
-        Asserts.Assert(nStars > 0);
+        Asserts.Assert(nStars >= 0);
 	   	
 		// Coins are built only once; later calls leave both them and mCostLeft unchanged.
 		if (null != CostArrows && CostArrows.Length > 0) {
