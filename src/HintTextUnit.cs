@@ -402,6 +402,7 @@ public class HintTextUnit
 
 		// Good to setup the next line, but do not try to set it yet:
 		if (curIndex >= words.Length)  return;  // Ugly bail-out conditional
+		int 		lineStartIndex	= curIndex;
 
 		// Be sure to place one word, even if it overflows:
 		float 		curWidth	= 0.0f;
@@ -433,7 +434,7 @@ public class HintTextUnit
 		}
 
 		// If the token doesn't fit, do not include it, unless we must include it because it must be alone:
-		if (curIndex - StartWordIndex > 1 && curWidth >= maxWidth) 
+		if (curIndex - lineStartIndex > 1 && curWidth >= maxWidth) 
 		{
 			curIndex --;
 			Text.text = sb.ToString();
