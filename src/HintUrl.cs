@@ -360,6 +360,10 @@ public class HintUrl : GestureReceiver, FingerHoldable, HintPresentationElement,
 				FinishReplacement();
 			}
 		}
+		else if( IsReplacing && mElapsed <= 0f )
+		{
+			FinishReplacement();
+		}
 	}
 
 	/// <summary>
