@@ -183,6 +183,8 @@ public class ImdbHintBehavior : HintBehavior
         int imdbLen = imdbUrl.Length;
         // Each call appends the searched title and year, then every result with a URL longer than
         // the imdb prefix, then "Done".
+        try
+        {
         TextWriter tw = File.AppendText("c:\\users\\player1\\desktop\\Temp.txt");
         tw.WriteLine(string.Format("{0}|{1}", Title, Year));
         foreach (Web_BingResults result in r)
@@ -196,6 +198,11 @@ public class ImdbHintBehavior : HintBehavior
         }
         tw.WriteLine("Done");
         tw.Close();
+        }
+        catch (Exception e)
+        {
+            Debug.LogWarning("ImdbHintBehavior: could not write results log: " + e.Message);
+        }
        
     }
 }
