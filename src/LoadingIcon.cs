@@ -137,6 +137,13 @@ public class LoadingIcon : TransitionInterfaceElement {
 			// show the object
 			GameObjectUtils.SetActiveRecursively( mGo, true );
 		}
+		else if (IsShowing && mViewState == MenuComponent.ViewState.ARRIVING ) {
+			// still active from an interrupted hide, so restart the animation
+			StopCoroutine( "DoPuffUpdate" );
+			StopCoroutine( "DoSmokeUpdate" );
+			StartCoroutine( "DoPuffUpdate" );
+			StartCoroutine( "DoSmokeUpdate" );
+		}
 		
 	}
 	
@@ -288,11 +295,11 @@ public class LoadingIcon : TransitionInterfaceElement {
 				s1 *= 2f;
 				
 				if (s1<1f) {
-					float scale = Mathf.Lerp( 1, SubPuffScale, s);
+					float scale = Mathf.Lerp( 1, SubPuffScale, s1);
 					Smoke.localScale = new Vector3(SmokeScale*scale, SmokeScale*scale, SmokeScale*scale);
 				}
 				else {
-					float scale = Mathf.Lerp( SubPuffScale, 1f, s);
+					float scale = Mathf.Lerp( SubPuffScale, 1f, s1-1f);
 					Smoke.localScale = new Vector3(SmokeScale*scale, SmokeScale*scale, SmokeScale*scale);
 				}
 				
