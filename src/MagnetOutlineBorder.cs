@@ -329,6 +329,8 @@ public partial class MagnetOutlineBorder : MonoBehaviour {
         // Zero travel counts as empty, so a fully cleared outline reports -1 rather than bar 0.
         if (distance <= 0.0f)
             return -1;
+        if (distance >= mPerimeterDistance)
+            return 4; //all bars done
 
         int i = 0;
         foreach(BorderSection bs in mBorders)
