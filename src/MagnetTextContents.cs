@@ -101,7 +101,7 @@ public class MagnetTextContents : MonoBehaviour, MagnetContents
 	public virtual void AlignContents(MagnetBehavior mag, TextAnchor align, bool overrideAlignment)
 	{
 		ColoredMagnet magnet = mag as ColoredMagnet;
-		mAnchor = align;
+		mAnchor = overrideAlignment ? align : Text.anchor;
 		if (magnet != null)
 		{
 			AlignContentsMagnet(magnet, align, overrideAlignment);
