@@ -194,8 +194,14 @@ public abstract class MenuComponent : MonoBehaviour
 			new MessageViewArrive(ViewType, SceneView.GAMEPLAY);
 		}
 		
-		// Runs for both arrival and departure, so the menu that just left also becomes the active
-		// menu.
-		MenuValues.ActiveMenu = this;
+		// An arrival makes this the active menu; a departure clears it.
+		if (showing == true)
+		{
+			MenuValues.ActiveMenu = this;
+		}
+		else if (MenuValues.ActiveMenu == this)
+		{
+			MenuValues.ActiveMenu = null;
+		}
 	}
 }
