@@ -94,8 +94,8 @@ public class MenuValues : MonoBehaviour
 		{
 			if (instance.mPreviousMenu != null)
 			{
-				// Should be == mActiveMenu.ViewType
-				return instance.mActiveMenu.ViewType;
+				// Should be == mPreviousMenu.ViewType
+				return instance.mPreviousMenu.ViewType;
 			}
 			
 			return SceneView.GAMEPLAY;
