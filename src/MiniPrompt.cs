@@ -407,7 +407,8 @@ public class MiniPrompt : RootHintPresentation {
 		}
 		
 		
-		StandardFridgeSink sink = gameObject.AddComponent<StandardFridgeSink>();
+		StandardFridgeSink sink = gameObject.GetComponent<StandardFridgeSink>();
+		if (sink == null) sink = gameObject.AddComponent<StandardFridgeSink>();
 		BackgroundSink = new SinkHelper_Activation(t, PromptBackground.renderer, t.localPosition, sink );
 		BackgroundSink.RecursiveActivation = true;
 		
