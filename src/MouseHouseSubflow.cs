@@ -194,8 +194,7 @@ public class MouseHouseSubflow : MonoBehaviour
 		Messenger.Unregister(typeof(MessageRippedPaperNext), gameObject);
 	}
 	/// <summary>
-	/// An unknown name yields 0, not -1, so the first location is used and GetLocation never
-	/// returns null for a missing name.
+	/// An unknown name yields -1, so GetLocation returns null for a missing name.
 	/// </summary>
 	public int LocationIndex( string locName )
 	{
@@ -207,7 +206,7 @@ public class MouseHouseSubflow : MonoBehaviour
 				return ret;
 			++ret;
 		}
-		return 0;
+		return -1;
 	}
 	public MhsLocation GetLocation( string locName )
 	{
@@ -593,7 +592,7 @@ public class MouseHouseSubflow : MonoBehaviour
 		if (CurStep.PAction == MhsStep.PanelAction.NONE)
 		{
 			Asserts.Assert(imageName != null);
-			if (imageStepIndex >= 0)
+			if (imageStepIndex >= 0 && imageName != null)
 				ShowRippedImage(CurLoc.Steps[imageStepIndex], imageName);
 			else
 				ShowRippedImage(CurStep, /*showOverride:*/ imageName);
