@@ -30,6 +30,7 @@ public class NewHintAttractor : MonoBehaviour, Sinkable
     {
         // Starts when the icon begins sinking, so the swap is under way before it lands.
         StartCoroutine(DoIconSwap());
+        StartCoroutine(FireStars());
     }
 
     public void OnTransitionInComplete(SinkAnimation sink)
