@@ -243,7 +243,7 @@ public class PhraseWord : DisplayableWord {
 		}
 		// The spellings in AlternateSpellings are compared as they are, so they must already be in
 		// lowercase singular form.
-		if (StoryWord.alternative_spell != null) {
+		if (StoryWord != null && StoryWord.alternative_spell != null) {
 			string[] alt_spells = StoryWord.AlternateSpellings;
 			foreach (string s in alt_spells) {
 				if (s == str2) {
