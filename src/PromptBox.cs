@@ -85,18 +85,18 @@ public class PromptBox : SubPresentationContainer
    }
 
    /// <summary>
-   /// Starts a box transition: resets the fade timers and reactivates the lines before the
-   /// in-transit check, so those two steps run even when the call is then refused.
+   /// Starts a box transition: resets the fade timers and reactivates the lines after the
+   /// in-transit check, so neither step runs when the call is refused.
    /// </summary>
    private void DoBoxActivation(TransitionState value)
    {
-      SetTextTransitionTime(value);
-      ActivateLines();
       if (inTransition)
       {
          Debug.LogError("Unable to begin transition while already in transit");
          return;
       }
+      SetTextTransitionTime(value);
+      ActivateLines();
       if (value == TransitionState.TRANSIT_IN)
       {
          mDoDeactivation = false;
@@ -479,6 +479,7 @@ public override TransitionState transitState
       {
           areaTop += VertSpacing;
           LeadLines[ndx].PlaceLineFromBottom(LeadClauseWords, leadTextScale, BoxLeft, areaTop);
+          areaTop += LeadLines[ndx].Height;
       }
       // Above the lead lines too: clue bodies, the url and story panels end here.
       mAboveSubject = areaTop + VertSpacing;
