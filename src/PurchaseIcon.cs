@@ -353,6 +353,7 @@ public class PurchaseIcon : StoreIcon
             CostTx = null;
             CostScaler = null;
             CostText = null;
+            CostArrows = null;
         }
     }
     #endregion
