@@ -13,6 +13,7 @@ public struct QueueOpPrecedence
 
   public override bool Equals(object obj)
   {
+    if (!(obj is QueueOpPrecedence)) return false;
     return ((QueueOpPrecedence)obj).InternalValue.Equals(InternalValue);
   }
   
