@@ -37,6 +37,18 @@ public class RedAlertLight : MonoBehaviour
         StartingIntensity = AlertLight.intensity;
 	}
 
+    // The loop stops while disabled and starts again on enable if the alert is still on.
+    void OnDisable()
+    {
+        StopAllCoroutines();
+        mRunning = false;
+    }
+
+    void OnEnable()
+    {
+        if (mAlerting) { StartCoroutine(PerformRedAlert()); }
+    }
+
     public bool RedAlert
     {
         get
