@@ -73,8 +73,8 @@ public class RedirectGestureReceiver : GestureReceiver, FingerHoldable
 	{
 		if (RedirectTarget)
 		{
-			// The target's result is ignored, and this always reports false.
-			RedirectTarget.ReceiveFingerDown(fingerIndex, fingerPos);
+			// The target's result is reported to the caller.
+			return RedirectTarget.ReceiveFingerDown(fingerIndex, fingerPos);
 		}
 		
 		return false;
