@@ -375,6 +375,7 @@ public class RoundedRectangleGroup : MonoBehaviour
     public void Add(RoundedRectangle rr)
     {
         mRects.Add(rr);
+        Modified = true;
     }
 
     /// <summary>
