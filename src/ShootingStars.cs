@@ -321,14 +321,16 @@ public class ShootingStars : MonoBehaviour {
     } else {
       st.Delay = FireQueueTime;
     }
-    // Emission waits until end of frame so the particle starts from the position and facing set
-    // just above.
-    StartCoroutine(EmitParticle(st));
+    // Emission waits until end of frame, where the particle system is put back at the position
+    // and facing set just above so each shot starts from its own.
+    StartCoroutine(EmitParticle(st, timm.position, timm.rotation));
     return st;
   }
 
-  private IEnumerator EmitParticle(StarTarget st) {
+  private IEnumerator EmitParticle(StarTarget st, Vector3 pos, Quaternion rot) {
     yield return new WaitForEndOfFrame();
+    st.Particles.transform.position = pos;
+    st.Particles.transform.rotation = rot;
     st.Particles.Emit(1);
   }
 
