@@ -253,6 +253,10 @@ public class StoreItemDescription : MonoBehaviour
         // No stars or cost here, so zeroing mCostWidth lets the description use the full width
         // instead of keeping a gap left by an earlier Setup.
         mCostWidth = 0.0f;
+        for (int i = 0; i < mStarCount; ++i)
+        {
+            Stars[i].gameObject.SetActive(false);
+        }
         SetupMainDescription(description);
     }
 
@@ -351,8 +355,15 @@ public class StoreItemDescription : MonoBehaviour
                 lineHeightScaled * 0.5f - baselineScaled - vacantSpaceAbove);
         }
 
-        // Only the icons the generator placed are shown; the rest stay inactive from
-        // CreateResources.
+        // Only the icons the generator placed are shown; the rest are made inactive here.
+        for (int i = 0; i < DescriptionHearts.Length; ++i)
+        {
+            DescriptionHearts[i].gameObject.SetActive(false);
+        }
+        for (int i = 0; i < CluePowerIcons.Length; ++i)
+        {
+            CluePowerIcons[i].gameObject.SetActive(false);
+        }
         for (int i = 0; i < iconsPlaced; ++i)
         {
             if (isCluePower)
@@ -497,6 +508,11 @@ public class StoreItemDescription : MonoBehaviour
                                                           StoreManager.Prefabs.UnimplementedTexture);
                 }
             }
+        }
+
+        for (int i = nStars; i < mStarCount; ++i)
+        {
+            Stars[i].gameObject.SetActive(false);
         }
 
         // add on our side decoration
