@@ -479,6 +479,7 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 		mDragCurPos = fingerPos;
 		UpdateCumulativeDrags(delta);
 		QueueSample(delta);
+		mDragReceived = true;
 		
 		// Send gestures to held magnet
 		if (mFingerDownPicked && mFingerDownPicked != this) {
