@@ -33,6 +33,9 @@ public class TemporaryText : MonoBehaviour {
 		mAppearTime = Message.Length / CharactersPerSecond;
 		Text.text = string.Empty;
 		mElapsed = 0;
+		if (TextMat != null) {
+			TextMat.color = mColor;
+		}
 	}
 	
 	/// <summary>
