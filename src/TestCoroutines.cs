@@ -84,7 +84,7 @@ public class TestCoroutines2 : MonoBehaviour
 internal class StoppableCoroutine : System.Collections.IEnumerator 
 {
     // use the "stop" variable to signal remote stops
-    public bool stop = true;
+    public bool stop = false;
     private bool done = false;
 
     private readonly IEnumerator enumerator;
