@@ -75,7 +75,7 @@ public class TestRippedPaper : MonoBehaviour
     void _RippedPaperNext(MessageRippedPaperNext msg)
     {
         // mBusy drops messages that arrive while a roll-out or roll-in pair is still running.
-        if (mBusy) { return; }
+        if (mBusy || CurPaper == null) { return; }
         mBusy = true;
 
         CurPaper.RollOut();
