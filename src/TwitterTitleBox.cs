@@ -241,14 +241,14 @@ public class TwitterTitleBox : HintPresentationContainer
         BoxLeft = bounds.xMin;
         BoxMaxWidth = bounds.width;
         
-        // A missing or empty post leaves Lines null, and Update, ActivateLines and DeactivateLines
-        // would then fail when they loop over it.
+        // A missing or empty post leaves Lines empty, so Update, ActivateLines and DeactivateLines
+        // have nothing to loop over.
         if(tweet == null || String.IsNullOrEmpty(tweet.text))
         {
             mBoxUsedWidth = 0.0f;
             mBoxUsedHeight = 0.0f;
             HWords = null;
-            Lines = null;
+            Lines = new HintTextUnit[0];
             return;
         }
 
