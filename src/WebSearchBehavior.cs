@@ -166,9 +166,13 @@ public class WebSearchBehavior : HintBehavior
             HintFactory.WebSearchParams.RelevanceThreshold);
 
 
-        // The pool is at least 5, so r must hold at least 5 results or the index below can go out
-        // of range.
-        poolSize = Mathf.Max(poolSize, 5);
+        // The pool is at least 5, but never larger than the number of results in r.
+        poolSize = Mathf.Min(Mathf.Max(poolSize, 5), r.Length);
+        if (poolSize == 0)
+        {
+            result.Result = HintResult.ResultValue.FAILURE;
+            yield break;
+        }
         int chosenIndex = UnityEngine.Random.Range(0, poolSize);
         float minRelevance = HintFactory.WebSearchParams.SelectionRelevanceMinimum;
 
