@@ -46,11 +46,16 @@ public class WikipediaHintBehavior : HintBehavior
 
         OwnerWord = word;
       
-        // Only a canned result is processed here; when none exists the slot stays IN_PROGRESS.
+        // Only a canned result is processed here; when none exists the slot is marked FAILURE.
         ResultsCan canned = GameStateManager.GameFlow.CurFlow.GetCannedResult( HType, word );
         if ( canned != null )
         {
             StartCoroutine( ProcessCannedResults( canned ) );
+        }
+        else
+        {
+            Debug.LogWarning( "No canned wiki result for word \"" + word.Text + "\"" );
+            result.Result = HintResult.ResultValue.FAILURE;
         }
     }
 
