@@ -50,7 +50,7 @@ public class WordBoardMover : MonoBehaviour
 			// overhang. With DoOffscreenInitialization off, OffscreenPos must be set in the
 			// inspector.
 			transform.position = WbCamera.transform.position +
-				new Vector3(0, p.y, -(lsHeight - moveAmount));
+				new Vector3(0, p.y - WbCamera.transform.position.y, -(lsHeight - moveAmount));
 			
 			// this is the default position at which we should appear
 			OffscreenPos = transform.position;
