@@ -258,11 +258,11 @@ public class BubblePipe :TransitionInterfaceElement {
             float s1=s-Mathf.Floor(s);
             s1*=2;
             if (s1<1) {
-               float scale=Mathf.Lerp(1,SubPuffScale,s);
+               float scale=Mathf.Lerp(1,SubPuffScale,s1);
                BubbleTx.localScale=new Vector3(
                   BubbleScale*scale,BubbleScale*scale,BubbleScale*scale);
             } else {
-               float scale=Mathf.Lerp(SubPuffScale,1,s);
+               float scale=Mathf.Lerp(SubPuffScale,1,s1-1);
                BubbleTx.localScale=new Vector3(
                   BubbleScale*scale,BubbleScale*scale,BubbleScale*scale);
             }

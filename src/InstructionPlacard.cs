@@ -214,10 +214,10 @@ public class InstructionPlacard : TransitionInterfaceElement {
                 sd *= 2;
 
                 if(sd < 1) {
-                    float sx = Mathf.Lerp(1, SubPuffScale, s);
+                    float sx = Mathf.Lerp(1, SubPuffScale, sd);
                     Smoke.localScale = new Vector3(SmokeScale*sx, SmokeScale*sx, SmokeScale*sx);
                 } else {
-                    float sx = Mathf.Lerp(SubPuffScale, 1, s);
+                    float sx = Mathf.Lerp(SubPuffScale, 1, sd-1);
                     Smoke.localScale = new Vector3(SmokeScale*sx, SmokeScale*sx, SmokeScale*sx);
                 }
             }
