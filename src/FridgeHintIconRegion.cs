@@ -192,6 +192,8 @@ public class FridgeHintIconRegion : MonoBehaviour, HeartPositionListener
 		yield return new WaitForSeconds( Loading.ShowDelay ); 
 		if ( Loading.ViewState == MenuComponent.ViewState.ARRIVING ) 
 		{
+			// A pipe still up from a hide cut short is switched off first, so its OnEnable grows it again.
+			if ( Loading.IsShowing ) Loading.gameObject.SetActive( false );
 			GameObjectUtils.SetActiveRecursively( Loading.gameObject, true );
 		}
 	}

@@ -104,7 +104,13 @@ public class LoadingIcon : TransitionInterfaceElement {
 		// Ignored while already arriving or viewing, so repeated calls do not stack show
 		// coroutines.
 		if (HiddenOrDepart) {
-			StartCoroutine( DoShow() );
+			if (mGo.activeInHierarchy) {
+				StartCoroutine( DoShow() );
+			} else {
+				// An inactive object cannot run the show coroutine, so it is activated directly.
+				mViewState = MenuComponent.ViewState.ARRIVING;
+				GameObjectUtils.SetActiveRecursively( mGo, true );
+			}
 		}
 	}
 	public bool ShowOrArrive { get { return
