@@ -51,6 +51,16 @@ public class CubicBSpline3
 		}
 	}
 	
+	public void CopyControlPoints(CubicBSpline3 spline)
+	{
+		// Reset allocates a fresh array sized to the source, so storage is never shared.
+		Reset(spline.GetNumControlPoints());
+		for(int i = 0; i < mNumControlPoints; i++)
+		{
+			mControlPoints[i] = spline.mControlPoints[i];
+		}
+	}
+	
 	public Vector3 GetPosition(float time)
 	{
 		// Handle special cases
