@@ -22,7 +22,7 @@ public partial class HackerHintBehavior : HintBehavior
     }
 
     /// <summary>
-    /// Marks the slot IN_PROGRESS and serves the flow's recorded result.
+    /// Marks the slot IN_PROGRESS and serves the flow's recorded result; with none it is a FAILURE.
     /// </summary>
     public override void BeginHint(PhraseWord word, int indexOfType)
     {
@@ -37,6 +37,7 @@ public partial class HackerHintBehavior : HintBehavior
             StartCoroutine(ProcessCannedResults(can));
             return;
         }
+        result.Result = HintResult.ResultValue.FAILURE;
     }
 
     /// <summary>

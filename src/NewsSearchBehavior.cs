@@ -27,7 +27,7 @@ public class NewsSearchBehavior : HintBehavior
 	}
 
     /// <summary>
-    /// Marks the slot IN_PROGRESS and serves the flow's recorded result.
+    /// Marks the slot IN_PROGRESS and serves the flow's recorded result; with none it is a FAILURE.
     /// </summary>
     public override void BeginHint(PhraseWord word, int indexOfType)
     {
@@ -42,6 +42,7 @@ public class NewsSearchBehavior : HintBehavior
             StartCoroutine(ProcessCannedResults(can));
             return;
         }
+        result.Result = HintResult.ResultValue.FAILURE;
     }
 
     /// <summary>

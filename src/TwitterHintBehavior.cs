@@ -16,7 +16,8 @@ public class TwitterHintBehavior : HintBehavior
 	}
 
     /// <summary>
-    /// Marks the slot IN_PROGRESS and serves the flow's recorded result, or else reuses an earlier result.
+    /// Marks the slot IN_PROGRESS and serves the flow's recorded result, or else reuses an earlier
+    /// result; with neither it is a FAILURE.
     /// </summary>
     public override void BeginHint(PhraseWord word, int indexOfType)
     {
@@ -31,7 +32,10 @@ public class TwitterHintBehavior : HintBehavior
             StartCoroutine(ProcessCannedResults(can));
             return;
         }
-        CheckForExistingResults();
+        if (!CheckForExistingResults())
+        {
+            result.Result = HintResult.ResultValue.FAILURE;
+        }
     }
 
     /// <summary>

@@ -20,7 +20,8 @@ public class WebSearchBehavior : HintBehavior
 	}
 
     /// <summary>
-    /// Marks the slot IN_PROGRESS and serves the flow's recorded result, or else reuses an earlier result.
+    /// Marks the slot IN_PROGRESS and serves the flow's recorded result, or else reuses an earlier
+    /// result; with neither it is a FAILURE.
     /// </summary>
     public override void BeginHint(PhraseWord word, int indexOfType)
     {
@@ -35,7 +36,10 @@ public class WebSearchBehavior : HintBehavior
             StartCoroutine(ProcessCannedResults(can));
             return;
         }
-        CheckForExistingResults();
+        if (!CheckForExistingResults())
+        {
+            result.Result = HintResult.ResultValue.FAILURE;
+        }
     }
 
     void OnComplete(Web_BingShell results, System.Object userParams, string query, string errorMsg, JsonRequest req)
