@@ -133,13 +133,13 @@ public class NewsBylineBox : HintPresentationContainer
         BoxLeft = bounds.xMin;
         BoxMaxWidth = bounds.width;
 
-        // With no title and no body the box takes no space and Lines stays null, so Update and
-        // activation expect populated boxes only.
+        // With no title and no body the box takes no space and Lines is left empty, so Update and
+        // activation have nothing to loop over.
         if (news == null || (string.IsNullOrEmpty(news.Title) && string.IsNullOrEmpty(news.Body)))
         {
             mBoxUsedWidth = 0;
             mBoxUsedHeight = 0;
-            Lines = null;
+            Lines = new HintTextUnit[0];
             return;
         }
 
