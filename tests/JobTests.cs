@@ -541,6 +541,14 @@ public class FlowJobTests : PlayTests
     }
 
     [Fact]
+    public void FirstPuzzlesTutorialFlaresItsFirstWord()
+    {
+        Play play = new Play(Play.Saved(1, 3));
+        play.Start();
+        Assert.NotNull(((FirstFlow)GameStateManager.GameFlow.CurFlow).Flare1);
+    }
+
+    [Fact]
     public void FirstPuzzlesWrongGuessAfterItsTutorialCostsNoHeartAndDoesNotHalt()
     {
         Play play = new Play(Play.Saved(1, 3));
