@@ -137,10 +137,10 @@ public class PennyPipe : MonoBehaviour {
     while (this.mViewState == MenuComponent.ViewState.VIEWING) {
 		t += Time.deltaTime;
       
-      float hello = 1.0f - Mathf.Min(t / DiminishTime, 1.0f);
+      float emissionFraction = 1.0f - Mathf.Min(t / DiminishTime, 1.0f);
 
       
-      this.Bubbles.emissionRate = ParticleEmissionRate * hello;
+      this.Bubbles.emissionRate = ParticleEmissionRate * emissionFraction;
       
           
       yield return new WaitForEndOfFrame();
@@ -151,9 +151,9 @@ public class PennyPipe : MonoBehaviour {
       t += Time.deltaTime;
       // The ramp uses DiminishTime, not DisappearTime, so the speed can finish its change before
       // or after the loop ends.
-      float hello = Mathf.Min(t / DiminishTime, 1.0f);
+      float speedupFraction = Mathf.Min(t / DiminishTime, 1.0f);
       this.Bubbles.playbackSpeed = Mathf.Lerp(ParticleSystemSpeed, 
-                                              HideParticleSpeed, hello);
+                                              HideParticleSpeed, speedupFraction);
       
       yield return new WaitForEndOfFrame();
     }

@@ -99,8 +99,8 @@ public class PromptPresentation : RootHintPresentation
 
       HintImageMagnet mag = mPanel.Magnet;
       HintPresentationElement target = mag;
-      bool derp = mElements.Remove(target);
-      if (!derp)
+      bool removed = mElements.Remove(target);
+      if (!removed)
          Debug.Log("Panel magnet not found in PromptPresentation elements");
       else
       {

@@ -299,20 +299,20 @@ public class RandomWordChooser : MonoBehaviour
             return null;
         }
 
-        string[] expressedPh = StringUtils.StandardSplit(selectorString);
-        if(expressedPh == null || expressedPh.Length <= 0)
+        string[] tokens = StringUtils.StandardSplit(selectorString);
+        if(tokens == null || tokens.Length <= 0)
         {
             return null;
         }
 
-        string selectorName = expressedPh[0].ToLower();
+        string selectorName = tokens[0].ToLower();
         string[] parms = null;
-        if(expressedPh.Length > 1)
+        if(tokens.Length > 1)
         {
-            parms = new string[expressedPh.Length - 1];
-            for(int i = 1; i < expressedPh.Length; i++)
+            parms = new string[tokens.Length - 1];
+            for(int i = 1; i < tokens.Length; i++)
             {
-                parms[i - 1] = expressedPh[i];
+                parms[i - 1] = tokens[i];
             }
         }
 

@@ -310,9 +310,9 @@ public class ShootingStars : MonoBehaviour {
     }
     var rot = UnityEngine.Quaternion.Euler(new Vector3(0, angle, 0));
     targ = targ + rot * colVec;
-    var timm = st.Particles.transform;
-    timm.position = targ;
-    timm.LookAt(bareTarget);
+    var particlesTx = st.Particles.transform;
+    particlesTx.position = targ;
+    particlesTx.LookAt(bareTarget);
     ++st.FireCount;
     // Shots within one job are InterFireDelay apart; after the last one the job waits
     // FireQueueTime before it is removed.
@@ -323,7 +323,7 @@ public class ShootingStars : MonoBehaviour {
     }
     // Emission waits until end of frame, where the particle system is put back at the position
     // and facing set just above so each shot starts from its own.
-    StartCoroutine(EmitParticle(st, timm.position, timm.rotation));
+    StartCoroutine(EmitParticle(st, particlesTx.position, particlesTx.rotation));
     return st;
   }
 

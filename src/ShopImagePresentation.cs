@@ -125,10 +125,10 @@ public class ShopImagePresentation : RootHintPresentation
         g.mElements.Add(mag);
         g.DisableElement();
             
-		float xRain = (PlayAreaConstants.FridgeSize.Left + PlayAreaConstants.FridgeSize.Right) * .5f;
+		float centerX = (PlayAreaConstants.FridgeSize.Left + PlayAreaConstants.FridgeSize.Right) * .5f;
 		// Centred horizontally, 45% of the way from bottom to top.
-		float zRain = Mathf.Lerp(PlayAreaConstants.FridgeSize.Bottom, PlayAreaConstants.FridgeSize.Top,.45f);
-        mag.SetInterfacePos(new Vector3(xRain, PlayAreaConstants.instance.MagnetDepth * .5f, zRain));
+		float centerZ = Mathf.Lerp(PlayAreaConstants.FridgeSize.Bottom, PlayAreaConstants.FridgeSize.Top,.45f);
+        mag.SetInterfacePos(new Vector3(centerX, PlayAreaConstants.instance.MagnetDepth * .5f, centerZ));
         mag.transform.localPosition = mag.interfacePos;
         mag.transform.parent = g.transform;
 		mag.ZoomEnabled = false;

@@ -87,9 +87,9 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 		// Fit the panel inside the frame at AspectRatio width:height. Example with AspectRatio
 		// 1.4, frame 14 wide and 12 tall (minus the 1.5 screen-height margin): width1 = 10, so the
 		// panel is 14 x 10 when 10 is below the reduced height.
-		float whichEds = Mathf.Min(width1, height1);
-		float width2 = whichEds * AspectRatio;
-		float height2 = whichEds;
+		float fittedHeight = Mathf.Min(width1, height1);
+		float width2 = fittedHeight * AspectRatio;
+		float height2 = fittedHeight;
 		float left = aBounds.center.x - width2 * 0.5f;
 		// The panel is centred in the frame rect, so top is the centre minus half the fitted
 		// height.
@@ -140,15 +140,15 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 		if (resource == null) { Debug.LogError("No Chapter resource at "+resourceIndex); ToNextPanel(); return; }
 
 		// If the active panel is showing, load into the other panel; skip if the target is already shown.
-		StoryPanel neck;
+		StoryPanel targetPanel;
 		// When the current panel is already visible, the new image goes into the hidden panel so
 		// the page can slide in; otherwise nothing is on screen yet and the current panel is
 		// loaded directly.
-		if (CurPanel.gameObject.activeInHierarchy) neck = NextPanel;
-		else neck = CurPanel;
+		if (CurPanel.gameObject.activeInHierarchy) targetPanel = NextPanel;
+		else targetPanel = CurPanel;
 		
 		// Asking for the page already shown returns before any sound or loading.
-		if ((neck != CurPanel) && (CurPanel.ResourceIndex == resourceIndex)) return;
+		if ((targetPanel != CurPanel) && (CurPanel.ResourceIndex == resourceIndex)) return;
 
 		// Turn page!
 		AudioMixer.Play("PageTurn");
@@ -159,7 +159,7 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 		else new MessageKillButterflies();
 		
 		if (resource.StoryPanel != null) {
-			neck.SetImage(resource.StoryPanel, false);
+			targetPanel.SetImage(resource.StoryPanel, false);
 		} else {
 			// Load image resource
 			string storytexpath = ChapterManager.CurChapter.chptr_name + "/" + resource.AssetName;
@@ -170,17 +170,17 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 				// SetImage is still called, possibly with null.
 				if (!Application.isEditor) ErrorDialog.instance.ErrorString = string.Format("Unable to load resource \"{0}\"", storytexpath);
 			}
-			neck.SetImage(texture, true);
+			targetPanel.SetImage(texture, true);
 		}
 		
 		// Set to index
-		neck.ResourceIndex = resourceIndex;
+		targetPanel.ResourceIndex = resourceIndex;
 		
 		Asserts.Assert(resource.IsStory);
 		
 		// The slide direction follows the resource index: a higher index slides in from the left
 		// side as a forward turn, a lower or equal one turns back.
-		if (neck == CurPanel) {
+		if (targetPanel == CurPanel) {
 			ToFirstPanel();
 		} else if (CurPanel.ResourceIndex < resourceIndex) ToNextPanel();
 		else ToPrevPanel();
@@ -229,8 +229,8 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 		// aborts without changing the panel.
 		if (prevIndex<0 || prevIndex>=cc.Resources.Register.Length) { Debug.LogWarning("Illegal prev story index "+prevIndex); return; }
 		
-		PromptPresentation thingy = PhraseObject.ActivePhrase.PromptClue.Presentation as PromptPresentation;
-		if (thingy==null) { Debug.LogError("No prompt presentation"); return; }
+		PromptPresentation promptPreso = PhraseObject.ActivePhrase.PromptClue.Presentation as PromptPresentation;
+		if (promptPreso==null) { Debug.LogError("No prompt presentation"); return; }
 		
 		// Turn (immediately) to the previous story panel
 		ChapterResources.StoryResource resource = cc.Resources.Register[prevIndex];
@@ -238,9 +238,9 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 		
 		// This path loads straight into the current panel with no page-turn animation, unlike
 		// ToStoryFrame.
-		StoryPanel neck = CurPanel;;
+		StoryPanel targetPanel = CurPanel;;
 		if (resource.StoryPanel != null) {
-			neck.SetImage(resource.StoryPanel, false);
+			targetPanel.SetImage(resource.StoryPanel, false);
 		} else {
 			// Load image resource
 			string storytexpath = ChapterManager.CurChapter.chptr_name + "/" + resource.AssetName;
@@ -249,18 +249,18 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 				Debug.LogError(string.Format("Unable to load resource \"{0}\"", storytexpath));
 				if (!Application.isEditor) ErrorDialog.instance.ErrorString = string.Format("Unable to load resource \"{0}\"", storytexpath);
 			}
-			neck.SetImage(texture, true);
+			targetPanel.SetImage(texture, true);
 		}
-		neck.ResourceIndex = prevIndex;
+		targetPanel.ResourceIndex = prevIndex;
 		
-		neck.ImmediateAttachToPromptPresentation(thingy);
-		neck.EnablePanelInteractivity();
+		targetPanel.ImmediateAttachToPromptPresentation(promptPreso);
+		targetPanel.EnablePanelInteractivity();
 		
 		// Play sound if any is attached
 		float startDelay = FridgeFreezerInput.FridgeSink.TransitInTime;
-		startDelay -= thingy.PlanarInSoundTime;
+		startDelay -= promptPreso.PlanarInSoundTime;
 		startDelay = Mathf.Max(startDelay, 0f);
-		AudioMixer.Play(thingy.PlanarInSoundName, startDelay);
+		AudioMixer.Play(promptPreso.PlanarInSoundName, startDelay);
 	}
 	
 	// Activate (on creation)
@@ -550,13 +550,13 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 	
 	/// <param name="fingerDown"> CAN BE HERE AS A MAGIC WAND TO FORCE DISABLE HOLD TOOLTIP FOR NON-SWIPES. </param>
 	protected override void NotifyHoldEnd(bool fingerDown) {
-		bool nothingPicked = false;
+		bool heldObjectTookHoldEnd = false;
 		// EndHold reaches the picked object only when its hold was begun.
 		if (mFingerDownPicked != null && mHeldNotified) {
 			FingerHoldable magnetPicked = mFingerDownPicked as FingerHoldable;
 			if (magnetPicked != null) {
 				magnetPicked.EndHold(this, fingerDown);
-				nothingPicked = true;
+				heldObjectTookHoldEnd = true;
 			}
 		}
 		
@@ -565,7 +565,7 @@ public class StoryFrame : SwipeableInputHandler, FingerHoldNotifier
 			
 			// The selected phrase word is told about an area selection only on finger up, when no
 			// held object took the end of hold and the layout is on the board and idle.
-			if (!fingerDown && !nothingPicked
+			if (!fingerDown && !heldObjectTookHoldEnd
 			    && FridgePhraseWord.CurrentlySelected != null
 			    && layout.OnBoard && !layout.isBusy) {
 				

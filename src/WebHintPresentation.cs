@@ -68,34 +68,34 @@ public class WebHintPresentation : UrlDisplayPresentation
 		// title fills HintIconRect, and the title box is built with a false final argument.
 		GameObject go = new GameObject();
 		go.name = hType.ToString();
-		WebHintPresentation wheeleh = go.AddComponent<WebHintPresentation>() as WebHintPresentation;
-		wheeleh.mHintType = hType;
+		WebHintPresentation presentation = go.AddComponent<WebHintPresentation>() as WebHintPresentation;
+		presentation.mHintType = hType;
 		go.transform.parent = FridgeHintInput.PresentationParent;
-        wheeleh.mUrlDescrip = result.DisplayUrl;
-		wheeleh.mHiddenUrl = hiddenUrl;
+        presentation.mUrlDescrip = result.DisplayUrl;
+		presentation.mHiddenUrl = hiddenUrl;
 
 		// Create the title box
 		Rect titleRect = FridgeHintInput.HintIconRect;
 		Rect bodyRect = FridgeHintInput.HintLowerRect;
 
 		// Analyze the text
-		int charsTruncated;
-		// Only the last analysis call's truncation count survives in charsTruncated, and nothing
-		// reads it afterwards.
+		int hintCount;
+		// Only the last analysis call's count survives in hintCount, and nothing reads it
+		// afterwards.
 		DisplayableWord[] titleWords = titleInternetWords ?
-			AnalyzeHintText.AnalyzeInternetText( result.Title, ownerWord, out charsTruncated ) :
-			AnalyzeHintText.AnalyzeTextString( result.Title, ownerWord, out charsTruncated );
+			AnalyzeHintText.AnalyzeInternetText( result.Title, ownerWord, out hintCount ) :
+			AnalyzeHintText.AnalyzeTextString( result.Title, ownerWord, out hintCount );
 		DisplayableWord[] bodyWords = bodyInternetWords ?
-			AnalyzeHintText.AnalyzeInternetText( result.Body, ownerWord, out charsTruncated ) :
-			AnalyzeHintText.AnalyzeTextString( result.Body, ownerWord, out charsTruncated );
+			AnalyzeHintText.AnalyzeInternetText( result.Body, ownerWord, out hintCount ) :
+			AnalyzeHintText.AnalyzeTextString( result.Body, ownerWord, out hintCount );
 		// The analysed words and this presentation are written back onto the result, so the
 		// caller's WebHintResult is changed.
 		result.TitleWords = titleWords;
 		result.BodyWords = bodyWords;
-		result.Presentation = wheeleh;
+		result.Presentation = presentation;
 		float spacing = PlayAreaConstants.ShToWorld( MagnetMaker.FridgeHint.TitleTextSpacingSh );
-        wheeleh.TitleBox = HintTextBox.CreateInstance(
-				wheeleh,
+        presentation.TitleBox = HintTextBox.CreateInstance(
+				presentation,
 				titleWords,
 				"TitleBox",
 				titleRect,
@@ -107,12 +107,12 @@ public class WebHintPresentation : UrlDisplayPresentation
 				MagnetMaker.FridgeHint.MaxTitleLines,
 				false );
 		// The title lines are kept at or below the top of the icon rect.
-		wheeleh.TitleBox.ForceLinesBelow( titleRect.yMax );
-		wheeleh.OwnerWord = ownerWord;
+		presentation.TitleBox.ForceLinesBelow( titleRect.yMax );
+		presentation.OwnerWord = ownerWord;
 
 		/////
 		// Create the body box
-		float titleBoxBottom = wheeleh.TitleBox.BoxBottom;
+		float titleBoxBottom = presentation.TitleBox.BoxBottom;
 		// The body starts one inter-region gap below the title's real bottom.
 		float bodyBoxTop = titleBoxBottom - PlayAreaConstants.ShToWorld( MagnetMaker.FridgeHint.InterRegionSpacingSh );
 		// A title that runs past the bottom of its rect gets a second gap, so the overflow does
@@ -134,8 +134,8 @@ public class WebHintPresentation : UrlDisplayPresentation
 		);
 
         spacing = PlayAreaConstants.ShToWorld( MagnetMaker.FridgeHint.BodyTextSpacingSh );
-        wheeleh.BodyBox = HintTextBox.CreateInstance(
-				wheeleh,
+        presentation.BodyBox = HintTextBox.CreateInstance(
+				presentation,
 				bodyWords,
 				"BodyBox",
 				bodyRect,
@@ -148,12 +148,12 @@ public class WebHintPresentation : UrlDisplayPresentation
 				true );
 
 		// Add box elemets to the mElements container
-		wheeleh.mElements.Add( wheeleh.TitleBox );
-		wheeleh.mElements.Add( wheeleh.BodyBox );
+		presentation.mElements.Add( presentation.TitleBox );
+		presentation.mElements.Add( presentation.BodyBox );
 
 		// Prompt Setup
-		wheeleh.AttemptPromptAdd( true );
-		return wheeleh;
+		presentation.AttemptPromptAdd( true );
+		return presentation;
 	}
     /// <summary>
     /// This overload has no owner word: OwnerWord stays null, so UrlDesccription always shows the
@@ -170,30 +170,30 @@ public class WebHintPresentation : UrlDisplayPresentation
     {
         GameObject go = new GameObject();
 		go.name = hType.ToString();
-		WebHintPresentation wheeleh = go.AddComponent<WebHintPresentation>() as WebHintPresentation;
-		wheeleh.mHintType = hType;
+		WebHintPresentation presentation = go.AddComponent<WebHintPresentation>() as WebHintPresentation;
+		presentation.mHintType = hType;
 		go.transform.parent = FridgeHintInput.PresentationParent;
-        wheeleh.mUrlDescrip = result.DisplayUrl;
-		wheeleh.mHiddenUrl = hiddenUrl;
+        presentation.mUrlDescrip = result.DisplayUrl;
+		presentation.mHiddenUrl = hiddenUrl;
 
         // Create the title box
         Rect titleRect = FridgeHintInput.HintUpperRect;
 		Rect bodyRect = FridgeHintInput.HintLowerRect;
 
 		// Analyze the text
-		int charsTruncated;
+		int hintCount;
 		DisplayableWord[] titleWords = titleInternetWords ?
-			AnalyzeHintText.AnalyzeInternetText( result.Title, out charsTruncated ) :
-			AnalyzeHintText.AnalyzeTextString( result.Title, out charsTruncated );
+			AnalyzeHintText.AnalyzeInternetText( result.Title, out hintCount ) :
+			AnalyzeHintText.AnalyzeTextString( result.Title, out hintCount );
 		DisplayableWord[] bodyWords = bodyInternetWords ?
-			AnalyzeHintText.AnalyzeInternetText( result.Body, out charsTruncated ) :
-			AnalyzeHintText.AnalyzeTextString( result.Body, out charsTruncated );
+			AnalyzeHintText.AnalyzeInternetText( result.Body, out hintCount ) :
+			AnalyzeHintText.AnalyzeTextString( result.Body, out hintCount );
 		result.TitleWords = titleWords;
 		result.BodyWords = bodyWords;
-		result.Presentation = wheeleh;
+		result.Presentation = presentation;
 		float spacing = PlayAreaConstants.ShToWorld( MagnetMaker.FridgeHint.TitleTextSpacingSh );
-        wheeleh.TitleBox = HintTextBox.CreateInstance(
-			wheeleh,
+        presentation.TitleBox = HintTextBox.CreateInstance(
+			presentation,
 			titleWords,
 			"TitleBox",
 			titleRect,
@@ -204,11 +204,11 @@ public class WebHintPresentation : UrlDisplayPresentation
 			spacing,
 			MagnetMaker.FridgeHint.MaxTitleLines,
 			true );
-		wheeleh.OwnerWord = null;
+		presentation.OwnerWord = null;
 
 		/////
 		// Create the body box
-		float titleBoxBottom = wheeleh.TitleBox.BoxBottom;
+		float titleBoxBottom = presentation.TitleBox.BoxBottom;
 		float bodyBoxTop = titleBoxBottom - PlayAreaConstants.ShToWorld( MagnetMaker.FridgeHint.InterRegionSpacingSh );
 		bodyBoxTop = Mathf.Min( bodyBoxTop, bodyRect.yMax );
 		bodyRect = new Rect(
@@ -219,8 +219,8 @@ public class WebHintPresentation : UrlDisplayPresentation
 		);
 
         spacing = PlayAreaConstants.ShToWorld( MagnetMaker.FridgeHint.BodyTextSpacingSh );
-        wheeleh.BodyBox = HintTextBox.CreateInstance(
-				wheeleh,
+        presentation.BodyBox = HintTextBox.CreateInstance(
+				presentation,
 				bodyWords,
 				"BodyBox",
 				bodyRect,
@@ -233,11 +233,11 @@ public class WebHintPresentation : UrlDisplayPresentation
 				true );
 
 		// Add box elemets to the mElements container
-		wheeleh.mElements.Add( wheeleh.TitleBox );
-		wheeleh.mElements.Add( wheeleh.BodyBox );
+		presentation.mElements.Add( presentation.TitleBox );
+		presentation.mElements.Add( presentation.BodyBox );
 
 		// Prompt Setup
-		wheeleh.AttemptPromptAdd( true );
-		return wheeleh;
+		presentation.AttemptPromptAdd( true );
+		return presentation;
     }
 }
