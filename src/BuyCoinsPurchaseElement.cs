@@ -63,12 +63,12 @@ public class BuyCoinsPurchaseElement : ResourcePurchaseElement
 				return false;
 			
 			// Make sure we're not busy purchasing or anything
-			BankDisplay sfxBank = BankManager.instance.StoreBank;
-			if( sfxBank.isBusy )
+			BankDisplay storeBank = BankManager.instance.StoreBank;
+			if( storeBank.isBusy )
 				return false;
 			
 			// Don't show when the Bank is not active
-			if( sfxBank.isShowing == false )
+			if( storeBank.isShowing == false )
 				return false;
 			
 			// We're not allowed to show when a phrase is actively moving, or if we aren't on the board

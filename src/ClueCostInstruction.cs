@@ -15,17 +15,17 @@ public class ClueCostInstruction : TutorialMessage
 	Vector3 CalculatePos(Transform panel, Vector3 panelSize)
 	{
         var pres = PhraseObject.ActivePhrase.PromptClue.Presentation as PromptPresentation;
-        float boxBottom;
+        float boxTop;
         if (pres != null) {
-            boxBottom = pres.Prompt.BoxTop;
+            boxTop = pres.Prompt.BoxTop;
         }
         else {
             Debug.LogWarning("No prompt!");
-            boxBottom = -2;
+            boxTop = -2;
         }
 
 		// Panel bottom sits 2 sh units above the prompt box.
-		float targetZ = boxBottom + PlayAreaConstants.ShToWorld(2f);
+		float targetZ = boxTop + PlayAreaConstants.ShToWorld(2f);
 
 		// align bottom with target
 		float posZ = targetZ + panelSize.z * 0.5f;

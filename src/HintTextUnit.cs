@@ -334,11 +334,10 @@ public class HintTextUnit
 
 			unitSB.Append(Text.text);
 
-			// moreWords is true when no words remain after this line, despite its name; when true,
-			// no newline is appended and the loop ends.
-			bool moreWords	   = curIndex >= wordsLength;
+			// When no words remain after this line, no newline is appended and the loop ends.
+			bool noWordsLeft	   = curIndex >= wordsLength;
 			// If we've run out of words, don't put a \n at the end of the string anyway; if we've overrun the maxLines, don't put one in, either
-			if (!includeLastLineEllipses && !moreWords)
+			if (!includeLastLineEllipses && !noWordsLeft)
 			{
 				Text.text 	= string.Empty;
 				sb.Length   = 0;
@@ -347,7 +346,7 @@ public class HintTextUnit
 			mLineCount    = mLineCount + 1;
 
 			// At the end of every loop, if no other words remain, break:
-			if (moreWords)
+			if (noWordsLeft)
 				break;
 		}
 

@@ -275,7 +275,7 @@ public class ImageHintBehavior : HintBehavior
                 result.Title = search.ThumbnailImage.Title;
             }
 
-            bool usedCatName = false;
+            bool showedDownloadError = false;
             if (search.HadInternetError)
             {
                 bool catBool = false;
@@ -304,7 +304,7 @@ public class ImageHintBehavior : HintBehavior
                 {
                     // Only the plain download-failure case plays the error sound and, for a clue
                     // bought with clue power, refunds its cost on activation.
-                    usedCatName = true;
+                    showedDownloadError = true;
                     result.PlayErrorSound = search.HadInternetError;
                     result.DisplayUrl = "Unable to download image";
                     result.HiddenUrl = "Unable to download image";
@@ -318,7 +318,7 @@ public class ImageHintBehavior : HintBehavior
                 {
                     presentation.PreventUrl = true;
                 }
-                if (usedCatName && PaidFor)
+                if (showedDownloadError && PaidFor)
                 {
                     presentation.ActivationFunc = presentation.AddCluePowerCost;
                 }

@@ -29,7 +29,7 @@ public class MiniPrompt : RootHintPresentation {
 	/// Phase from the previous Update; a mismatch with mShowPhase marks the first frame of a phase,
 	/// which begins deleting or typing.
 	/// </summary>
-	protected ShowPhase mPrevPhrase;
+	protected ShowPhase mPrevPhase;
 	int mTypeLine;
 	
 	float mPromptWidth;
@@ -158,7 +158,7 @@ public class MiniPrompt : RootHintPresentation {
 		// typingSet blocks Update from advancing lines while the delay runs and prevents a second
 		// pending start.
 		if (mShowPhase == ShowPhase.TYPING || typingSet) return false;
-		mPrevPhrase = mShowPhase;
+		mPrevPhase = mShowPhase;
 		mShowPhase = ShowPhase.TYPING;
 		typingSet = true;
 		StartCoroutine( CoTyping(initialDelay));
@@ -174,9 +174,9 @@ public class MiniPrompt : RootHintPresentation {
 		
 		typingSet = false;
 		mTypeLine = 0;
-		mPrevPhrase = mShowPhase;
+		mPrevPhase = mShowPhase;
 		// Forces the next Update to see a phase change, so the first line's BeginTyping runs.
-		if (mPrevPhrase == ShowPhase.TYPING) mPrevPhrase = ShowPhase.IDLE;
+		if (mPrevPhase == ShowPhase.TYPING) mPrevPhase = ShowPhase.IDLE;
 		mShowPhase = ShowPhase.TYPING;
 	}
 	
@@ -200,7 +200,7 @@ public class MiniPrompt : RootHintPresentation {
 	}
 	
 	protected void ShowPrompt() {
-		mPrevPhrase = mShowPhase;
+		mPrevPhase = mShowPhase;
 		mShowPhase = ShowPhase.DELETING;
 		
 		
@@ -208,7 +208,7 @@ public class MiniPrompt : RootHintPresentation {
 	}
 	
 	protected void ShowCategory() {
-		mPrevPhrase = mShowPhase;
+		mPrevPhase = mShowPhase;
 		mShowPhase = ShowPhase.DELETING;
 		
 		
@@ -232,7 +232,7 @@ public class MiniPrompt : RootHintPresentation {
 			// Deleting begins at mTypeLine, the last line typed, and counts down to line 0.
 			HintTextUnit curLine = PromptDisplay.Lines[mTypeLine];
 			
-			if (mPrevPhrase != mShowPhase) {
+			if (mPrevPhase != mShowPhase) {
 				curLine.BeginDeleting( MagnetMaker.FridgeHint.PromptLeadCharsPerSec );
 			}
 			
@@ -257,7 +257,7 @@ public class MiniPrompt : RootHintPresentation {
 
 			HintTextUnit curLine = PromptDisplay.Lines[mTypeLine];
 			
-			if (mPrevPhrase != mShowPhase) {
+			if (mPrevPhase != mShowPhase) {
 				// New text is packed only on line 0 of a typing pass, after every line is deleted.
 				if (mTypeLine == 0) {
 					UpdateMainText();
@@ -283,7 +283,7 @@ public class MiniPrompt : RootHintPresentation {
 		
 		// Stores the phase from the start of this frame, so a change made above reads as new next
 		// frame.
-		mPrevPhrase = curState;
+		mPrevPhase = curState;
 	}
 	
 	private void DestroyOldElements() {

@@ -54,11 +54,11 @@ public class MouseHousePresentation : RootHintPresentation {
 		GameObject go = new GameObject();
 		go.name = HintType.WORD_MOUSE_HOUSE_HINT.ToString();
 		
-		MouseHousePresentation htb = go.AddComponent<MouseHousePresentation>();
+		MouseHousePresentation pres = go.AddComponent<MouseHousePresentation>();
 		
 		go.transform.parent = FridgeHintInput.PresentationParent;
 		
-		htb.Location = locData;
+		pres.Location = locData;
 		
 		
 		Rect iconRect = FridgeHintInput.HintIconRect;
@@ -68,7 +68,7 @@ public class MouseHousePresentation : RootHintPresentation {
 		FontHeights fNormal = PlayAreaConstants.GetFontHeights( "Sans" );
 		
 		// Two slots per place plus two title slots; title slots 0 and 1, place n uses 2n and 2n+1.
-		htb.SupplementalLines = new HintTextBox[ (locData.Locations.Length+1)*2];
+		pres.SupplementalLines = new HintTextBox[ (locData.Locations.Length+1)*2];
 		
 		
 		DisplayableWord[] t1 = AnalyzeHintText.GeneratePresentationWords( locData.PlaceName1+"," );
@@ -78,15 +78,15 @@ public class MouseHousePresentation : RootHintPresentation {
 		float titleScale = MagnetMaker.FridgeHint.TitleTextScale*1.25f;
 		float hintSpacing = PlayAreaConstants.ShToWorld( MagnetMaker.FridgeHint.TitleTextSpacingSh );
 		
-		HintTextBox placeName1 = HintTextBox.CreateInstance( htb, t1, "TitleBox1", iconRect, MagnetMaker.SansBoldBlack, fBold, titleScale, titleScale, hintSpacing, 1, false );
+		HintTextBox placeName1 = HintTextBox.CreateInstance( pres, t1, "TitleBox1", iconRect, MagnetMaker.SansBoldBlack, fBold, titleScale, titleScale, hintSpacing, 1, false );
 		placeName1.ForceLinesBelow(iconRect.yMax);
 		// The second title begins after the bold one on the same row.
 		iconRect.xMin = placeName1.BoxUsedRight + fBold.Whitespace(MagnetMaker.FridgeHint.TitleTextScale)*1.25f;
-		HintTextBox placeName2 = HintTextBox.CreateInstance( htb, t2, "TitleBox2", iconRect, MagnetMaker.SansBlack, fNormal, MagnetMaker.FridgeHint.TitleTextScale, MagnetMaker.FridgeHint.TitleTextScale, hintSpacing, 1, false );
+		HintTextBox placeName2 = HintTextBox.CreateInstance( pres, t2, "TitleBox2", iconRect, MagnetMaker.SansBlack, fNormal, MagnetMaker.FridgeHint.TitleTextScale, MagnetMaker.FridgeHint.TitleTextScale, hintSpacing, 1, false );
 		placeName2.ForceLinesBelow( iconRect.yMax );
 		
-		htb.SupplementalLines[0] = placeName1;
-		htb.SupplementalLines[1] = placeName2;
+		pres.SupplementalLines[0] = placeName1;
+		pres.SupplementalLines[1] = placeName2;
 	
 		float textBottom = placeName1.BoxBottom;
 		float usableBottom = textBottom - PlayAreaConstants.ShToWorld( MagnetMaker.FridgeHint.InterRegionSpacingSh);
@@ -104,18 +104,18 @@ public class MouseHousePresentation : RootHintPresentation {
 		// Starts at 1 since slots 0 and 1 hold the titles.
 		int lineNdx = 1;
 		foreach (MouseHouseLocationData.MouseHouseLoc mil in locData.Locations) {
-			htb.SetupSupportingBoxes( mil, fBold, fNormal, ref workingR, lineNdx);
+			pres.SetupSupportingBoxes( mil, fBold, fNormal, ref workingR, lineNdx);
 			lineNdx++;
 		}
 		
-		foreach (HintTextBox box in htb.SupplementalLines) {
-			htb.mElements.Add( box );
+		foreach (HintTextBox box in pres.SupplementalLines) {
+			pres.mElements.Add( box );
 		}
 		
 		
-		htb.AddSelectMagnet(workingR.yMax);
+		pres.AddSelectMagnet(workingR.yMax);
 		
-		return htb;
+		return pres;
 	}
 	
 	void SetupSupportingBoxes( MouseHouseLocationData.MouseHouseLoc loc, FontHeights fBold, FontHeights fNormal, ref Rect area, int lineNdx ) {

@@ -154,8 +154,8 @@ public class NewHintTutorialMessage : TutorialMessage
 		float shrinkageW = biggerSize * Mathf.Min(wPerH, 1.0f);
 		float shrinkageH = biggerSize / Mathf.Max(wPerH, 1.0f);
 		
-		float minOfBoth = Mathf.Max(shrinkageW, shrinkageH);
-		panelTx.localScale = new Vector3(shrinkageW, minOfBoth, shrinkageH);
+		float maxOfBoth = Mathf.Max(shrinkageW, shrinkageH);
+		panelTx.localScale = new Vector3(shrinkageW, maxOfBoth, shrinkageH);
 		
 		mPanelScale = panelTx.localScale;
 		mPanelSize = mPanelScale;

@@ -213,10 +213,10 @@ public class NewsSearchBehavior : HintBehavior
         // lcText must not be empty. Its first letter is a cheap pre-filter before singularising
         // each word.
         char first = lcText[0];
-        bool dHit = WordsContain(titleWords, lcText, first);
+        bool titleHit = WordsContain(titleWords, lcText, first);
         bool descHit = WordsContain(dWords, lcText, first);
         
-        float result = engineRelevance + ((dHit)? WORD_HIT_VALUE : 0.0f) + ((descHit)? WORD_HIT_VALUE : 0.0f);
+        float result = engineRelevance + ((titleHit)? WORD_HIT_VALUE : 0.0f) + ((descHit)? WORD_HIT_VALUE : 0.0f);
 
         // These will be slightly higher than others, so if any are this high, check for bad words
         if (result >= WORD_HIT_VALUE)

@@ -197,8 +197,8 @@ public class NoHeartsPresentation : RootHintPresentation, HintImageMagnet.TapChe
 
 		// horizontal location of the icons is calculated the same way
 		float leftEdge = iconRegion.IconLeft;
-		float miniPromptWeb = PlayAreaConstants.ShToWorld(MagnetMaker.FridgeHint.MiniPromptBorderSh);
-		float rightEdge = PlayAreaConstants.playAreaRight - miniPromptWeb;
+		float miniPromptBorder = PlayAreaConstants.ShToWorld(MagnetMaker.FridgeHint.MiniPromptBorderSh);
+		float rightEdge = PlayAreaConstants.playAreaRight - miniPromptBorder;
 		
 		// Bottom is based on the "0" text, so the calculations are more complex
 		float top = iconRegion.IconTop;

@@ -149,17 +149,17 @@ public class PuzzleTitlePanel : HintPresentationContainer {
          }
       }
 
-      float bottomVert=0.9f;
-      float topVert=0.7f;
+      float chapterFraction=0.9f;
+      float puzzleFraction=0.7f;
       // The chapter magnet sits at 90% of the range and the puzzle magnet at 70%, each lowered by
       // half a magnet height; for example, with miny 0 and maxy 10, the values are 9 and 7.
-      float miny1=Mathf.Lerp(miny,maxy,bottomVert);
-      float maxy1=Mathf.Lerp(miny,maxy,topVert);
-      // miny<=maxy1<=miny1<=maxy
+      float chapterZ=Mathf.Lerp(miny,maxy,chapterFraction);
+      float puzzleZ=Mathf.Lerp(miny,maxy,puzzleFraction);
+      // miny<=puzzleZ<=chapterZ<=maxy
       float wide=Magnets[0].magnetWidth;
       float high=Magnets[0].magnetHeight;
-      miny1-=high*0.5f;
-      maxy1-=high*0.5f;
+      chapterZ-=high*0.5f;
+      puzzleZ-=high*0.5f;
       PromptPresentation uipp=PhraseObject.ActivePhrase.PromptClue.Presentation as PromptPresentation;
 
       float left,right;
@@ -173,12 +173,12 @@ public class PuzzleTitlePanel : HintPresentationContainer {
       }
       // With 0.9 and 0.7 this gives 1-(0.2/0.9), about 0.78, as the fraction of free width that
       // shifts the second magnet to the right.
-      float horizInterp=1-((bottomVert-topVert)/bottomVert); // make line level
+      float horizInterp=1-((chapterFraction-puzzleFraction)/chapterFraction); // make line level
       float x0=left+(wide*0.5f);
       float w=(right-left)-wide;
       float x1=x0+(w*horizInterp);
-      Vector3 p0=new Vector3(x0,PlayAreaConstants.instance.MagnetDepth*0.5f,miny1);
-      Vector3 p1=new Vector3(x1,PlayAreaConstants.instance.MagnetDepth*0.5f,maxy1);
+      Vector3 p0=new Vector3(x0,PlayAreaConstants.instance.MagnetDepth*0.5f,chapterZ);
+      Vector3 p1=new Vector3(x1,PlayAreaConstants.instance.MagnetDepth*0.5f,puzzleZ);
       Magnets[0].SetInterfacePos(p0);
       // Both the interface position and the local transform are set, so the magnet starts where
       // its transitions return it.

@@ -239,8 +239,8 @@ public class RollingPaper : MonoBehaviour
 	public float RollDegrees(float rollDistance)
 	{
 		float r = this.ScaleRadius;
-		float dist = rollDistance / r;
-		return dist * Mathf.Rad2Deg;
+		float radians = rollDistance / r;
+		return radians * Mathf.Rad2Deg;
 	}
 	
 	public PaperVert[] VertData

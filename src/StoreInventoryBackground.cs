@@ -276,26 +276,26 @@ public class StoreInventoryBackground : MonoBehaviour, GrayableItem, SinkContain
 		
 		Vector3 center, size;
 		
-		// Despite their names, fullUV samples the black half and halfUV the white half, so the
-		// label strip is white and the frame black.
-		Vector2 fullUV = new Vector2 (0.5f, 0.25f);
-		Vector2 halfUV = new Vector2 (0.5f, 0.75f);
+		// blackUV samples the black half and whiteUV the white half, so the label strip is white
+		// and the frame black.
+		Vector2 blackUV = new Vector2 (0.5f, 0.25f);
+		Vector2 whiteUV = new Vector2 (0.5f, 0.75f);
 		
 		// top
 		center = new Vector3 (0f, 0f, halfHeight - boundaryHeight * 0.5f);
 		size = new Vector3 (areaWidth, depth, boundaryHeight);
-		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, fullUV);
+		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, blackUV);
 		
 		// bottom	
 		center = new Vector3 (0f, 0f, bgTop + boundaryHeight * 0.5f);
 		size = new Vector3 (areaWidth, depth, boundaryHeight);
-		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, fullUV);
+		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, blackUV);
 		
 		// middle
 		
 		center = new Vector3 (0f, 0f, bgBottom + borderHeight * 0.5f);
 		size = new Vector3 (areaWidth, depth, borderHeight);
-		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, halfUV);
+		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, whiteUV);
 		
 		float x = bgWidth * -0.5f + edgeWidth * 0.5f;
 		float midZ = (halfHeight + bgTop) * 0.5f;
@@ -310,7 +310,7 @@ public class StoreInventoryBackground : MonoBehaviour, GrayableItem, SinkContain
 		float w = x + edgeWidth * 0.5f;
 		center = new Vector3 ((w + over1) * 0.5f, 0f, midZ);
 		size = new Vector3 (w - over1, depth, midH);
-		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, fullUV);
+		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, blackUV);
 		
 		// x2 is the inner edge of the right block, just after the last icon.
 		float x2 = x + iconCount * (edgeWidth + iconSize.x) - edgeWidth * 0.5f;
@@ -318,14 +318,14 @@ public class StoreInventoryBackground : MonoBehaviour, GrayableItem, SinkContain
 		// right side
 		center = new Vector3 ((over2 + x2) * 0.5f, 0f, midZ);
 		size = new Vector3 (over2 - x2, depth, midH);
-		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, fullUV);
+		AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, blackUV);
 		
 		for (int i = 1; i < iconCount; i++)
 		{
 			x += edgeWidth + iconSize.x;
 			center = new Vector3 (x, 0f, midZ);
 			size = new Vector3 (edgeWidth, depth, midH);
-			AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, fullUV);	
+			AddCube (ref vOffset, ref iOffset, verts, normals, uvs, indices, baseIndices, center, size, blackUV);	
 		}
 		
 		mMesh.vertices = verts;

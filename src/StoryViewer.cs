@@ -143,10 +143,10 @@ public class StoryViewer : MenuComponent, HeartPositionListener {
     }
 
     private void CalculateCenter() {
-        float rightFridge = PlayAreaConstants.FridgeSize.Left; // it's centered more wrt the fridge
+        float fridgeLeft = PlayAreaConstants.FridgeSize.Left; // it's centered more wrt the fridge
         // 5 sh units of extra room beyond the left play edge.
         float leftJust = PlayAreaConstants.playAreaWidth * -.5f - PlayAreaConstants.ShToWorld(5f); // -5 =  extra buffer  room
-        float center = (rightFridge - leftJust);
+        float center = (fridgeLeft - leftJust);
 
         mCenter = new Vector3(center, 0, 0);
     }

@@ -213,31 +213,29 @@ public class TwitterHintBehavior : HintBehavior
 
 
 
-        int end = 0; int numLinks = 0;
-        bool containsMention;
-        // end is where the text scanned by FastContainsUrl stops. Characters after it count as
-        // trailing garbage.
-        bool containsUrl = StringUtils.FastContainsUrl(tweet.text, out end, out numLinks, out containsMention);
+        int asciiChars = 0; int atCount = 0;
+        bool shouting;
+        // Characters that are not ASCII count against the tweet.
+        bool containsUrl = StringUtils.FastContainsUrl(tweet.text, out asciiChars, out atCount, out shouting);
         if (containsUrl)
         {
             result -= 12;
         }
-        if (containsMention)
+        if (shouting)
         {
             result -= 8;
         }
 
-        // For example, a 100-character tweet with no URL and end 100 earns 10 plus its recency
-        // bonus. A URL costs 12 and a mention costs 8.
+        // For example, a 100-character ASCII tweet with no URL earns 10 plus its recency bonus. A
+        // URL costs 12 and shouting costs 8.
         result += tweet.text.Length * .1f;
-        int garbage = tweet.text.Length - end;
+        int nonAsciiChars = tweet.text.Length - asciiChars;
        
-        result -= garbage * 1.5f;
-        // Only more than one link adds a per-link penalty, so 2 links cost 5 on top of the URL
-        // penalty.
-        if (numLinks > 1)
+        result -= nonAsciiChars * 1.5f;
+        // Only more than one @ adds a per-@ penalty, so 2 of them cost 5.
+        if (atCount > 1)
         {
-            result -= numLinks * 2.5f;
+            result -= atCount * 2.5f;
         }
         return result;
     }

@@ -58,7 +58,7 @@ public class TwitterHintPresentation : RootHintPresentation
             string[] words = StringUtils.StandardSplit(tweets[ndx].text);
             
             // count common words, look for the phrase word and reject bad words
-            int uncommonWords = 0;
+            int commonWords = 0;
             int badWords = 0;
             bool hasPhraseWord = false;
             foreach(string msg in words)
@@ -67,9 +67,9 @@ public class TwitterHintPresentation : RootHintPresentation
 
                 // The counter stops at minCommonWords, because the test only needs to know whether
                 // the minimum was reached; one-letter words never count.
-                if(uncommonWords < minCommonWords && word.Length > 1 && PhraseLoader.instance.CommonWords.IsCommonLower(word))
+                if(commonWords < minCommonWords && word.Length > 1 && PhraseLoader.instance.CommonWords.IsCommonLower(word))
                 {
-                    uncommonWords++;
+                    commonWords++;
                 }
 
                 if(!hasPhraseWord && wordText.Equals(word))
@@ -90,7 +90,7 @@ public class TwitterHintPresentation : RootHintPresentation
             // good results
             if(badWords <= 0)
             {
-                if(uncommonWords >= minCommonWords)
+                if(commonWords >= minCommonWords)
                 {
                     if(hasPhraseWord)
                     {
