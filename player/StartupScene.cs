@@ -139,7 +139,7 @@ public static partial class StartupScene
         // Words marked auto_clue get their first clue when the player selects them.
         area.AutoProvideClues = true;
 
-        PhraseLoader phrases = SceneObject("PhraseLoader").AddComponent<PhraseLoader>();
+        SceneObject("PhraseLoader").AddComponent<PhraseLoader>();
 
         GameObject words = SceneObject("WordLists");
         words.AddComponent<RandomWordChooser>();

@@ -394,8 +394,7 @@ public static partial class StartupScene
 
         GameObject breaker = Prefab("BreakerHeart");
         FallApartHeart fah = breaker.AddComponent<FallApartHeart>();
-        Transform heartTx = StoreMesh(SceneObject("Heart", breaker.transform), size).transform;
-        fah.HeartTx = heartTx;
+        fah.HeartTx = StoreMesh(SceneObject("Heart", breaker.transform), size).transform;
         fah.WholeHeartPrefab = whole;
         fah.BreakupHeartPrefab = broken.transform;
         return breaker.transform;

@@ -436,8 +436,7 @@ public class BankManager : StoreFrontManager<BankPurchaseType>, HeartPositionLis
 
     private void CheckBankTransitIn()
     {
-        bool pv = FridgeHintInput.Icons.MiniPromptVisible;
-        if (!pv)
+        if (!FridgeHintInput.Icons.MiniPromptVisible)
         {
             DoStoreBankIn();
         }
@@ -452,8 +451,7 @@ public class BankManager : StoreFrontManager<BankPurchaseType>, HeartPositionLis
         }
         else if (mPauseStart != DateTime.MaxValue)
         {
-            var deltaTime = DateTime.UtcNow.Subtract(mPauseStart);
-            double deltaSeconds = deltaTime.TotalSeconds;
+            double deltaSeconds = DateTime.UtcNow.Subtract(mPauseStart).TotalSeconds;
             // A clock moved backward would give a negative pause; the clamp keeps it from adding
             // play time.
             deltaSeconds = MathUtils.Max(deltaSeconds, 0d);

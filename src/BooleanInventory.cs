@@ -329,9 +329,7 @@ public class BooleanInventory
         // Bits above the removed one move down by one place. At position 31 the shift would be by
         // 32, which C# reduces to 0 and would leave the word unchanged, so highfield is 0 instead.
         uint highfield = posInBitField < 31 ? ( mInventory[bitfieldIndex] >> ( posInBitField + 1 ) ) << posInBitField : 0u;
-        uint progenyValue = ( lowfield | highfield );
-
-        mInventory[bitfieldIndex] = progenyValue;
+        mInventory[bitfieldIndex] = lowfield | highfield;
 
         //then shift any bitfield inferiors
         uint lowbit = ( mInventory[bitfieldCount - 1] & 1u ) << 31;

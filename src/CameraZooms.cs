@@ -95,8 +95,7 @@ public class CameraZooms : MonoBehaviour
         float distance = d.magnitude;
         // Square root makes time grow slower than distance: with speed 4, a 16-unit move takes 2s
         // and a 64-unit move only 4s. Zero AverageZoomSpeed gives an infinite time.
-        float pct = distance / AverageZoomSpeed;
-        return Mathf.Sqrt(pct);
+        return Mathf.Sqrt(distance / AverageZoomSpeed);
     }
 	
 	void DoReturn()

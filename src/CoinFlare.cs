@@ -83,8 +83,7 @@ public class CoinFlare : MonoBehaviour
 	
 	private void UpdateBrightness(float s)
     {
-        float f = Mathf.Lerp(0.0f, MaxBrightness, s);
-        Flare.brightness = f;
+        Flare.brightness = Mathf.Lerp(0.0f, MaxBrightness, s);
     }
 	
 	private void Update()
@@ -108,10 +107,9 @@ public class CoinFlare : MonoBehaviour
 		
 		if (FlickerPct > 0.0f)
 		{
-			float a = UnityEngine.Random.value;
 			// FlickerPct is a percent chance per frame: 5 means 5% of frames dim to 75–90%
 			// brightness.
-			if (a < FlickerPct * 0.01f)
+			if (UnityEngine.Random.value < FlickerPct * 0.01f)
 			{
 				pct *= UnityEngine.Random.Range(FlickerRange.x, FlickerRange.y);
 		}
@@ -122,7 +120,7 @@ public class CoinFlare : MonoBehaviour
 		{
 			// Angle sweeps NumOrbits full turns over ShowTime, starting OrbitStartDegrees back.
 			float theta = mOrbitElapsed / ShowTime * Mathf.PI * 2 * NumOrbits;
-			theta += Mathf.PI / 180.0f * -OrbitStartDegrees;
+			theta += Mathf.Deg2Rad * -OrbitStartDegrees;
 			float newX = mRadius * Mathf.Cos(theta);
 			float newZ = -mRadius * Mathf.Sin(theta);
 			Vector3 pos = new Vector3(newX, HeightOffset, newZ);
@@ -130,7 +128,7 @@ public class CoinFlare : MonoBehaviour
 		}
 		else
 		{
-			float theta = OrbitStartDegrees * Mathf.PI / 180.0f;
+			float theta = OrbitStartDegrees * Mathf.Deg2Rad;
 
 			float newX = mRadius * Mathf.Cos(theta);
 			float newZ = mRadius * Mathf.Sin(theta);
@@ -177,8 +175,7 @@ public class CoinFlare : MonoBehaviour
         mOrbitElapsed = 0.0f;
         // OrbitRadius scales the caller's radius, letting each flare set its own distance.
         mRadius = radius * OrbitRadius;
-        float ti = TimeInterpolant;
-        UpdateBrightness(ti);
+        UpdateBrightness(TimeInterpolant);
         transform.parent = Parent;
         gameObject.SetActive(true);
         // Reset again after activation in case OnEnable or Update advanced it.

@@ -21,7 +21,7 @@ public class ColorUtils {
     /// </summary>
     public static Color ToGrayscale(Color c, GrayscaleType type) {
         float grayscale;
-        if ((int)type == (int)GrayscaleType.LUMINANCE) {
+        if (type == GrayscaleType.LUMINANCE) {
             grayscale = c.r * LUMINANCE_RGB_WEIGHTS.x + c.g * LUMINANCE_RGB_WEIGHTS.y + c.b * LUMINANCE_RGB_WEIGHTS.z;
         } else if (type == GrayscaleType.STANDARD) {
             grayscale = c.r * STANDARD_RGB_WEIGHTS.x + c.g * STANDARD_RGB_WEIGHTS.y + c.b * STANDARD_RGB_WEIGHTS.z;

@@ -10,8 +10,7 @@ public class ColoredBoxText : MonoBehaviour {
     /// These are the renderer's world-space bounds, not local ones.
     /// </summary>
     public virtual Bounds GetBounds() {
-        Bounds bounds = Text.renderer.bounds;
-        return bounds;
+        return Text.renderer.bounds;
     }
 
 	// Text must assign this (only way to know the heights are right)

@@ -87,7 +87,7 @@ public class ConfettiController : MonoBehaviour
         private void UpdateStartup(ConfettiProperties props, float rateCoeff)
         {
             Elapsed += Time.deltaTime;
-            float pct = Mathf.Clamp01((float)Elapsed / (float)props.TimeToFull);
+            float pct = Mathf.Clamp01(Elapsed / props.TimeToFull);
             Confetti.playbackSpeed = Mathf.Lerp(props.StartupSpeed, props.FullSpeed, pct);
             Confetti.emissionRate = Mathf.Lerp(props.RestingRate, props.FullRate, pct) * rateCoeff;
             if (Elapsed >= props.TimeToFull)
@@ -101,7 +101,7 @@ public class ConfettiController : MonoBehaviour
         private void UpdateFull(ConfettiProperties props, float rateCoeff)
         {
             Elapsed += Time.deltaTime;
-            float pct = Mathf.Clamp01((float)Elapsed / (float)props.TimeToRest);
+            float pct = Mathf.Clamp01(Elapsed / props.TimeToRest);
             // Holds full rate for the first half of TimeToRest, then ramps to resting rate over
             // the second half. With 4s rest, 30 until 2s, then down to 1 by 4s.
             if (pct < 0.5f)
@@ -128,7 +128,7 @@ public class ConfettiController : MonoBehaviour
             // Fade uses TimeToFull with a 4x factor, so speed and rate settle within a quarter of
             // it, 0.1s by default. The system then lingers until TimeToDeactivate so live
             // particles can finish.
-            float pct = Mathf.Clamp01((float)Elapsed / (float)props.TimeToFull);
+            float pct = Mathf.Clamp01(Elapsed / props.TimeToFull);
             float pct2 = Mathf.Clamp01(pct * 4.0f);
             Confetti.playbackSpeed = Mathf.Lerp(mStateStartSpeed, props.DeactivateSpeed, pct2);
             Confetti.emissionRate = Mathf.Lerp(mStateStartRate, 0, pct2) * rateCoeff;

@@ -437,9 +437,7 @@ public abstract class GameFlow : MonoBehaviour, HintImageMagnet.TapChecker {
 			return false;
 		}
 
-		PlayerData.PuzzleProgress progress = PData.ZProgress;
-
-		return progress.IsPuzzleSolved;
+		return PData.ZProgress.IsPuzzleSolved;
 	}
 
 	protected virtual IEnumerator ShowStore() {

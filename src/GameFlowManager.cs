@@ -229,8 +229,7 @@ public class GameFlowManager : MonoBehaviour, HeartPositionListener
 	{
 		get
 		{
-			float size = PlayAreaConstants.ShToWorld( GameStateManager.GameFlow.InstructionPanelSizeSh );
-			return size;
+			return PlayAreaConstants.ShToWorld( GameStateManager.GameFlow.InstructionPanelSizeSh );
 		}
 	}
 

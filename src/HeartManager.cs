@@ -1127,8 +1127,7 @@ public class HeartManager : LazyLoadResource
 		if( IsEmpty )
 			return null;
 		
-		FallApartHeart heart = Hearts[ HeartCount-1 ];
-		return heart;
+		return Hearts[ HeartCount-1 ];
 	}
 	
 	private FallApartHeart LastUnbrokenHeart()
@@ -1422,7 +1421,7 @@ public class HeartManager : LazyLoadResource
 		// yet measured.
 		if( mHeartBounds.magnitude == 0 )
 		{
-			Renderer r = heart.GetComponentInChildren<Renderer>() as Renderer;
+			Renderer r = heart.GetComponentInChildren<Renderer>();
 			mHeartBounds = r.bounds.size;
 		}
 				
@@ -1700,7 +1699,7 @@ public class HeartManager : LazyLoadResource
 		heart.localRotation = Quaternion.Euler( 90f, 0f, 0f );
 		if( mHeartBounds.magnitude == 0 )
 		{
-			Renderer r = heart.GetComponentInChildren<Renderer>() as Renderer;
+			Renderer r = heart.GetComponentInChildren<Renderer>();
 			mHeartBounds = r.bounds.size;
 			r.enabled = false;
 		}

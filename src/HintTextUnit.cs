@@ -426,7 +426,7 @@ public class HintTextUnit
 				break;
 			}
 
-			DisplayableWord curWord = (DisplayableWord)words[curIndex];
+			DisplayableWord curWord = words[curIndex];
 			curWidth = AddNextWord(curWord, magnetSpacing, sb, maxWidth, false, mLineCount);
 
 			curIndex ++;
@@ -459,8 +459,7 @@ public class HintTextUnit
 				{
 					// We just replace the last character with ... if the last char is punctuation:
 					// Yes, it's very ugly to create a whole new string this way!
-					string newString	= Text.text.Substring(0, Text.text.Length - 1) + @"...";
-					Text.text			= newString;
+					Text.text			= Text.text.Substring(0, Text.text.Length - 1) + @"...";
 				}
 				else
 				{
@@ -616,8 +615,7 @@ public class HintTextUnit
 			if (string.IsNullOrEmpty(mTextLine))  return 0.0f;
 			// Typing time grows with the character count, newlines included. For example, 60
 			// characters at 30 per second take 2 seconds.
-			float 	timeToType = (float) mTextLine.Length / CharactersPerSecond;
-			return  timeToType;
+			return  (float) mTextLine.Length / CharactersPerSecond;
 		}
 	}
 

@@ -295,7 +295,7 @@ public class ImageHintBehavior : HintBehavior
                 // keeps the cat's URL visible.
                 if (catBool || result.DisplayHType != result.HType)
                 {
-                    result.Image = ChapterManager.instance.Cats.GetPicture() as Texture2D;
+                    result.Image = ChapterManager.instance.Cats.GetPicture();
                     result.DisplayUrl = "The Black Hat's cat collection";
                     result.HiddenUrl = "The Black Hat's cat collection";
                     search.ErrorString = null;

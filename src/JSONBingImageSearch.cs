@@ -254,9 +254,7 @@ public class JsonBingImageSearch : JsonBingQuery<Image_BingShell>
 			sb.Append("Style:Graphics");
 		}
 
-		string ret = string.Format("&ImageFilters='{0}'", WWW.EscapeURL(sb.ToString()));
-
-		return ret;
+		return string.Format("&ImageFilters='{0}'", WWW.EscapeURL(sb.ToString()));
 	}
 
 	/// <summary>

@@ -511,7 +511,7 @@ public class MagnetFadeTextContents : MagnetTextContents
 		Asserts.Assert(ParentMagnet != null);
 		StopRunning();
 
-		MagnetTextContents mtc = (MagnetTextContents)Text.gameObject.AddComponent<MagnetTextContents>();
+		MagnetTextContents mtc = Text.gameObject.AddComponent<MagnetTextContents>();
 		mtc.Text = Text;
 		mtc.text = Text.text;
 

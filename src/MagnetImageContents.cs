@@ -42,8 +42,7 @@ public class MagnetImageContents : MonoBehaviour, MagnetContents
 	{
 		// Bounds are centred at the origin, not at the image's position, and require a parent
 		// magnet.
-		Bounds bounds = new Bounds( Vector3.zero, ParentMagnet.Behavior.magnetSize);
-		return bounds;
+		return new Bounds( Vector3.zero, ParentMagnet.Behavior.magnetSize);
 	}
 	
 	/// <summary>
@@ -116,8 +115,7 @@ public class MagnetImageContents : MonoBehaviour, MagnetContents
 		
 		// Image shrinks by the world-space border on x and z; y gets a small extra so it sits a
 		// bit thicker than the magnet.
-		Vector3 sp = new Vector3(sz.x - wb, sz.y+0.01f, sz.z - hb);
-		ImageObj.transform.localScale = sp;
+		ImageObj.transform.localScale = new Vector3(sz.x - wb, sz.y+0.01f, sz.z - hb);
 	}
 	
 	/// <summary>

@@ -220,14 +220,11 @@ public partial class MagnetOutlineBorder : MonoBehaviour {
      */
     public float PerimeterDistance()
     {
-        float r = 0.0f;
         float w = WidthSideDistance();
         float h = HeightSideDistance();
 
         // Each pair of opposite sides uses the same length. For example, w = 3 and h = 2 gives 10.
-        r = 2.0f * w + 2.0f * h;
-
-        return r; 
+        return 2.0f * w + 2.0f * h;
     }
 	/**
      * Produces the max width of the border region, taking PlayAreaConstants into account.
@@ -365,9 +362,7 @@ public partial class MagnetOutlineBorder : MonoBehaviour {
      */
     public static MagnetOutlineBorder Factory(Transform parentTx, bool attachToParent)
     {
-        string name = string.Empty;
-        // The name is always "_Outline", because the prefix is empty.
-        GameObject go = new GameObject(name + "_Outline");
+        GameObject go = new GameObject("_Outline");
         Transform tx = go.transform;
         
         if (attachToParent)
@@ -402,8 +397,7 @@ public partial class MagnetOutlineBorder : MonoBehaviour {
      */
     public static MagnetOutlineBorder Factory(Transform toOutline, Vector3 localPos, Quaternion rotation)
     {
-        string name = string.Empty;
-        GameObject go = new GameObject(name + "_Outline");
+        GameObject go = new GameObject("_Outline");
         Transform tx = go.transform;
 
         go.transform.parent = toOutline;

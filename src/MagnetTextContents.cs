@@ -39,8 +39,7 @@ public class MagnetTextContents : MonoBehaviour, MagnetContents
 	/// <returns>The bounds.</returns>
 	public virtual Bounds GetBounds()
 	{
-		Bounds bounds = Text.renderer.bounds;
-		return bounds;
+		return Text.renderer.bounds;
 	}
 
 	/// <summary>
@@ -409,7 +408,7 @@ public class MagnetTextContents : MonoBehaviour, MagnetContents
 	/// </summary>
 	protected void ReplaceWithFadeText()
 	{
-		MagnetFadeTextContents mtc = (MagnetFadeTextContents)Text.gameObject.AddComponent<MagnetFadeTextContents>();
+		MagnetFadeTextContents mtc = Text.gameObject.AddComponent<MagnetFadeTextContents>();
 		mtc.Text = Text;
 		// Set before PostAwake, so the fade component's SetText runs with mInitialSetup still true
 		// and skips its own swap check.

@@ -83,20 +83,18 @@ public class MainMenuPresentation : RootHintPresentation, HintImageMagnet.TapChe
 		{
 			// Each getter returns the icon for the action that toggles the current state. When
 			// sound effects are muted, the unmute icon is shown.
-			Texture2D tex = AudioMixer.MuteSfx ?
+			return AudioMixer.MuteSfx ?
 					StoreManager.Prefabs.UnmuteSfx :
 					StoreManager.Prefabs.MuteSfx;
-			return tex;
 		}
 	}
 	protected Texture2D MusicTex
 	{
 		get
 		{
-			Texture2D tex = AudioMixer.MuteMusic ?
+			return AudioMixer.MuteMusic ?
 					StoreManager.Prefabs.UnmuteMusic :
 					StoreManager.Prefabs.MuteMusic;
-			return tex;
 		}
 	}
 	
@@ -165,7 +163,7 @@ public class MainMenuPresentation : RootHintPresentation, HintImageMagnet.TapChe
 	{
 		GameObject mainMenuObject = new GameObject();
 		mainMenuObject.name = "MainMenuPreso";
-		MainMenuPresentation prompter = mainMenuObject.AddComponent<MainMenuPresentation>() as MainMenuPresentation;
+		MainMenuPresentation prompter = mainMenuObject.AddComponent<MainMenuPresentation>();
 
 		// Size of the region available for icons:
 		FridgeHintIconRegion iconRegion = FridgeHintInput.Icons;

@@ -156,9 +156,8 @@ public class MouseHousePresentation : RootHintPresentation {
 		MouseHouseSelectMagnet magnet = MouseHouseSelectMagnet.CreateInstance(this, MagnetMaker.Freezer.MagnetTextScale, "Choose "+Location.PlaceName1+"!");
 		
 		Rect storeArea = StoreManager.instance.PowerPresentation.TotalIconArea;
-		float yPos = textBottom;
 		// The magnet's top edge sits on the lowest text line.
-		float fridgePos = yPos - magnet.magnetSize.z;
+		float fridgePos = textBottom - magnet.magnetSize.z;
 		
 		Vector3 magnetPos = new Vector3( storeArea.center.x, PlayAreaConstants.instance.MagnetDepth*0.5f, fridgePos);
 		
@@ -167,8 +166,7 @@ public class MouseHousePresentation : RootHintPresentation {
 		magnet.Loc = Location;
 		magnet.SetInterfacePos( magnetPos );
 		
-		// Assumes the magnet's sink is a StandardSinkBase; the cast yields null otherwise.
-		StandardSinkBase sink = magnet.SinkAnim as StandardSinkBase;
+		StandardSinkBase sink = magnet.SinkAnim;
 		sink.Setup(PlayAreaConstants.instance.FridgeGeometry,
 			magnet,
 			magnet.magnetSize * 0.5f, 

@@ -725,12 +725,10 @@ public class MouseHouseSubflow : MonoBehaviour
 			preso = NewsSearchBehavior.CreatePresentation(PhraseWord.CreateCan(ourClue.News).Result);
 			break;
 		case HintType.WORD_TWITTER_SEARCH:
-			var tc = PhraseWord.CreateCan(ourClue.Twitter).Result;
-			preso = TwitterHintBehavior.CreatePresentation(tc);
+			preso = TwitterHintBehavior.CreatePresentation(PhraseWord.CreateCan(ourClue.Twitter).Result);
 			break;
 		case HintType.WORD_WEB_SEARCH:
-			var wc = PhraseWord.CreateCan(ourClue.Web).Result;
-			preso = WebSearchBehavior.CreatePresentation(wc);
+			preso = WebSearchBehavior.CreatePresentation(PhraseWord.CreateCan(ourClue.Web).Result);
 			break;
 		case HintType.WORD_WIKI_SEARCH:
 			// Wiki clues are built from the Web field.

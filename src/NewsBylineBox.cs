@@ -222,8 +222,7 @@ public class NewsBylineBox : HintPresentationContainer
     {
         GameObject go = new GameObject();
         go.name = boxName;
-        Transform nbt = go.transform;
-        nbt.parent = FridgeHintInput.PresentationParent;
+        go.transform.parent = FridgeHintInput.PresentationParent;
         NewsBylineBox nb = go.AddComponent<NewsBylineBox>();
         nb.SetupBox(news, bounds, font, pw);
         nb.mParent = parent;

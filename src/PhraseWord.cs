@@ -280,9 +280,8 @@ public class PhraseWord : DisplayableWord {
 		if (phraseSolved) {
 			new MessagePhraseSolved() { Phrase = Parent }.Send();
 			GameFlow gf = GameStateManager.GameFlow.CurFlow;
-			int x = HeartManager.PersistentHeartCount;
 			AnalyticEvents.LogPuzzleSolved(GameStateManager.GameFlow.PlayTime, gf.IncorrectGuesses, gf.CluesSearched,
-			                               x);
+			                               HeartManager.PersistentHeartCount);
 		} else {
 			AudioMixer.Play("WordSolved");
 		}
@@ -432,8 +431,7 @@ public class PhraseWord : DisplayableWord {
 		}
 		// An empty input gives Substring(0,0) and returns an empty string.
 		string s1 = str.Substring(start,end-start+1);
-		string s2 = GetSingularLowerCase(s1);
-		return s2;
+		return GetSingularLowerCase(s1);
 	}
 
 	static public string GetSingularLowerCase(string str) {
@@ -770,8 +768,7 @@ public class PhraseWord : DisplayableWord {
 		t.from_user = x.twit_fu;
 		t.created_at = x.Time;
 		t.text = x.twit_text;
-		CannedClueResult<Tweet> c = new CannedClueResult<Tweet>(HintType.WORD_TWITTER_SEARCH,t,0,null);
-		return c;
+		return new CannedClueResult<Tweet>(HintType.WORD_TWITTER_SEARCH,t,0,null);
 	}
 
 	static public CannedClueResult<Web_BingResults> CreateCan(WebClueXml x) {
@@ -780,14 +777,12 @@ public class PhraseWord : DisplayableWord {
 		w.DisplayUrl = x.url;
 		w.Description = x.descrip;
 		w.HiddenUrl = x.HiddenUrl;
-		CannedClueResult<Web_BingResults> c = new CannedClueResult<Web_BingResults>(x.HType,w,0,null);
-		return c;
+		return new CannedClueResult<Web_BingResults>(x.HType,w,0,null);
 	}
 
 	static public CannedClueResult<ImageClueXml> CreateCan(ImageClueXml x) {
 		// CAREFUL - not actually clones
-		CannedClueResult<ImageClueXml> c = new CannedClueResult<ImageClueXml>(HintType.WORD_IMAGE_SEARCH,x,0,null);
-		return c;
+		return new CannedClueResult<ImageClueXml>(HintType.WORD_IMAGE_SEARCH,x,0,null);
 	}
 
 	static public CannedClueResult<BingNewsResults> CreateCan(NewsClueXml x) {
@@ -798,8 +793,7 @@ public class PhraseWord : DisplayableWord {
 		b.Title = x.title;
 		b.Url = x.url;
 		b.HiddenUrl = x.HiddenUrl;
-		CannedClueResult<BingNewsResults> c = new CannedClueResult<BingNewsResults>(HintType.WORD_NEWS_HINT, b,0,null);
-		return c;
+		return new CannedClueResult<BingNewsResults>(HintType.WORD_NEWS_HINT, b,0,null);
 	}
 
 	protected string mText;

@@ -435,8 +435,7 @@ public override TransitionState transitState
        {
             HintTextUnit line = new HintTextUnit(MagnetMaker.SansBlack, leadTextScale, 0, sansFont);
             n = line.PackMultiline(LeadClauseWords, BoxMaxWidth, lineParent, n, spacing, measure, 2);
-            float width = line.Width;
-            mBoxUsedWidth = Mathf.Max(mBoxUsedWidth, width);  // we wont have many lines, so who cares about efficient calc
+            mBoxUsedWidth = Mathf.Max(mBoxUsedWidth, line.Width);  // we wont have many lines, so who cares about efficient calc
             leadLines.Add(line);
 
             lineCount++;

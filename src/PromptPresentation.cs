@@ -98,8 +98,7 @@ public class PromptPresentation : RootHintPresentation
       }
 
       HintImageMagnet mag = mPanel.Magnet;
-      HintPresentationElement target = mag;
-      bool removed = mElements.Remove(target);
+      bool removed = mElements.Remove(mag);
       if (!removed)
          Debug.Log("Panel magnet not found in PromptPresentation elements");
       else

@@ -98,15 +98,15 @@ public class RandomWordChooser : MonoBehaviour
     /// </summary>
     public void OnWordListsLoaded()
     {
-        VerbSubset = new WordSelectionSubset((WordSelectionSubset.StringSelector)
+        VerbSubset = new WordSelectionSubset(
             new PartOfSpeechSelector(WordChoices.PartOfSpeech.POS_VERB));
-        NounSubset = new WordSelectionSubset((WordSelectionSubset.StringSelector)
+        NounSubset = new WordSelectionSubset(
             new PartOfSpeechSelector(WordChoices.PartOfSpeech.POS_NOUN));
-        AdverbSubset = new WordSelectionSubset((WordSelectionSubset.StringSelector)
+        AdverbSubset = new WordSelectionSubset(
             new PartOfSpeechSelector(WordChoices.PartOfSpeech.POS_ADVERB));
-        AdjectiveSubset = new WordSelectionSubset((WordSelectionSubset.StringSelector)
+        AdjectiveSubset = new WordSelectionSubset(
             new PartOfSpeechSelector(WordChoices.PartOfSpeech.POS_ADJECTIVE));
-        DeterminerSubset = new WordSelectionSubset((WordSelectionSubset.StringSelector)
+        DeterminerSubset = new WordSelectionSubset(
             new PartOfSpeechSelector(WordChoices.PartOfSpeech.POS_DETERMINER_PROPERTY));
 
     }

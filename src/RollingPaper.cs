@@ -209,8 +209,7 @@ public class RollingPaper : MonoBehaviour
 			// Radius chosen so the paper width (Ratio * Scale) wraps one full turn minus the
 			// RollGap fraction. For example, Ratio 5/3, Scale 1 and RollGap 0.05 give 1.667 / (2π
 			// * 0.95), about 0.279.
-			float S = this.Ratio * this.Scale / (2f * Mathf.PI * (1f - RollGap));
-			return S;
+			return this.Ratio * this.Scale / (2f * Mathf.PI * (1f - RollGap));
 		}
 	}
 	

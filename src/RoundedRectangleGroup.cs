@@ -57,9 +57,7 @@ public class RoundedRectangleGroup : MonoBehaviour
     //factory
     public RoundedRectangle MakeRect()
     {
-        RoundedRectangle c = RoundedRectangle.Make(this);
-
-        return c;
+        return RoundedRectangle.Make(this);
     }
 
     public RoundedRectangle MakeRect(Vector2 centerPx, Vector2 extentsPx, Color color, float camDistAdd = 0)

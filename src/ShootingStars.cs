@@ -146,8 +146,7 @@ public class ShootingStars : MonoBehaviour {
       st.Delay -= Time.deltaTime;
       if (st.Delay <= 0) {
         if (st.HasMoreTargets) {
-          var n = PerformFire(st);
-          mTargets[f] = n;
+          mTargets[f] = PerformFire(st);
           continue;
         } else {
           mTargets.RemoveAt(f);

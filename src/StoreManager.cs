@@ -516,7 +516,7 @@ public class StoreManager : LazyLoadResource
             return StoreFront.NONE;
         }
         if (instance.ShowingSubscreen) {
-            MessageFridgeTap hurried = new MessageFridgeTapClear();
+            new MessageFridgeTapClear();
             ClearSubscreen();
             return Front;
         } else {
@@ -537,7 +537,7 @@ public class StoreManager : LazyLoadResource
             return StoreFront.NONE;
         }
         if (instance.ShowingSubscreen) {
-            MessageFridgeTap hurried = new MessageFridgeTapClear();
+            new MessageFridgeTapClear();
             ClearSubscreen();
             return Front;
         } else {

@@ -1142,7 +1142,7 @@ public class StorePresentation : RootHintPresentation
 		if (totalRows == 1)
 			iconsPerRow = (new int[]{nIcons});
 		else if (totalRows == 2)
-			iconsPerRow = (new int[]{(int)Mathf.FloorToInt((float)nIcons * 0.5f), (int)Mathf.CeilToInt((float)nIcons * 0.5f)});
+			iconsPerRow = (new int[]{Mathf.FloorToInt((float)nIcons * 0.5f), Mathf.CeilToInt((float)nIcons * 0.5f)});
 		else
 		{
 			// 7 splits as 3, 3, 1

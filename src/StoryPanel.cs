@@ -254,8 +254,7 @@ public class StoryPanel : MonoBehaviour, HintImageMagnet.TapChecker {
         mBusy = true;
 
         this.AttachToPromptPresentation(pp);
-        Vector3 endScale = mPuzzleScale;
-        this.transform.localScale = endScale;
+        this.transform.localScale = mPuzzleScale;
     }
 
     public void EnablePanelInteractivity() {

@@ -154,8 +154,7 @@ public class TemporaryImagePresentation : RootHintPresentation
         if(!ImgMagnet.SinkAnim.IsBusy && isActivePreso)
         {
             mEnabledTime += Time.deltaTime;
-            float totalTime = TotalTime;
-            if(mEnabledTime > totalTime)
+            if(mEnabledTime > TotalTime)
             {
                 // Flipped is set here too, so the halfway branch cannot start a second flip later.
                 Flipped = true;

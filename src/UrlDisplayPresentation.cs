@@ -288,9 +288,7 @@ public abstract class UrlDisplayPresentation : RootHintPresentation
 
         for(int i = extStart; i < url.Length; i++)
         {
-            char curC = url[i];
-            
-            strB.Append(curC);
+            strB.Append(url[i]);
         }
         
         return strB.ToString();

@@ -68,7 +68,7 @@ public class WebHintPresentation : UrlDisplayPresentation
 		// title fills HintIconRect, and the title box is built with a false final argument.
 		GameObject go = new GameObject();
 		go.name = hType.ToString();
-		WebHintPresentation presentation = go.AddComponent<WebHintPresentation>() as WebHintPresentation;
+		WebHintPresentation presentation = go.AddComponent<WebHintPresentation>();
 		presentation.mHintType = hType;
 		go.transform.parent = FridgeHintInput.PresentationParent;
         presentation.mUrlDescrip = result.DisplayUrl;
@@ -170,7 +170,7 @@ public class WebHintPresentation : UrlDisplayPresentation
     {
         GameObject go = new GameObject();
 		go.name = hType.ToString();
-		WebHintPresentation presentation = go.AddComponent<WebHintPresentation>() as WebHintPresentation;
+		WebHintPresentation presentation = go.AddComponent<WebHintPresentation>();
 		presentation.mHintType = hType;
 		go.transform.parent = FridgeHintInput.PresentationParent;
         presentation.mUrlDescrip = result.DisplayUrl;

@@ -15,7 +15,7 @@ public class CluePowerTests
     {
         World.Fresh();
         World.Make<Messenger>();
-        PowerManager powers = World.Powers();
+        World.Powers();
         mExtra = PowerManager.GetEquipment(PowerType.EXTRA_CLUE_POWER);
         MagnetMaker maker = World.Asleep<MagnetMaker>();
         MagnetMaker.instance = maker;

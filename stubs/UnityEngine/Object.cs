@@ -57,8 +57,7 @@ namespace UnityEngine
                 return copy;
             }
             GameObject src = go != null ? go : comp.gameObject;
-            Dictionary<Object, Object> map = Cloner.CloneHierarchy(src);
-            return map[original];
+            return Cloner.CloneHierarchy(src)[original];
         }
 
         /// <summary>Destroys the object at the end of the current frame.</summary>

@@ -253,8 +253,8 @@ namespace UnityEngine
             velocity *= Mathf.Clamp01(1f - drag * dt);
             angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
             int c = (int)constraints;
-            if ((c & 2) != 0) velocity.x = 0f;
-            if ((c & 4) != 0) velocity.y = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0f;
             if ((c & 8) != 0) velocity.z = 0f;
             if ((c & 16) != 0) angularVelocity.x = 0f;
             if ((c & 32) != 0) angularVelocity.y = 0f;
