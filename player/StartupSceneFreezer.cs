@@ -399,7 +399,7 @@ public static partial class StartupScene
 
     /// <summary>
     /// A text object lying flat on the surface, readable from the camera above: a TextMesh in one
-    /// of the play fonts (PlayAreaConstants.Fonts), as G4's FontHeights expects.
+    /// of the play fonts (PlayAreaConstants.Fonts), as FontHeights expects.
     /// </summary>
     static GameObject FreezerText(string name, string font, Transform parent)
     {

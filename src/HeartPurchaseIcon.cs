@@ -19,7 +19,7 @@ public class HeartPurchaseIcon : PurchaseIcon {
 		base.Update();
 	}
 	
-	// Overriden to provide heart-specific logic, e.g. LO-CAL-66 Can't purchase next heart if they have one already in inventory
+	// Overriden to provide heart-specific logic, e.g. Can't purchase next heart if they have one already in inventory
 	public override bool UpgradeComplete {
 		get {
 			return HeartManager.FullPersistentHearts;
@@ -50,7 +50,7 @@ public class HeartPurchaseIcon : PurchaseIcon {
             float costTop = finalFontPad * -.5f;	// in transform space
 
             CostTx.localPosition = new Vector3(0, PlayAreaConstants.MagnetTextDepth, costTop);
-            //LO-CAL-55 Flat front of box
+            // Flat front of box
             CostTx.localRotation = Quaternion.Euler(StoreManager.Preso.CostTilt, 0, 0);
 
             // Build the text mesh above the magnet
@@ -61,7 +61,7 @@ public class HeartPurchaseIcon : PurchaseIcon {
 			
 			costClone.parent = CostTx;
 
-            //LO-CAL-55 Flat front of box
+            // Flat front of box
             Vector3 rot = costClone.eulerAngles;
             rot.x = 90 + StoreManager.Preso.CostTilt;
             costClone.eulerAngles = rot;
@@ -129,7 +129,7 @@ public class HeartPurchaseIcon : PurchaseIcon {
     }
 
 
-	// LO-CAL-68 add with medicine chest, hearts take 3 stars for 1 heart. should only ever show 1 arrow
+	// Hearts take 3 stars for 1 heart, so this should only ever show 1 arrow
 	protected override void UpdateCostArrows(int nStars)
 	{
         Asserts.Assert(null != CostTx);
@@ -175,8 +175,7 @@ public class HeartPurchaseIcon : PurchaseIcon {
 		CostArrows = arrows;
 	}
 	
-	// LO-CAL-59 Upgrade Star View  
-	// LO-CAL-68 Add with Medicine chest, hearts. Show 3 hearts, fill in as you get them up to max
+	// Upgrade star view: shows the hearts, filled in as you get them up to max
 	public override void UpdateUpgradeStars(int overrideShowStars = -1) {
 
 		int showStars = HeartManager.MAX_HEARTS;
@@ -243,7 +242,6 @@ public class HeartPurchaseIcon : PurchaseIcon {
 		return CreateHeartInstance(new Texture2D[]{tex}, new EquipmentType[]{equipment}, parent, new Vector3[]{ifacePos})[0];
 	}
 
-	// LO-CAL-68 Add with Medicine Chest, hearts
 	public static HeartPurchaseIcon[] CreateHeartInstance(Texture2D[] textures, EquipmentType[] equipment, StorePresentation parent, Vector3[] interfacePositions) {
 		int numInstances = textures.Length;
 		// All three arrays must have the same length, one entry per icon.
@@ -276,7 +274,7 @@ public class HeartPurchaseIcon : PurchaseIcon {
 			clone.mSetupComplete = true;
 
 			// FRIDGE FREEZER 
-			// LO-CAL-53 Interactive Until Shown
+			// Interactive until shown
 		   	// make the magnet (and its box!) interactive
 		   	RedirectGestureReceiver mr = clone.Magnet.GetComponent<RedirectGestureReceiver>();
 		   	mr.RedirectTarget = clone;

@@ -417,10 +417,9 @@ public class PlayerData
 	}
 	
 	/// <summary>
-	/// Bugfix AS-26: Returns the newer of the .xml and PlayerPrefs data.
-	/// Previously we would prefer .xml data. The problem is that the .xml
-	/// is very slow to write and this can lead to a race-condition at
-	/// exit time where we may lose the last seconds or so of player progress.
+	/// Returns the newer of the .xml and PlayerPrefs data. The .xml is very
+	/// slow to write, so at exit time it can miss the last seconds or so of
+	/// player progress that PlayerPrefs holds.
 	/// </summary>
 	public static PlayerData AnalyzeData(PlayerData xmlData, PlayerData prefsData)
 	{

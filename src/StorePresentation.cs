@@ -219,7 +219,7 @@ public class StorePresentation : RootHintPresentation
 		// Splits the leftover height into totalRows + 1 equal gaps, so a gap also sits above the
 		// first row and below the last. Example: area 30 high, 2 rows of height 10 gives 10 spare,
 		// 10 / 3 ≈ 3.33 per gap.
-		return excessSpace / (totalRows + 1);	// REV: allow spacing at top/bottom of total area
+		return excessSpace / (totalRows + 1);	// allow spacing at top/bottom of total area
 	}
 	
 	// Row center vertical positions will be determined as follows:
@@ -376,7 +376,7 @@ public class StorePresentation : RootHintPresentation
 		// edges. Example: width 40, 4 icons of width 8 gives 8 spare, 8 / 3 ≈ 2.67.
 		if (IconsPerRow < MAX_ICONS_PER_ROW)
 		{
-			// REV2: allow spacing at left/right of window
+			// allow spacing at left/right of window
 			return excessSpace / (IconsPerRow+1);
 		}
 		else

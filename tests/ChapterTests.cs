@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 2, 4, 19 and 20: the chapter files read into registers of story panels and puzzles, and
+/// The chapter files read into registers of story panels and puzzles, and
 /// moving through them. Chapter 1 is panels 1_1 1_2, puzzle 1, 1_3, puzzle 2, 1_4, puzzle 3, 1_5,
 /// puzzle 4, 1_6.
 /// </summary>

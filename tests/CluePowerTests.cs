@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 11, 15 and 25: clue power at a puzzle's start, spent on bought clues, and added by the
+/// Clue power at a puzzle's start, spent on bought clues, and added by the
 /// extra-clue-power item.
 /// </summary>
 public class CluePowerTests

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 11 to 14: a word's recorded clues read from the chapter file, the canned result picked for
+/// A word's recorded clues read from the chapter file, the canned result picked for
 /// a clue, the permitted clue put first, and the clue slots paged on the fridge.
 /// </summary>
 public class ClueTests

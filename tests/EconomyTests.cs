@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 15, 16, 23, 26 and 27: store item levels and their costs taken from the bank, hearts coming
+/// Store item levels and their costs taken from the bank, hearts coming
 /// back over real time, and coins bought with real money through the billing stand-in.
 /// </summary>
 public class EconomyTests

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 6, 10 and 17: the puzzle's phrase and prompt, matching guesses and hint text to its words,
+/// The puzzle's phrase and prompt, matching guesses and hint text to its words,
 /// and the phrase solved once every word is.
 /// </summary>
 public class PhraseTests

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 1 and 28: the saved game through PlayerPrefs and the XML file, the newer copy kept, the
+/// The saved game through PlayerPrefs and the XML file, the newer copy kept, the
 /// loaded values clamped, and the version table behind the new-chapter offer.
 /// </summary>
 public class SavedGameTests

@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// Jobs 12 and 13: the text checks the clue behaviours run on recorded tweets and web results.
+/// The text checks the clue behaviours run on recorded tweets and web results.
 /// </summary>
 public class TextTests
 {

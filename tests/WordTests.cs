@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 7: the word lists read by TextFileImport, the selectors named by a word's ew_algorithm, and
+/// The word lists read by TextFileImport, the selectors named by a word's ew_algorithm, and
 /// the candidate list GameStateManager.MakeListForWord builds for a phrase word.
 /// </summary>
 public class WordTests
