@@ -12,7 +12,7 @@ public class FilterWebResults
     /// Plain substring tests against the display URL. Any match sets relevance to -100, which also
     /// ends the search-term test for that URL.
     /// </summary>
-    public static string[] InadmissiblbleUrls = {
+    public static string[] InadmissibleUrls = {
                 "dictionary.",
                 "merriam-webster.",
                 "askdefine.",
@@ -72,10 +72,10 @@ public class FilterWebResults
         {
             results[i]._OriginalIndex = i;
             results[i]._Relevance = 0;
-            for (int j = 0; j < InadmissiblbleUrls.Length; ++j)
+            for (int j = 0; j < InadmissibleUrls.Length; ++j)
             {
                 string url = results[i].DisplayUrl;
-                if (url.Contains(InadmissiblbleUrls[j]))
+                if (url.Contains(InadmissibleUrls[j]))
                 {
                     results[i]._Relevance = -100.0f;
                     break;
@@ -208,7 +208,7 @@ public class FilterWebResults
             // See if the search term appears in a decent/useful spot in the result
             //
             String[] words = StringUtils.InternetSplit(r._LowerDescription);
-            int mid = 0;
+            int lemmaMatches = 0;
             int numNaughty = 0;
             foreach (var w in words)
             {
@@ -219,15 +219,15 @@ public class FilterWebResults
                 {
                     string strippedWord = PhraseWord.StripWord(w);
                     if (string.Equals(strippedWord, searchTermLemma))
-                        ++mid;
+                        ++lemmaMatches;
                 }
             }
 
-            float searchTermPosition = 0;
-            if (mid > 0 && mid < SearchTermOccurenceValueTable.Length)
-                searchTermPosition = SearchTermOccurenceValueTable[mid];
+            float occurrenceScore = 0;
+            if (lemmaMatches > 0 && lemmaMatches < SearchTermOccurenceValueTable.Length)
+                occurrenceScore = SearchTermOccurenceValueTable[lemmaMatches];
 
-            r._Relevance += searchTermPosition + relevEval + searchPosition;
+            r._Relevance += occurrenceScore + relevEval + searchPosition;
 
             //
             // Penalize any results from sources that contain Urls,

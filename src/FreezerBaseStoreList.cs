@@ -134,8 +134,7 @@ public class FreezerBaseStoreList : FreezerScrollableList
             if ( i > 0 )
 	            zMaxIncludingGutter += Mathf.Max( desiredSpacing, spacingFromPreviousStep );
 
-            Bounds boundse = listItem.GetBounds();
-            Vector3 wordBounds = boundse.size;
+            Vector3 wordBounds = listItem.GetBounds().size;
             maxX = Mathf.Max( maxX, wordBounds.x );
             maxItemHeight = Mathf.Max( maxItemHeight, wordBounds.z );
 

@@ -134,11 +134,11 @@ public class FreezerCluePowerNotice : FreezerHintNotice
 
         offset.z += mPriceLength + HeightTextSpacing * 1.25f;
         float textHeights = 0;
-        var costIcon = true;
+        var costIsText = true;
 
         // This branch is for a cost element with no TextMesh, i.e. an icon. Its renderer extents
-        // set the offset and line height, and costIcon becomes false so it gets CostIconRotation
-        // below.
+        // set the offset and line height, and costIsText becomes false so it gets
+        // CostIconRotation below.
         if (null == CostTx[0].GetComponent<TextMesh>())
         {
             var costBounds = CostTx[0].GetComponentInChildren<Renderer>().bounds.extents;
@@ -148,7 +148,7 @@ public class FreezerCluePowerNotice : FreezerHintNotice
 
             textHeights = costBounds.z * 2;
 
-            costIcon = false;
+            costIsText = false;
             var priceText = PriceTx.GetComponent<TextMesh>();
             priceText.text = string.Format("Price:", MoneyCost);
         }
@@ -178,7 +178,7 @@ public class FreezerCluePowerNotice : FreezerHintNotice
             var costTx = CostTx[i];
             costTx.localPosition = offset;
 
-            if (i > 0 || !costIcon)
+            if (i > 0 || !costIsText)
             {
                 costTx.localRotation = Quaternion.Euler(CostIconRotation);
             }
@@ -187,9 +187,8 @@ public class FreezerCluePowerNotice : FreezerHintNotice
                 costTx.localRotation = Quaternion.Euler(CostTextRotation);
             }
 
-            float textHeight = textHeights;
             // Each cost line moves down by its height plus half of HeightTextSpacing.
-            float offsetSpacing = textHeight + (HeightTextSpacing * 0.5f);
+            float offsetSpacing = textHeights + (HeightTextSpacing * 0.5f);
             offset.z += offsetSpacing;
         }
 

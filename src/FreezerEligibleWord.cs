@@ -144,7 +144,7 @@ public class FreezerEligibleWord : FreezerBorderedItem
 		// through the parent list as the notifier.
 		if (FridgeFreezerInput.IsOverride(this))
 		{
-			Tap((FingerHoldNotifier) ParentList);
+			Tap(ParentList);
 		}
 	}
 

@@ -60,8 +60,8 @@ public class FreezerPhraseHintList : FreezerScrollableList
         int j = 0;
         foreach (HintType htype in NoticeTypes)
         {
-            Transform toy = Object.Instantiate(MagnetMaker.HintPrefab(htype)) as Transform;
-            Notices[j++] = toy.GetComponent<FreezerHintNotice>();
+            Transform noticeTx = Object.Instantiate(MagnetMaker.HintPrefab(htype)) as Transform;
+            Notices[j++] = noticeTx.GetComponent<FreezerHintNotice>();
         }
         
     }

@@ -164,15 +164,13 @@ public class FreezerPhraseWordMagnet : FreezerInterfaceItem {
 		for(int i=0; i<cnt; ++i) {
 			Transform tb=boxes[i].transform;
 			Vector3 mcsize=mcs[i].magnetSize;
-			// Magnet size is used with swapped axes, z for the half size along one side and x for
-			// the other, which matches the label's placement.
-			float halfMagnetSizeX=mcsize.z*0.5f;
-			float halfMagnetSizeY=mcsize.x*0.5f;
+			float halfMagnetHeight=mcsize.z*0.5f;
+			float halfMagnetWidth=mcsize.x*0.5f;
 			Vector3 bscale=boxes[i].Scale;
-			float posLabelX=halfMagnetSizeY-bscale.x*0.5f;
+			float posLabelX=halfMagnetWidth-bscale.x*0.5f;
 			// Places the rarity badge right-aligned beyond the magnet's edge, with the rarity
 			// padding between them.
-			float posLabelY=halfMagnetSizeX+rarityPad+bscale.z*0.5f;
+			float posLabelY=halfMagnetHeight+rarityPad+bscale.z*0.5f;
 			tb.parent=mcs[i].transform;
 			tb.localPosition=new Vector3(posLabelX, 0.0f, posLabelY);
 			FreezerPhraseWordMagnet fpwm=mcs[i].gameObject.AddComponent<FreezerPhraseWordMagnet>();

@@ -206,7 +206,7 @@ public class FreezerPuzzleCategoryList : FreezerScrollableList
 
         FreezerOrder gameplayOrder = FreezerInputHandler.instance.GetOrder("GameplayOrders");
 
-        FreezerChapterPuzzleList hintList = gameplayOrder.GetList(FreezerChapterPuzzleList.NAME) as FreezerChapterPuzzleList;
+        FreezerChapterPuzzleList chapterList = gameplayOrder.GetList(FreezerChapterPuzzleList.NAME) as FreezerChapterPuzzleList;
 
         // Find index of this chapter list
         int colonIndex = magCode.LastIndexOf(' ');
@@ -230,7 +230,7 @@ public class FreezerPuzzleCategoryList : FreezerScrollableList
             Debug.Log("Illegal index " + magCode);
             return;
         }
-        hintList.ChapterToList = colonIndex;
+        chapterList.ChapterToList = colonIndex;
                 
 		gameplayOrder.MakeSubsetAvailable(new string[] { FreezerChapterPuzzleList.NAME });
 		FreezerInputHandler.OrderTo(FreezerChapterPuzzleList.NAME);

@@ -396,12 +396,12 @@ public class FreezerScrollableList : MonoBehaviour, FingerHoldNotifier {
 		}
 
 		float halfPlayAreaHeight = PlayAreaConstants.playAreaHeight * 0.5f;
-		float params1 = DownOffset;
+		float downOffset = DownOffset;
 		// The range is shrunk by half the screen height plus DownOffset at each end, so the end
 		// items can stop inside the view; a short list becomes an inverted range and is then
 		// collapsed.
-		float newRangeMax = halfMax + zOffset - halfPlayAreaHeight - params1;
-		float newRangeMin = -halfMax + zOffset + halfPlayAreaHeight + params1;
+		float newRangeMax = halfMax + zOffset - halfPlayAreaHeight - downOffset;
+		float newRangeMin = -halfMax + zOffset + halfPlayAreaHeight + downOffset;
 		if (SpaciousScrolling)
 			SetRanges(newRangeMax, newRangeMin);
 		else
@@ -498,8 +498,8 @@ public class FreezerScrollableList : MonoBehaviour, FingerHoldNotifier {
 		if (RangeMax < RangeMin) {
 			// For example, a max of -1 and a min of 3 both become 1, which leaves no room to
 			// scroll.
-			float loose = (RangeMax + RangeMin) * 0.5f;
-			RangeMax = RangeMin = loose;
+			float middle = (RangeMax + RangeMin) * 0.5f;
+			RangeMax = RangeMin = middle;
 		}
 	}
 

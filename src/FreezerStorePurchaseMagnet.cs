@@ -302,8 +302,8 @@ public class FreezerStorePurchaseMagnet : MonoBehaviour, Sinkable
 	{
 		// New selections are ignored while the list is busy, so they never interrupt a running
 		// flip.
-		bool badfit = StoreManager.Freezer.CurList.isBusy;
-		if ( !badfit && msg.Icon != null )
+		bool listBusy = StoreManager.Freezer.CurList.isBusy;
+		if ( !listBusy && msg.Icon != null )
 			StartCoroutine( FlipBack( 0.0f, msg.Icon.EquipType as PowerEquipmentType ) );
 	}
 
@@ -313,12 +313,11 @@ public class FreezerStorePurchaseMagnet : MonoBehaviour, Sinkable
     /// </summary>
     public float PositionText( TextMesh Text, ColoredMagnet mag, float right, float offset )
     {
-        TextAnchor align = TextAnchor.LowerRight;
-        Text.anchor = align;
+        Text.anchor = TextAnchor.LowerRight;
         Transform tx = Text.transform;
         
-        float magHalfHeight = mag.magnetHeight;
-        float z = magHalfHeight * -0.5f + mag.magnetColorRatio*magHalfHeight;
+        float magHeight = mag.magnetHeight;
+        float z = magHeight * -0.5f + mag.magnetColorRatio*magHeight;
         FontHeights fontHeights = PlayAreaConstants.GetFontHeights( Text );
         float downShift = fontHeights.SpaceBelowBaseline( tx.localScale.x );
         z -= downShift;

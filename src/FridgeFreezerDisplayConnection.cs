@@ -20,8 +20,7 @@ public class FridgeFreezerDisplayConnection : MonoBehaviour {
 	/// <value><c>true</c> if check for deactivation; otherwise, <c>false</c>.</value>
 	public bool CheckForDeactivation{
 		get{
-			bool ret = (mDisplayState != DisplayState.INACTIVE);
-			return ret;
+			return mDisplayState != DisplayState.INACTIVE;
 		}
 	}
 
@@ -79,8 +78,7 @@ public class FridgeFreezerDisplayConnection : MonoBehaviour {
 		}
 		if (order.isBusy){return false;}
 		if (StoreManager.isViewing){return false;}
-		bool ret = FreezerInputHandler.instance.IsOperationQueueEmpty();
-		return ret;
+		return FreezerInputHandler.instance.IsOperationQueueEmpty();
 	}
 	protected void RestoreFreezer(){
 		if (StoreManager.isViewing){
@@ -102,8 +100,7 @@ public class FridgeFreezerDisplayConnection : MonoBehaviour {
 	protected virtual bool ShouldRestoreFridge(){
 		FridgeHintListener listener = FridgeHintInput.HintListener;
 		if (listener.isBusy){return false;}
-		bool ret = listener.IsOperationQueueEmpty();
-		return ret;
+		return listener.IsOperationQueueEmpty();
 	}
 	protected virtual void RestoreFridge(){
 		if (StoreManager.isViewing){
