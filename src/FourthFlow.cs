@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class FourthFlow : GameFlow
 {
-    private bool mWebShown;
+    private bool mNewsClueShown;
     public Texture2D NewClueTex;
     private float mWaitElapsed;
     private bool mTutLaunched;
@@ -76,7 +76,7 @@ public class FourthFlow : GameFlow
                     StoryChapterPuzzle puzzle)
     {
         // Reset before base.InitializeFlow, in case the base setup already fires hint messages.
-        mWebShown = false;
+        mNewsClueShown = false;
         mTutLaunched = false;
         base.InitializeFlow(mgr, chapter, puzzle);
         Messenger.Register(typeof(MessageHintPresentationChangeExam), gameObject);
@@ -149,8 +149,8 @@ public class FourthFlow : GameFlow
         if(req == null)
             return;
         // The image introduction is shown only the first time a news hint is requested.
-        if(req.ToShow == HintType.WORD_NEWS_HINT && !mWebShown) {
-            mWebShown = true;
+        if(req.ToShow == HintType.WORD_NEWS_HINT && !mNewsClueShown) {
+            mNewsClueShown = true;
             IntroNewClueDisplay(req.ToShow, req.IndexOfType);
         }
     }

@@ -640,13 +640,13 @@ public abstract class GameFlow : MonoBehaviour, HintImageMagnet.TapChecker {
 		int		choiceCount = -1;
 		for (int i = 0 ; i < wordCount ; ++i) {
 			PhraseWord word = phrasePtr.Words[i];
-			PlayerData.PuzzleWord	player = new PlayerData.PuzzleWord();
-			words[i] = player;
+			PlayerData.PuzzleWord	savedWord = new PlayerData.PuzzleWord();
+			words[i] = savedWord;
 
-			player.Solved = word.IsSolved;
-			player.Revealed = !word.ShouldAutoRequestClue;
-			player.ActiveClueType = word.Hints.ActiveDisplayHintType;
-			player.ActiveClueIndex = word.Hints.ActiveDisplayIndexOfType;
+			savedWord.Solved = word.IsSolved;
+			savedWord.Revealed = !word.ShouldAutoRequestClue;
+			savedWord.ActiveClueType = word.Hints.ActiveDisplayHintType;
+			savedWord.ActiveClueIndex = word.Hints.ActiveDisplayIndexOfType;
 
 			// save the hints each word has
 			if (word.PermittedHints != null) {
@@ -657,34 +657,34 @@ public abstract class GameFlow : MonoBehaviour, HintImageMagnet.TapChecker {
 				}
 
 				clueCount = word.PermittedHints.Length;
-				player.Text = word.Text;
-				player.Clues = new PlayerData.ClueOption[clueCount];
+				savedWord.Text = word.Text;
+				savedWord.Clues = new PlayerData.ClueOption[clueCount];
 				for (int c = 0 ; c < clueCount ; ++c) {
-					player.Clues[c] = new PlayerData.ClueOption();
-					player.Clues[c].Type = word.PermittedHints[c].ClueT;
+					savedWord.Clues[c] = new PlayerData.ClueOption();
+					savedWord.Clues[c].Type = word.PermittedHints[c].ClueT;
 					// The nth clue of a type is looked up by its occurrence count among earlier
 					// entries, matching the index used by GetExistingResult. Example: types IMAGE,
 					// TWITTER, IMAGE give indices 0, 0, 1.
 					int sameTypeCount = 0;
 					for (int i2 = 0 ; i2 < c ; ++i2) {
-						if (player.Clues[i2].Type == player.Clues[c].Type) {
+						if (savedWord.Clues[i2].Type == savedWord.Clues[c].Type) {
 							++sameTypeCount;
 						}
 					}
-					HintResult result = word.Hints.GetExistingResult(player.Clues[c].Type, sameTypeCount);
-					player.Clues[c].Purchased = (result != null);
-					if (player.Clues[c].Purchased) {
-						player.Clues[c].LookupIndex = result.XmlLookupIndex;
-						player.Clues[c].DisplayType = result.DisplayHType;
+					HintResult result = word.Hints.GetExistingResult(savedWord.Clues[c].Type, sameTypeCount);
+					savedWord.Clues[c].Purchased = (result != null);
+					if (savedWord.Clues[c].Purchased) {
+						savedWord.Clues[c].LookupIndex = result.XmlLookupIndex;
+						savedWord.Clues[c].DisplayType = result.DisplayHType;
 					}
 					else {
-						player.Clues[c].LookupIndex = -1;
-						player.Clues[c].DisplayType = HintType.NONE;
+						savedWord.Clues[c].LookupIndex = -1;
+						savedWord.Clues[c].DisplayType = HintType.NONE;
 					}
 				}
 			}
 			else {
-				player.Clues = null;
+				savedWord.Clues = null;
 			}
 
 			if ((word.Eligible != null) && (word.Eligible.Eligible != null)) {
@@ -696,15 +696,15 @@ public abstract class GameFlow : MonoBehaviour, HintImageMagnet.TapChecker {
 
 				choiceCount = word.Eligible.Eligible.Length;
 				EligibleWordList.EligibleWord[] alts = word.Eligible.Eligible;
-				player.Choices = new PlayerData.WordChoice[choiceCount];
+				savedWord.Choices = new PlayerData.WordChoice[choiceCount];
 				for (int j = 0 ; j < choiceCount ; ++j) {
-					player.Choices[j] = new PlayerData.WordChoice();
-					player.Choices[j].W = alts[j].Word;
-					player.Choices[j].State = alts[j].State;
+					savedWord.Choices[j] = new PlayerData.WordChoice();
+					savedWord.Choices[j].W = alts[j].Word;
+					savedWord.Choices[j].State = alts[j].State;
 				}
 			}
 			else {
-				player.Choices = null;
+				savedWord.Choices = null;
 			}
 		}
 

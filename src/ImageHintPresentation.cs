@@ -210,18 +210,18 @@ public class ImageHintPresentation : UrlDisplayPresentation
 	{
 		PromptPresentation pp = PhraseObject.ActivePhrase.PromptClue.Presentation as PromptPresentation;
 		
-		float zTopOfMag = p.z - magnetSize.z * 0.5f;
+		float zBottomOfMag = p.z - magnetSize.z * 0.5f;
 		
 		FontHeights sansH = PlayAreaConstants.GetFontHeights( "Sans" );
 		float fontScale = MagnetMaker.FridgeHint.BodyTextScale;
 
-		// The retry button is centred between the image top and just above the prompt subject.
+		// The retry button is centred between the image bottom and just above the prompt subject.
 		// This requires a PromptPresentation, or pp is null here.
 		float zBott = pp.AbovePromptSubject - sansH.SpaceBelowBaseline( fontScale );
 
 		float xPos = (pp.Prompt.BoxRight + pp.Prompt.BoxLeft) * 0.5f;
 		float yPos = p.y;
-		float zPos = (zTopOfMag + zBott) * 0.5f;
+		float zPos = (zBottomOfMag + zBott) * 0.5f;
 
 		float scaleAmt = 1.15f;
 		Vector3 magnetSz = MagnetMaker.FridgePhrase.Colors[0].magnetSize;
