@@ -340,8 +340,8 @@ public class HintTextBox : HintPresentationContainer
         }
 
         int wordIndex = 0;
-        // A single space string is sized from the first magnet's width and reused for every phrase
-        // word.
+        // The packer sizes each phrase word's gap to its own magnet; this string, sized from the
+        // first magnet, is only handed on.
         string spacing = GenerateSpacingForLength((magnets.Length > 0) ? magnets[0].magnetWidth : 0, font, BoxTextScale, sb);
         int lineCount = 0;
         mBoxUsedWidth = 0;

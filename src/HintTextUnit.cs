@@ -516,7 +516,8 @@ public class HintTextUnit
 
 			// It fits, so append it:
 			string leadPunct 	 = firstWord ? hintWord.LeadPunctuation : " " + hintWord.LeadPunctuation;
-			string hintContent 	 = magnetSpacing + hintWord.TrailPunctuation;
+			// The gap is sized to this word's own magnet, as magnets differ in width.
+			string hintContent 	 = HintTextBox.GenerateSpacingForLength(childMag.magnetWidth, FontH, TextScale, new StringBuilder()) + hintWord.TrailPunctuation;
 			appendString		 = leadPunct + hintContent;
 			Text.text 			+= leadPunct;
 

@@ -349,8 +349,8 @@ public class TwitterTitleBox : HintPresentationContainer
         int lineNo = 0;
         float titleTextScale = MagnetMaker.FridgeHint.TitleTextScale;
         float smallTextScale = MagnetMaker.FridgeHint.SmallTextScale;
-        // Padding strings are as wide as the first magnet, so that packed text leaves gaps where
-        // magnets sit; with no magnets the width is 0.
+        // The packer sizes each magnet's gap to that magnet; these strings, sized from the first
+        // magnet, are only handed on.
         string authorTitleSpacing = HintTextBox.GenerateSpacingForLength(
             mags.Length > 0 ? mags[0].magnetWidth : 0.0f, font,
             titleTextScale, strB);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using UnityEngine;
 using Xunit;
@@ -260,6 +261,21 @@ public class PuzzleJobTests : PlayTests
         mPlay.Guess("Treasure");
         mPlay.Wait(15);
         Assert.InRange(mPlay.Height("URL"), mPlay.Height("Pirates bury it:") + 4, 400);
+    }
+
+    [Fact]
+    public void ClueTextLeavesEachWordsMagnetAGapOfItsOwnWidth()
+    {
+        mPlay.Guess("Hidden");
+        WikipediaHintBehavior.CreatePresentation(new Web_BingResults { Title = "Maps", Description = "a treasure was hidden here", DisplayUrl = "example.org" });
+        HintTextBox body = Array.Find((HintTextBox[])UnityEngine.Object.FindObjectsOfType(typeof(HintTextBox)), b => b.Lines != null && b.Lines.Length > 0 && b.Lines[0].Text.text.EndsWith(" here"));
+        Match gaps = Regex.Match(body.Lines[0].Text.text, "^a ( *) was ( *) here$");
+        float space = PlayAreaConstants.GetFontHeights("SerifSpaced").Whitespace(MagnetMaker.FridgeHint.BodyTextScale);
+        Assert.NotEqual(body.GetMagnet(0).magnetWidth, body.GetMagnet(1).magnetWidth);
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.InRange(gaps.Groups[i + 1].Length * space, body.GetMagnet(i).magnetWidth, body.GetMagnet(i).magnetWidth + space);
+        }
     }
 
     [Fact]
