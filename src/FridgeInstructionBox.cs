@@ -304,16 +304,11 @@ public class FridgeInstructionBox : HintPresentationContainer
 		BoxLeft = bounds.xMin;
 		BoxMaxWidth = bounds.width;
 
-		// An empty prompt leaves the box with no lines, bar or sink helper; the transition setter
-		// and CompleteSetup dereference SubjectParent and SubjectClauseWords.
+		// An empty prompt is warned of, then still gets its empty line, bar, sink helper and buttons,
+		// which the transition setter needs.
 		if (String.IsNullOrEmpty(instructionText))
 		{
-			Debug.LogWarning("Cannot create FridgeInstructionBox with no instructions");
-			mBoxUsedWidth = 0.0f;
-			mBoxUsedHeight = 0.0f;
-			Lines = null;
-			SubjectClauseWords = null;
-			return;
+			Debug.LogWarning("FridgeInstructionBox created with no instructions");
 		}
 
 		GenerateDisplayableWords();
